@@ -1,0 +1,6 @@
+/// <summary>
+/// Marker hex with no behavior of its own.
+/// </summary>
+public class MissionHexEscort : MissionHexBase
+{
+}

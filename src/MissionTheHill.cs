@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker hex highlighted for hill control.
+/// </summary>
+public class MissionTheHill : MissionHexImportant
+{
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+//A no-op modifier that exists to give us places to hook and trigger events at different timings
+public class ModifierCombatDummy : ModifierCombatBase {
+  public ModifierCombatDummy() {
+  }
+
+  public static ModifierCombatDummy Create( IModifierTarget newTarget, ModifierTiming modTiming, ModifierCombatType combatTiming, IModifierSource newSource ) 
+  {
+    ModifierCombatDummy newMod = newTarget.GetGameObject().AddComponent<ModifierCombatDummy>();
+    newMod._timing              = modTiming;
+    newMod.CombatSide           = combatTiming;
+    newMod.Initialize(newSource);
+
+    return newMod;
+  }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Pre-roll combat modifier with no data; its presence on the chosen side is the whole effect.
+/// </summary>
+public class ModifierCombatNoAttack : ModifierCombatBase
+{
+	public static new ModifierCombatNoAttack Create(IModifierTarget newTarget, ModifierCombatType combatTiming, IModifierSource newSource)
+	{
+		ModifierCombatNoAttack newMod = newTarget.GetGameObject().AddComponent<ModifierCombatNoAttack>();
+		newMod.CombatSide = combatTiming;
+		newMod._timing = ModifierTiming.PreRoll;
+
+		newMod.Initialize(newSource);
+		return newMod;
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Applied before counter-attacks; the caller picks the combat side it covers.
+/// </summary>
+public class ModifierCombatNoCounterAttacks : ModifierCombatBase
+{
+	public static new ModifierCombatNoCounterAttacks Create(IModifierTarget newTarget, ModifierCombatType combatTiming, IModifierSource newSource)
+	{
+		ModifierCombatNoCounterAttacks newMod = newTarget.GetGameObject().AddComponent<ModifierCombatNoCounterAttacks>();
+		newMod._timing = ModifierTiming.PreCounterAttack;
+		newMod.CombatSide = combatTiming;
+		newMod.Initialize(newSource);
+		return newMod;
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class NetPriorityMessageBase : NetMessageBase
+{
+    public NetPriorityMessageBase() : base() { }    
+}
