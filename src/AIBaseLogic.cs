@@ -27,6 +27,9 @@ public static class AIBaseLogic
 
 	public static AIOrders CurrentOrders = null;
 
+	// Picks between choices the AI rates equally.
+	public static readonly System.Random RandomInstance = new System.Random();
+
 	#endregion
 
 	#region Members
@@ -97,7 +100,7 @@ public static class AIBaseLogic
 		hexScore *= 1f + ( 0.1f * unit.UnitData.CurrentHP );
 
 		s_attackableHexesList.Clear();
-		if( unit.CanAttack( interactOnly:false )  )
+		if( unit.CanAttack( requiresActivation:false )  )
 		{
 			// The list is only filled when the unit can attack, so numTargets stays 0 for units
 			// that cannot.

@@ -90,8 +90,8 @@ public static class AIDeploymentPhaseLogic {
 	/// <param name="endingIndex">The final index of the units associated with the faction</param>
 	/// <returns>Starting index of the units associated with the faction</returns>
 	static int GetFactionUnitBounds(Faction faction, out int endingIndex) {
-		endingIndex = faction == Faction.Cradle ? 104 : 204;
-		return faction == Faction.Cradle ? 100 : 200;
+		endingIndex = faction == Faction.Daqan ? 104 : 204;
+		return faction == Faction.Daqan ? 100 : 200;
 	}
 
 	/// <summary>

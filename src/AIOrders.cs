@@ -169,6 +169,10 @@ public class AIOrders : IComparable<AIOrders>
 
         public LoreCardBase OffensiveCardToPlay { get { return _offensiveCardToPlay; } }
         public LoreCardBase DefensiveCardToPlay { get { return _defensiveCardToPlay; } }
+        public bool PlayOffensiveCard { get { return _offensiveCardToPlay != null; } }
+        public bool PlayDefensiveCard { get { return _defensiveCardToPlay != null; } }
+        public LoreOrderUnitTargets OffensiveTargetOrders { get { return new LoreOrderUnitTargets(_offensiveCardToPlay); } }
+        public LoreOrderUnitTargets DefensiveTargetOrders { get { return new LoreOrderUnitTargets(_defensiveCardToPlay); } }
 
         public LoreOrderAI()
         { }
@@ -220,6 +224,30 @@ public class AIOrders : IComparable<AIOrders>
         public override string ToString()
         {
             return string.Format("[LoreOrderAI: OffensiveCardToPlay={0}, DefensiveCardToPlay={1}]", OffensiveCardToPlay, DefensiveCardToPlay);
+        }
+    }
+
+    /// <summary>
+    /// The unit an ordered lore card is aimed at, read from the card's own target when asked, and
+    /// how long the AI may look for that target before it gives up on the card.
+    /// </summary>
+    public class LoreOrderUnitTargets
+    {
+        public const float kDefaultWaitTime = 3f;
+
+        public UnitController TargetUnit;
+        public float WaitTime = kDefaultWaitTime;
+
+        /// <summary>
+        /// Only single-unit cards name a unit; for any other card TargetUnit stays null.
+        /// </summary>
+        public LoreOrderUnitTargets(LoreCardBase card)
+        {
+            ILoreTargetSingleUnit unitTargeter = card as ILoreTargetSingleUnit;
+            if (unitTargeter != null)
+            {
+                TargetUnit = unitTargeter.Target;
+            }
         }
     }
 }

@@ -114,7 +114,7 @@ public class AStarManager {
         // CostBetweenNodes reads this set, so it must be filled before any cost is computed.
         s_setSwarmNodes.Clear();
         foreach(AStarNode node in availableNodes) {
-            if(FFGTools.HasComponent<TerrainSwarm>(node)) {
+            if(FENVIBEXTools.HasComponent<TerrainSwarm>(node)) {
                 s_setSwarmNodes.Add(node);
             }
         }
@@ -396,7 +396,7 @@ public class AStarManager {
         }
 
         Dictionary<HexController, int> returnMap = new Dictionary<HexController, int>();
-        int[] distDictNew = new int[HexBoard.HexesPerColumn * HexBoard.HexesPerRow];
+        int[] distDictNew = new int[HexBoard.Height * HexBoard.Width];
 
         Dictionary<HexController, HexController> prevDict = new Dictionary<HexController, HexController>();
 
@@ -424,7 +424,7 @@ public class AStarManager {
                 prevDict.Add(hex, null);
                 queue.Add(hex);
 
-                if(FFGTools.HasComponent<TerrainWater>(hex)) {
+                if(FENVIBEXTools.HasComponent<TerrainWater>(hex)) {
                     s_setWaterHexes.Add(hex);
                 }
             }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Linq;
 using System.IO;
 
-using FENVIBEXCommon;
 using System;
 
 /// <summary>

@@ -20,7 +20,7 @@ public class CombatResults
 
 
 	public List<CombatDie> Dice = new List<CombatDie>();
-	public CombatResults(UnitController attacker, UnitController defender)
+	public CombatResults(UnitController attacker, UnitController defender = null)
 		: this(attacker, attacker != null ? attacker.CurrentHex : null, defender, defender != null ? defender.CurrentHex : null)
 	{
 	}

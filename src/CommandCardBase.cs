@@ -38,6 +38,12 @@ public abstract class CommandCardBase : MonoBehaviour
     [SerializeField] private bool _exhausted = false;
     [SerializeField] protected bool _canBeExhausted = true;
 
+    /// <summary>
+    /// Plays since ResetCommandCardJustPlayed: each time the card gets its first order after a
+    /// reset counts as one play.
+    /// </summary>
+    private int _numberOfTimesPlayed = 0;
+
     //------------------------------------------------------------------------
     //      Properties
     //------------------------------------------------------------------------
@@ -131,6 +137,11 @@ public abstract class CommandCardBase : MonoBehaviour
     {
         get { return _canBeExhausted; }
         set { _canBeExhausted = value; }
+    }
+
+    public int NumberOfTimesPlayed
+    {
+        get { return _numberOfTimesPlayed; }
     }
 
     public virtual int NormalOrderedCount
@@ -241,9 +252,18 @@ public abstract class CommandCardBase : MonoBehaviour
             unit = unitToOrder
         };
 
+        if (_orders.Count == 0)
+        {
+            _numberOfTimesPlayed++;
+        }
         _orders.Add(newOrder);
 
         RecalculateOrders();
+    }
+
+    public void ResetCommandCardJustPlayed()
+    {
+        _numberOfTimesPlayed = 0;
     }
 
     /// <summary>
@@ -367,22 +387,22 @@ public abstract class CommandCardBase : MonoBehaviour
     }
 
     /// <summary>
-    /// These range checks rely on the enum order: standard types, then Standard_Last, then special
-    /// types, then Special_Last, then scout types, then Scout_Last. The marker values themselves
+    /// These range checks rely on the enum order: standard types, then STD_END, then special
+    /// types, then SPEC_END, then scout types, then SCOUT_END. The marker values themselves
     /// fall in no range.
     /// </summary>
     public static bool IsTypeIDStandard(CommandCardType type)
     {
-        return type < CommandCardType.Standard_Last;
+        return type < CommandCardType.STD_END;
     }
     
     public static bool IsTypeIDSpecial(CommandCardType type)
     {
-        return (type < CommandCardType.Special_Last && type > CommandCardType.Standard_Last);
+        return (type < CommandCardType.SPEC_END && type > CommandCardType.STD_END);
     }
     public static bool IsTypeIDScout(CommandCardType type)
     {
-        return (type < CommandCardType.Scout_Last && type > CommandCardType.Special_Last);
+        return (type < CommandCardType.SCOUT_END && type > CommandCardType.SPEC_END);
     }
 
     /// <summary>

@@ -61,7 +61,7 @@ public class CommandCardCannibalize : CommandCardSpecialBase
     {
         // The dummy modifier adds no stats. It only lets this card's combat effect run once combat
         // is done.
-        _appliedMods.Add(ModifierCombatDummy.Create(unitToModify, ModifierTiming.CombatDone, ModifierCombatType.WhenAttWinner, this));
+        _appliedMods.Add(ModifierCombatDummy.Create(unitToModify, ModifierTiming.CombatDone, ModifierCombatType.WhenAttacker | ModifierCombatType.WhenDefender, this));
     }
 
     protected override bool AllowUnitForActivation(UnitController unitToCheck)

@@ -1,4 +1,3 @@
-using ClientData.Enums;
 
 public struct GameResult
 {

@@ -188,7 +188,7 @@ public class GameUILoreDialog : MonoBehaviour, IGameDialog
 
     public static string GetSpriteAtlasNameForLoreCardCastButton(LoreCardBase loreCard, bool isUsable)
     {
-        if (loreCard.GetPlayType == LoreCardPlayType.Offensive)
+        if (loreCard.GetPlayType == LoreCardBase.LoreCardPlayType.Offensive)
         {
             return kLoreCardPlayTypeOffensiveOn;
         }

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public class GameUIManager : MonoBehaviour {
 	public static string kTag 								= "UIManager";
+	public enum NotificationType { Text, Lore, Command }
 
 	[SerializeField]
 	private GameUISelectionArea _UISelectionArea			= null;

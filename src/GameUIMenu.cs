@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using RENNOVIONetwork;
 
 ///<Summary>
 /// GameUIMenu is the ingame UI menu navigated with ESC key

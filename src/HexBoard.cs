@@ -656,7 +656,7 @@ public class HexBoard : MonoBehaviour
         return collectionSet;
     }
 
-    public static HashSet<HexController> GetNeighborHexes(HexController origin, int radius, HexFilterFunc filterFunc)
+    public static HashSet<HexController> GetNeighborHexes(HexController origin, int radius, HexFilterFunc filterFunc = null)
     {
         return _instance != null ? _instance.ImplGetNeighborHexes(origin, radius, filterFunc) : null;
     }

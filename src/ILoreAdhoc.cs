@@ -11,3 +11,15 @@ public interface ILoreAdhoc
 
     float CalculateBestScore();
 }
+
+public static class LoreAdhocExtensions
+{
+    /// <summary>
+    /// Scores the card against the board as it stands; only a positive score makes playing it now
+    /// worth anything. Scoring may pick the card's target, as CalculateBestScore does.
+    /// </summary>
+    public static bool IsPlayNowPossible(this ILoreAdhoc card)
+    {
+        return card.CalculateBestScore() > 0f;
+    }
+}

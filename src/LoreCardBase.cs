@@ -293,7 +293,7 @@ public abstract class LoreCardBase
     /// The order matters: the shield is shown, then the play is submitted, then the card is
     /// discarded, and Done fires last with the casting flag already cleared.
     /// </summary>
-    protected void CardComplete(uint[] targets)
+    protected void CardComplete(params uint[] targets)
     {
         //This can hit a race condition where the screen is ready, but the data hasn't been applied to the controller yet, which is what happens next
         var player = GameController.Instance.CurrentPlayer;

@@ -1,4 +1,3 @@
-using Modifiers;
 using System.Collections;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Modifiers;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -51,7 +50,7 @@ public class LoreCardUnstoppable : LoreCardSelectUnitBase, ILoreAdhoc, IModifier
         }
 
         // Hidden so a defensive card stays secret until the combat that triggers it.
-        Modifiers.ModifierBase modifier = ModifierCombatCounterFirst.Create(unitToMod, ModifierCombatType.WhenDefender, this);
+        ModifierBase modifier = ModifierCombatCounterFirst.Create(unitToMod, ModifierCombatType.WhenDefender, this);
         modifier.IsHidden = true;
 
         _addedMods.Add(modifier);

@@ -33,8 +33,8 @@ public class MenuStoreItem : MonoBehaviour
 
     public void LoadStoreItem (MenuStore.StoreItemID id)
     {
-        // For None, the object is hidden and _model keeps its previous value.
-        if (id == MenuStore.StoreItemID.None)
+        // For Invalid, the object is hidden and _model keeps its previous value.
+        if (id == MenuStore.StoreItemID.Invalid)
         {
             gameObject.SetActive (false);
             return;

@@ -89,7 +89,7 @@ public abstract class ModifierBase : MonoBehaviour
 		Destroy(this);
 	}
 
-	public virtual IEnumerator CoroutinePerform(CombatResults curResults)
+	public virtual IEnumerator CoroutinePerform(CombatResults curResults = null)
 	{
 		if (_source != null)
 		{

@@ -28,7 +28,7 @@ public class ModifierStatusStunned : ModifierStatusBase
         // Without a UnitController nothing is applied, so the status has no gameplay effect.
         if (unit == null) return;
         _appliedModifiers.Add(ModifierMovement.Create(unit, 0, 0, false, false, this));
-        _appliedModifiers.Add(ModifierCombatNoAttack.Create(unit, ModifierCombatType.Any, this));
+        _appliedModifiers.Add(ModifierCombatNoAttack.Create(unit, ModifierCombatType.WhenAttacker | ModifierCombatType.WhenDefender, this));
         _appliedModifiers.Add(ModifierCombatNoRetreatMovement.Create(unit, this));
         _appliedModifiers.Add(ModifierCombatNoCounterAttacks.Create(unit, ModifierCombatType.WhenDefender, this));
     }

@@ -24,7 +24,7 @@ public class NetMessageSyncPlayer : NetMessageBase
     /// The bool value is never read. This overload captures the local state, while the
     /// parameterless constructor leaves every field at its default.
     /// </summary>
-    public NetMessageSyncPlayer(bool dummyNeededParameter)
+    public NetMessageSyncPlayer(bool startLoreGen)
     {
         RemoteRNG = FENVIBEXRandom.Count;
         Player0Score = SerializeScore(0);

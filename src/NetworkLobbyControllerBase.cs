@@ -522,7 +522,7 @@ public abstract class NetworkLobbyControllerBase : TNBehaviour
 
 	protected void InitializeAIUI()
 	{
-		Faction faction = (Faction)PlayerPrefs.GetInt(kKeyAIFaction, (int)Faction.Grell);
+		Faction faction = (Faction)PlayerPrefs.GetInt(kKeyAIFaction, (int)Faction.Uthuk);
 		_playerEnemy = new LobbyPlayer(-1, "CPU", true, faction);
 		_playerEnemy.IsReady = true;
 
@@ -540,8 +540,8 @@ public abstract class NetworkLobbyControllerBase : TNBehaviour
 	protected virtual MainMenuController.TitleScreenMenu GetTitleScreenToReturnTo()
 	{
 		return LobbyType == NetworkLobbyType.AI || LobbyType == NetworkLobbyType.PassAndPlay
-			? MainMenuController.TitleScreenMenu.SkirmishMenu
-			: MainMenuController.TitleScreenMenu.NetworkMenu;
+			? MainMenuController.TitleScreenMenu.Multiplayer
+			: MainMenuController.TitleScreenMenu.LANLobby;
 	}
 
 	protected void InitializePassAndPlayUI()
@@ -551,7 +551,7 @@ public abstract class NetworkLobbyControllerBase : TNBehaviour
 		{
 			opponentName = "Player 2";
 		}
-		Faction faction = (Faction)PlayerPrefs.GetInt(kKeyAIFaction, (int)Faction.Grell);
+		Faction faction = (Faction)PlayerPrefs.GetInt(kKeyAIFaction, (int)Faction.Uthuk);
 		_playerEnemy = new LobbyPlayer(-1, opponentName, false, faction, _playerUser.Unlocks);
 
 		LobbyUI.PlayerSlotEnemy.LoadSlot(_playerEnemy);

@@ -1,4 +1,3 @@
-using CYTATOR;
 using System.Collections;
 using TNet;
 using UnityEngine;

@@ -1129,8 +1129,8 @@ public class PhaseAttack : PhaseBase
     //---------------------------------------------------------
     public static List<ModifierCombatBase> GetModifiersForTiming(ModifierTiming timingToUse, CombatResults combat)
     {
-        // Returns null for a null combat or the None timing.
-        if (combat == null || timingToUse == ModifierTiming.None)
+        // Returns null for a null combat or the Invalid timing.
+        if (combat == null || timingToUse == ModifierTiming.Invalid)
         {
             return null;
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityRSG;
 
 public abstract class PhaseBase: MonoBehaviour
 {
@@ -456,7 +455,7 @@ public abstract class PhaseBase: MonoBehaviour
                     {
                         // For multi-target cards it is enough that one of the targeted units is
                         // the ordered target.
-                        using (IEnumerator<UnitController> curMultiUnits = ((ILoreTargetMultipleUnits)adhocPossibility).TargetedUnits.GetEnumerator())
+                        using (IEnumerator<UnitController> curMultiUnits = ((ILoreTargetMultipleUnits)adhocPossibility).Target.GetEnumerator())
                         {
                             while (curMultiUnits.MoveNext())
                             {

@@ -650,7 +650,7 @@ public class PhaseCommand : PhaseBase {
 
     var activeUnits = new List<UnitController>();
 
-    FFGTools.AddRangeSafe(activeUnits,
+    FENVIBEXTools.AddRangeSafe(activeUnits,
                           GameController.Instance.CurrentPlayer.GetActivatedUnits());
 
     // The currently selected unit is left out of the queue because it is already shown in the

@@ -100,7 +100,7 @@ public class PhaseEndTurn : PhaseBase
 		if( NetworkController.IsNetGameConnected )
 		{
 			// Send the end turn message.
-			NetworkMessageController.SendMessage( new NetMessageEndTurn(), guaranteedReceipt: true );
+			NetworkMessageController.SendMessage( new NetMessageEndTurn(), resetLocalTimer: true );
 
 			_gameUI.EnemyArea.SetThinkingAnimationVisible( true, true );
 

@@ -79,7 +79,7 @@ public class PhaseLore : PhaseBase
 		else
 		{
 			// Everybody needs to start generating lore now so
-			NetworkMessageController.SendMessage( new NetMessageSyncPlayer( startLoreGen: true ), guaranteedReceipt: true );
+			NetworkMessageController.SendMessage( new NetMessageSyncPlayer( startLoreGen: true ), resetLocalTimer: true );
 
 			// Make sure the animations are displaying the final results for this phase.
 			CameraController.Instance.AnimateToStartPosition( _gameController.LocalPlayer );
@@ -115,7 +115,7 @@ public class PhaseLore : PhaseBase
 		// echo the message back.
 		if( _player.IsLocalPlayer )
 		{
-			NetworkMessageController.SendMessage( new NetMessagePhaseLore( _netNumCardsDrawn, 1, _netDiscardHandIndex ), guaranteedReceipt: true );
+			NetworkMessageController.SendMessage( new NetMessagePhaseLore( _netNumCardsDrawn, 1, _netDiscardHandIndex ), resetLocalTimer: true );
 		}
 
 		_gameUI.NotificationArea.LoreNotification.Hide();
@@ -245,7 +245,7 @@ public class PhaseLore : PhaseBase
 
 			if( _player.IsLocalPlayer )
 			{
-				_gameUI.NotificationArea.LoreNotification.Show( cardDrawn, Localization.Get( "UI_GameNotification_NewLore" ), showModifier: true, faction: _player.Data.Faction, localPlayer: true);
+				_gameUI.NotificationArea.LoreNotification.Show( cardDrawn, Localization.Get( "UI_GameNotification_NewLore" ), isLocalPlayer: true, bgFaction: _player.Data.Faction, autoDismiss: true);
 			}
 		}
 		

@@ -240,8 +240,8 @@ public class PhaseMobility : PhaseMove
 			if( !_gameController.CurrentMission.IsPassAndPlay && _gameController.CurrentPlayer.IsLocalPlayer )
 			{
 				// For net games, the PhaseBegin message is only sent from the player that is actually doing the phase.
-				NetworkMessageController.SendMessage( new NetMessagePhaseBegin( this.ToString() ), guaranteedReceipt: true );
-				NetworkMessageController.SendMessage( new NetMessageSyncPlayer( startLoreGen: true ), guaranteedReceipt: true );
+				NetworkMessageController.SendMessage( new NetMessagePhaseBegin( this.ToString() ), resetLocalTimer: true );
+				NetworkMessageController.SendMessage( new NetMessageSyncPlayer( startLoreGen: true ), resetLocalTimer: true );
 			}
 			else
 			{

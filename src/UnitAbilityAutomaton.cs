@@ -1,4 +1,3 @@
-using WELRITECNet;
 using UnityEngine;
 
 /// <summary>

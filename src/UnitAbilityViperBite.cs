@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using FENVIBEXCommon;
 
 /// <summary>
 /// Heroic ranged attack that poisons the defender after its projectiles land; a defender already

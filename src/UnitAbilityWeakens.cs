@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using FENVIBEXCommon;
 
 /// <summary>
 /// Hidden hit penalty for a multi-model unit down to 1 HP: one sixth less chance to roll Hit.

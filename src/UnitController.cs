@@ -343,7 +343,7 @@ public class UnitController : MonoBehaviour, IModifierTarget
         // This needs to initialize based on the hex ie: half way point is facing north, north is facing south
         bool unitShouldFaceNorth = false;
         MissionHexDeployable deployableHex = startHex.GetComponent<MissionHexDeployable>();
-        if ( deployableHex != null && deployableHex.DeployingUnitDirection != MissionHexDeployable.DeployUnitFacingDirection.Random )
+        if ( deployableHex != null && deployableHex.DeployingUnitDirection != MissionHexDeployable.DeployUnitFacingDirection.Default )
         {
             unitShouldFaceNorth = ( deployableHex.DeployingUnitDirection == MissionHexDeployable.DeployUnitFacingDirection.North );
         }
@@ -541,7 +541,7 @@ public class UnitController : MonoBehaviour, IModifierTarget
     /// (Multiple powers could modify this, in which case, it will go to the one with the strictest limit)
     /// </summary>
     /// <returns>The maximum number of dice rolled when this is the attacker.</returns>
-    public int GetMaxCombatValue( CombatResults combat, bool includeHidden = true )
+    public int GetMaxCombatValue( CombatResults combat = null, bool includeHidden = true )
     {
         bool bBuffed, bDebuffed;
         return GetAttackValueWithBuffFlags( combat, out bBuffed, out bDebuffed, includeHidden );
@@ -839,7 +839,7 @@ public class UnitController : MonoBehaviour, IModifierTarget
         }
     }
 
-    public IEnumerator CoroutineHealUnit( int deltaHP, bool animate )
+    public IEnumerator CoroutineHealUnit( int deltaHP, bool animate = true )
     {
         // Don't heal if we don't need it, or if we are dead
         if ( deltaHP == 0 || UnitData.CurrentHP == UnitData.MaxHP || UnitData.IsDead ) yield break;

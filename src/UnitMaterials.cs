@@ -118,6 +118,22 @@ public class UnitMaterials : MonoBehaviour {
 		_initialized = true;
 	}
 
+	/// <summary>
+	/// Builds the type's set for the player again from the player's current color, replacing the
+	/// old one; yield on the returned coroutine to wait for it.
+	/// </summary>
+	public Coroutine ReloadMaterialsForUnitTypeCoroutine(UnitData.UnitType typeID, int playerID) {
+		return StartCoroutine(CoroutineReloadMaterialsForUnitType(typeID, playerID));
+	}
+
+	private IEnumerator CoroutineReloadMaterialsForUnitType(UnitData.UnitType typeID, int playerID) {
+		UnitMaterialSet newSet = new UnitMaterialSet(typeID, playerID, GameController.Instance.GetPlayerForID(playerID).Data.Color);
+		RemoveMaterialSet(typeID, playerID);
+		_unitMaterialSets.Add(newSet);
+		// One type per frame, as in CoroutineInitializeMaterials.
+		yield return null;
+	}
+
 	protected void RemoveMaterialSet(UnitData.UnitType typeToRemove, int playerID) {
 		_unitMaterialSets.RemoveAll(matSet => matSet.PlayerID == playerID && matSet.UnitTypeID == typeToRemove);
 	}

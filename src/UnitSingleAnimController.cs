@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using FENVIBEXNetwork;
-using FENVIBEXAnalytics;
 
 /// <summary>
 /// Drives a unit's Mecanim animator and, when an idle object exists, swaps to it while idle with

@@ -31,8 +31,8 @@ public class UnitSingleEffectsSpawn : MonoBehaviour
 	
 	public void SpawnCustomHitParticles(EffectType effectType)
 	{
-		// EffectType.None means no effect to spawn.
-		if(HitParticleSpawn != null && effectType != EffectType.None)
+		// EffectType.Invalid means no effect to spawn.
+		if(HitParticleSpawn != null && effectType != EffectType.Invalid)
 		{
 			EffectFactory.Create(effectType, HitParticleSpawn.position);
 		}
@@ -40,7 +40,7 @@ public class UnitSingleEffectsSpawn : MonoBehaviour
 	
 	public void SpawnSpecialParticles(EffectType effectType)
 	{
-		if(effectType != EffectType.None && SpecialParticleSpawn != null)
+		if(effectType != EffectType.Invalid && SpecialParticleSpawn != null)
 		{
 			EffectFactory.Create(effectType, SpecialParticleSpawn.position);
 		}

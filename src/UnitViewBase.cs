@@ -165,7 +165,7 @@ public abstract class UnitViewBase : MonoBehaviour
         yield return StartCoroutine(CoroutineAnimateCombatAlignment(closestOutVector, angleOfAttack, animationDuration));
     }
 
-    public void LookAt(Vector3 worldPos, float t)
+    public void LookAt(Vector3 worldPos, float t = 1f)
     {
         Vector3 pointingVector = worldPos - this.transform.position;
         if (pointingVector != Vector3.zero)
@@ -175,7 +175,7 @@ public abstract class UnitViewBase : MonoBehaviour
     }
 
     // returns duration of the new animation
-    public float SetUnitAnimation(UnitSingleAnimController.UnitAnimationState newAnim, bool syncAnimation)
+    public float SetUnitAnimation(UnitSingleAnimController.UnitAnimationState newAnim, bool syncAnimation = true)
     {
         // The duration is read from unit data even when the object is inactive and no animation
         // gets started.
@@ -194,7 +194,7 @@ public abstract class UnitViewBase : MonoBehaviour
         if(UnitManager.UnitMats != null)
         {
             return UnitManager.UnitMats.GetSharedMaterialsForUnitTypeAndPlayer(_unitParent.UnitData.UnitID, _unitParent.UnitData.PlayerID,
-                (isOutlined) ? UnitMaterials.MaterialType.Selected : UnitMaterials.MaterialType.Normal);
+                (isOutlined) ? UnitMaterials.MaterialType.Outline : UnitMaterials.MaterialType.Normal);
         }
         return null;
     }

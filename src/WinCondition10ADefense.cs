@@ -286,7 +286,7 @@ public class WinCondition10ADefense : WinConditionDeathmatch
 			});
 
 			HexController end = GetEdgeHex(start);
-			List<AStarNode> path = MovementLogic.GetPathFromHexToHex(start, end, _searchSpace, traverseZ:true);
+			List<AStarNode> path = MovementLogic.GetPathFromHexToHex(start, end, _searchSpace, ignoreMovementRules:true);
 
 			// exit gracefully if there is no valid path
 			if (path == null)

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using FFGUNC.PersistentGame;
 using UnityEngine;
 using CaravanSorter = WinConditionCaravanDefense.CaravanPathSorter;
 

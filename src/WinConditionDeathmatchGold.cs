@@ -1,5 +1,4 @@
 using System.Xml.Linq;
-using FFGUNC.PersistentGame;
 
 /// <summary>
 /// Deathmatch variant that tracks the total unit cost of enemy kills.

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using FFGUNC.PersistentGame;
 using UnityEngine;
 
 /// <summary>

@@ -1,0 +1,245 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using TNet;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+/// <summary>
+/// Network play over the TNet stand-in (its server runs in this process), and the store's flag.
+/// </summary>
+[Collection("Engine")]
+public class NetworkTests : IDisposable
+{
+	private static readonly MethodInfo s_addComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
+
+	private readonly string _saveFolder = Path.Combine(Path.GetTempPath(), "network-" + Guid.NewGuid().ToString("N"));
+	private readonly System.Collections.Generic.List<GameClient> _guests = new System.Collections.Generic.List<GameClient>();
+
+	public NetworkTests()
+	{
+		Engine.Reset();
+		Engine.PersistentDataPath = _saveFolder;
+	}
+
+	public void Dispose()
+	{
+		foreach (GameClient guest in _guests)
+		{
+			guest.Disconnect();
+		}
+		TNManager.Disconnect();
+		TNServerInstance.Stop();
+		Engine.Reset();
+		if (Directory.Exists(_saveFolder))
+		{
+			Directory.Delete(_saveFolder, true);
+		}
+	}
+
+	#region Scene
+
+	/// <summary>
+	/// A scene object with the component; each reference the editor would have set gets a new child
+	/// carrying that component (a GameObject reference, a new child), as the host does.
+	/// </summary>
+	private static T Build<T>(string name, bool isActive = true) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		T component = go.AddComponent<T>();
+		Wire(component, 2);
+		go.SetActive(isActive);
+		return component;
+	}
+
+	private static void Wire(Component component, int depth)
+	{
+		for (Type type = component.GetType(); type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+				if (!serialized || (UnityEngine.Object)(field.GetValue(component) as UnityEngine.Object) != null)
+				{
+					continue;
+				}
+				GameObject child = null;
+				if (field.FieldType == typeof(GameObject) || (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract))
+				{
+					child = new GameObject(field.Name);
+					child.transform.parent = component.transform;
+				}
+				if (field.FieldType == typeof(GameObject))
+				{
+					field.SetValue(component, child);
+				}
+				else if (child != null)
+				{
+					Component part = (Component)s_addComponent.MakeGenericMethod(field.FieldType).Invoke(child, null);
+					if (depth > 0)
+					{
+						Wire(part, depth - 1);
+					}
+					field.SetValue(component, part);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// The persistent object with the audio and the screen transitions.
+	/// </summary>
+	private static TransitionController BuildPersistentObject()
+	{
+		GameObject persistent = new GameObject("Persistent");
+		persistent.SetActive(false);
+		persistent.tag = PersistentGameObject.kTag;
+		persistent.AddComponent<PersistentGameObject>();
+		Wire(persistent.AddComponent<AudioController>(), 0);
+		TransitionController transitions = persistent.AddComponent<TransitionController>();
+		Wire(transitions, 0);
+		persistent.SetActive(true);
+		return transitions;
+	}
+
+	private static GameObject BuildServerListItemPrefab()
+	{
+		NetworkLobbyListItem item = Build<NetworkLobbyListItem>("ServerItem");
+		item.gameObject.SetActive(false);
+		return item.gameObject;
+	}
+
+	private GameClient Guest(string name)
+	{
+		GameClient guest = new GameClient();
+		guest.playerName = name;
+		_guests.Add(guest);
+		return guest;
+	}
+
+	#endregion
+
+	[Fact]
+	public void HostedLanGameSeesThePlayerWhoJoinsAndLeaves()
+	{
+		TransitionController transitions = BuildPersistentObject();
+		NetworkLobbyController lobby = Build<NetworkLobbyController>("Lobby", false);
+		GameUILobby lobbyUI = (GameUILobby)typeof(NetworkLobbyControllerBase).GetField("LobbyUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lobby);
+		lobbyUI.PlayerSlotUser.LblPlayerName.gameObject.AddComponent<Collider>();
+		lobbyUI.PlayerSlotEnemy.LblPlayerName.gameObject.AddComponent<Collider>();
+
+		NetworkLobbyBrowserBase browser = Build<NetworkLobbyBrowserBase>("BrowserLAN");
+		browser.PrefabServerUI = BuildServerListItemPrefab();
+		// What NetworkLobbyMasterController.LoadLobby does when the browser is left for a game.
+		browser.ExitingBrowser += delegate(bool isJoiningGame, NetworkLobbyControllerBase.NetworkLobbyType lobbyType, bool isOnline)
+		{
+			NetworkLobbyControllerBase.LobbyType = lobbyType;
+			lobby.gameObject.SetActive(true);
+			lobby.Initialize();
+		};
+		PlayerPrefs.SetString(NetworkLobbyControllerBase.kKeyPlayerName, "Hostess");
+		browser.Initialize();
+
+		browser.HostGame();
+		Engine.Step(0.1f);
+		transitions.TweenDone();    // the black screen's tween has finished
+		Engine.Step(0.1f);
+
+		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Host, NetworkLobbyControllerBase.LobbyType);
+		Assert.True(NetworkController.IsNetGameConnected);
+		Assert.Equal("Hostess@" + Version.RawVersion, TNLobbyClient.knownServers.list[0].name);
+
+		// Another device joins the game the LAN lobby lists, and picks its faction.
+		GameClient guest = Guest("Guest");
+		guest.Connect(TNLobbyClient.knownServers.list[0].internalAddress.ToString());
+		guest.JoinChannel(1, null, false, 2, null);
+		guest.SendRFC(Target.All, lobby.tno.uid, 0, "NetPlayerChangedFaction", guest.playerID, Faction.Uthuk);
+
+		Assert.Equal("Hostess", guest.players[0].name);
+		Assert.Equal(guest.playerID, lobbyUI.PlayerSlotEnemy.Model.Id);
+		Assert.Equal("Guest", lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
+		Assert.Equal(Faction.Uthuk, lobbyUI.PlayerSlotEnemy.Model.Faction);
+		Assert.True(lobbyUI.TexStartButton.gameObject.activeSelf);
+
+		guest.Disconnect();
+
+		Assert.Equal("Waiting...", lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
+		Assert.False(lobbyUI.TexStartButton.gameObject.activeSelf);
+		Assert.Equal(0, NetworkController.Players.Count);
+	}
+
+	[Fact]
+	public void ChannelListIsReadFromTheServerAndOrderedByTheChosenColumn()
+	{
+		TNServerInstance.Start(NetworkLobbyBrowserBase.kGamePort);
+		foreach (string host in new[] { "Cleo:40", "anna:60", "Bert:24" })
+		{
+			GameClient client = Guest(host);
+			client.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+			client.CreateChannel(null, false, 2, null);
+			NetworkChannelData data = new NetworkChannelData(string.Empty);
+			data.PlayerName = host.Split(':')[0];
+			data.Gold = int.Parse(host.Split(':')[1]);
+			client.channelData = data.Serialize();
+		}
+
+		NetworkChannelList channels = new NetworkChannelList();
+		TNManager.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+		TNManager.SetPacketHandler(Packet.ResponseChannelList, delegate(Packet response, BinaryReader reader, System.Net.IPEndPoint source) { channels.ReadFrom(reader); });
+		TNManager.BeginSend(Packet.RequestChannelList);
+		TNManager.EndSend();
+		Func<string[]> hosts = () => channels.list.Select(entry => entry.data.PlayerName).ToArray();
+
+		Assert.Equal(new[] { "Cleo", "anna", "Bert" }, hosts());
+		Assert.Equal(new[] { 1, 2, 3 }, channels.list.Select(entry => entry.id).ToArray());
+
+		NetworkChannelList.OrderingBy(NetworkChannelList.OrderBy.NAME);
+		channels.list.Sort(NetworkChannelList.CompareByHost);
+		Assert.Equal(new[] { "anna", "Bert", "Cleo" }, hosts());
+
+		NetworkChannelList.OrderingBy(NetworkChannelList.OrderBy.GOLD);
+		channels.list.Sort(NetworkChannelList.CompareByGold);
+		Assert.Equal(new[] { "Bert", "Cleo", "anna" }, hosts());
+
+		// The same column again turns the order round; another column starts from the lowest.
+		NetworkChannelList.OrderingBy(NetworkChannelList.OrderBy.GOLD);
+		channels.list.Sort(NetworkChannelList.CompareByGold);
+		Assert.Equal(new[] { "anna", "Cleo", "Bert" }, hosts());
+
+		NetworkChannelList.OrderingBy(NetworkChannelList.OrderBy.NAME);
+		channels.list.Sort(NetworkChannelList.CompareByHost);
+		Assert.Equal(new[] { "anna", "Bert", "Cleo" }, hosts());
+	}
+
+	[Fact]
+	public void PurchaseTheStoreAnswersUnpaidLeavesTheExpansionLocked()
+	{
+		BuildPersistentObject();
+		GameObject storeObject = new GameObject("IAPManager");
+		storeObject.tag = "IAPManager";
+		storeObject.AddComponent<IAPManagerDebug>();
+
+		MenuStore store = Build<MenuStore>("Store");
+		store.StoreItemSlots = new[] { Build<MenuStoreItem>("Slot0"), Build<MenuStoreItem>("Slot1") };
+		Engine.Step(0.1f);
+		Engine.Step(0.1f);
+
+		MenuStoreItem expansion = store.StoreItemSlots[0];
+		Assert.Equal(MenuStore.StoreItemID.Locust, expansion.Model);
+		expansion.Clicked(expansion);
+		store.DialogExpansion.BuyExpansion();
+		for (int i = 0; i < 5; i++)
+		{
+			Engine.Step(0.1f);
+		}
+
+		Assert.False(IAPController.UnlockedDLC1);
+		Assert.False(IAPManager.Instance.WasIAPPackPurchased(IAPManager.IAPPackID.Locust));
+		Assert.False(PlayerPrefs.HasKey("LocustExpansionPurchaseKey"));
+		Assert.True(store.DialogExpansion.ButtonBuyExpansion.gameObject.activeSelf);
+		Assert.False(store.DialogExpansion.WaitingIndicator.gameObject.activeSelf);
+	}
+}
