@@ -343,6 +343,7 @@ public static class AICommandPhaseLogic {
 			yield break;
 		}
 
+		AIBaseLogic.CurrentOrders = orders;
 		foreach (AIOrders.UnitOrderAI givenOrder in orders.AllOrders) {
 			// Any planned lore targeting is resolved before the unit is activated.
 			yield return PersistentGameObject.Instance.StartCoroutine(GameController.Instance.CurrentPhase.CoroutineTryPlannedTargetLoreCard(givenOrder.UnitToMove));
