@@ -25,7 +25,7 @@ public class ServerManager : MonoBehaviour
 
     private void Connect()
     {
-        TNManager.Connect("lobby.example:5127");
+        TNManager.Connect(NetworkController.LobbyServerAddress);
     }
 
     /// <summary>

@@ -16,7 +16,7 @@ public class NetworkTests : IDisposable
 	private static readonly MethodInfo s_addComponent = typeof(GameObject).GetMethod("AddComponent", Type.EmptyTypes);
 
 	private readonly string _saveFolder = Path.Combine(Path.GetTempPath(), "network-" + Guid.NewGuid().ToString("N"));
-	private readonly System.Collections.Generic.List<GameClient> _guests = new System.Collections.Generic.List<GameClient>();
+	private readonly System.Collections.Generic.List<GameClient> _clients = new System.Collections.Generic.List<GameClient>();
 
 	public NetworkTests()
 	{
@@ -26,13 +26,13 @@ public class NetworkTests : IDisposable
 
 	public void Dispose()
 	{
-		foreach (GameClient guest in _guests)
+		Engine.Reset();
+		foreach (GameClient client in _clients)
 		{
-			guest.Disconnect();
+			client.Disconnect();
 		}
 		TNManager.Disconnect();
 		TNServerInstance.Stop();
-		Engine.Reset();
 		if (Directory.Exists(_saveFolder))
 		{
 			Directory.Delete(_saveFolder, true);
@@ -105,19 +105,59 @@ public class NetworkTests : IDisposable
 		return transitions;
 	}
 
-	private static GameObject BuildServerListItemPrefab()
+	/// <summary>
+	/// Another device's connection to the server of this process.
+	/// </summary>
+	private GameClient OtherDevice(string playerName)
 	{
-		NetworkLobbyListItem item = Build<NetworkLobbyListItem>("ServerItem");
-		item.gameObject.SetActive(false);
-		return item.gameObject;
+		GameClient client = new GameClient();
+		client.playerName = playerName;
+		_clients.Add(client);
+		return client;
 	}
 
-	private GameClient Guest(string name)
+	#endregion
+
+	#region LAN menu
+
+	private TransitionController _transitions;
+	private NetworkLobbyBrowserBase _browser;
+	private NetworkLobbyController _lobby;
+	private GameUILobby _lobbyUI;
+
+	/// <summary>
+	/// The LAN browser and the (inactive) lobby it leads to, as the main menu holds them; the
+	/// browser is left for the lobby as NetworkLobbyMasterController.LoadLobby does it.
+	/// </summary>
+	private void BuildLanMenu(string savedPlayerName)
 	{
-		GameClient guest = new GameClient();
-		guest.playerName = name;
-		_guests.Add(guest);
-		return guest;
+		PlayerPrefs.SetString(NetworkLobbyControllerBase.kKeyPlayerName, savedPlayerName);
+		_transitions = BuildPersistentObject();
+
+		_lobby = Build<NetworkLobbyController>("Lobby", false);
+		_lobbyUI = (GameUILobby)typeof(NetworkLobbyControllerBase).GetField("LobbyUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_lobby);
+		_lobbyUI.PlayerSlotUser.LblPlayerName.gameObject.AddComponent<Collider>();
+		_lobbyUI.PlayerSlotEnemy.LblPlayerName.gameObject.AddComponent<Collider>();
+
+		_browser = Build<NetworkLobbyBrowserBase>("BrowserLAN");
+		_browser.PrefabServerUI = Build<NetworkLobbyListItem>("ServerItem").gameObject;
+		_browser.ExitingBrowser += delegate(bool isJoiningGame, NetworkLobbyControllerBase.NetworkLobbyType lobbyType, bool isOnline)
+		{
+			NetworkLobbyControllerBase.LobbyType = lobbyType;
+			_lobby.gameObject.SetActive(true);
+			_lobby.Initialize();
+		};
+		_browser.Initialize();
+	}
+
+	/// <summary>
+	/// Frames until the screen is black (its tween reports the end) and the browser has handed over.
+	/// </summary>
+	private void RunTransitionToLobby()
+	{
+		Engine.Step(0.1f);
+		_transitions.TweenDone();
+		Engine.Step(0.1f);
 	}
 
 	#endregion
@@ -125,65 +165,76 @@ public class NetworkTests : IDisposable
 	[Fact]
 	public void HostedLanGameSeesThePlayerWhoJoinsAndLeaves()
 	{
-		TransitionController transitions = BuildPersistentObject();
-		NetworkLobbyController lobby = Build<NetworkLobbyController>("Lobby", false);
-		GameUILobby lobbyUI = (GameUILobby)typeof(NetworkLobbyControllerBase).GetField("LobbyUI", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lobby);
-		lobbyUI.PlayerSlotUser.LblPlayerName.gameObject.AddComponent<Collider>();
-		lobbyUI.PlayerSlotEnemy.LblPlayerName.gameObject.AddComponent<Collider>();
+		BuildLanMenu("Hostess");
 
-		NetworkLobbyBrowserBase browser = Build<NetworkLobbyBrowserBase>("BrowserLAN");
-		browser.PrefabServerUI = BuildServerListItemPrefab();
-		// What NetworkLobbyMasterController.LoadLobby does when the browser is left for a game.
-		browser.ExitingBrowser += delegate(bool isJoiningGame, NetworkLobbyControllerBase.NetworkLobbyType lobbyType, bool isOnline)
-		{
-			NetworkLobbyControllerBase.LobbyType = lobbyType;
-			lobby.gameObject.SetActive(true);
-			lobby.Initialize();
-		};
-		PlayerPrefs.SetString(NetworkLobbyControllerBase.kKeyPlayerName, "Hostess");
-		browser.Initialize();
-
-		browser.HostGame();
-		Engine.Step(0.1f);
-		transitions.TweenDone();    // the black screen's tween has finished
-		Engine.Step(0.1f);
+		_browser.HostGame();
+		RunTransitionToLobby();
 
 		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Host, NetworkLobbyControllerBase.LobbyType);
 		Assert.True(NetworkController.IsNetGameConnected);
 		Assert.Equal("Hostess@" + Version.RawVersion, TNLobbyClient.knownServers.list[0].name);
 
 		// Another device joins the game the LAN lobby lists, and picks its faction.
-		GameClient guest = Guest("Guest");
+		GameClient guest = OtherDevice("Guest");
 		guest.Connect(TNLobbyClient.knownServers.list[0].internalAddress.ToString());
 		guest.JoinChannel(1, null, false, 2, null);
-		guest.SendRFC(Target.All, lobby.tno.uid, 0, "NetPlayerChangedFaction", guest.playerID, Faction.Uthuk);
+		guest.SendRFC(Target.All, _lobby.tno.uid, 0, "NetPlayerChangedFaction", guest.playerID, Faction.Uthuk);
 
 		Assert.Equal("Hostess", guest.players[0].name);
-		Assert.Equal(guest.playerID, lobbyUI.PlayerSlotEnemy.Model.Id);
-		Assert.Equal("Guest", lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
-		Assert.Equal(Faction.Uthuk, lobbyUI.PlayerSlotEnemy.Model.Faction);
-		Assert.True(lobbyUI.TexStartButton.gameObject.activeSelf);
+		Assert.Equal(guest.playerID, _lobbyUI.PlayerSlotEnemy.Model.Id);
+		Assert.Equal("Guest", _lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
+		Assert.Equal(Faction.Uthuk, _lobbyUI.PlayerSlotEnemy.Model.Faction);
+		Assert.True(_lobbyUI.TexStartButton.gameObject.activeSelf);
 
 		guest.Disconnect();
 
-		Assert.Equal("Waiting...", lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
-		Assert.False(lobbyUI.TexStartButton.gameObject.activeSelf);
+		Assert.Equal("Waiting...", _lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
+		Assert.False(_lobbyUI.TexStartButton.gameObject.activeSelf);
 		Assert.Equal(0, NetworkController.Players.Count);
+	}
+
+	[Fact]
+	public void JoiningAListedLanGameOpensItsLobbyWithTheHost()
+	{
+		// Another device hosts a game on this machine's network.
+		TNServerInstance.serverName = NetworkLobbyControllerBase.GenerateLobbyName("Hostess");
+		TNServerInstance.Start(NetworkLobbyBrowserBase.kGamePort);
+		GameClient host = OtherDevice("Hostess");
+		host.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+		host.JoinChannel(1, null, false, 2, null);
+		System.Collections.Generic.List<string> heardByHost = new System.Collections.Generic.List<string>();
+		host.onRFC = delegate(int senderID, uint objID, byte rfcID, string rfcName, object[] args) { heardByHost.Add(rfcName); };
+
+		BuildLanMenu("Joiner");
+		NetworkLobbyListItem listed = _browser.LayoutServers.GetComponentsInChildren<NetworkLobbyListItem>(true).Single();
+		Assert.Equal("Hostess", listed.LblName.text);
+		Assert.True(listed.ButtonJoin.gameObject.activeSelf);
+
+		listed.OnButtonJoin();
+		RunTransitionToLobby();
+
+		// The lobby was open when the channel was entered, so it found the host there.
+		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Join, NetworkLobbyControllerBase.LobbyType);
+		Assert.Equal("Hostess", _lobbyUI.PlayerSlotEnemy.Model.PlayerName);
+		Assert.Equal("Joiner", host.players[0].name);
+		Assert.Contains("NetPlayerJoining", heardByHost);
+		Assert.Contains("NetExpansion1Status", heardByHost);
 	}
 
 	[Fact]
 	public void ChannelListIsReadFromTheServerAndOrderedByTheChosenColumn()
 	{
 		TNServerInstance.Start(NetworkLobbyBrowserBase.kGamePort);
-		foreach (string host in new[] { "Cleo:40", "anna:60", "Bert:24" })
+		// Three hosts' games, each with its channel data as the online lobby writes it.
+		foreach (Tuple<string, int> game in new[] { Tuple.Create("Cleo", 40), Tuple.Create("anna", 60), Tuple.Create("Bert", 24) })
 		{
-			GameClient client = Guest(host);
-			client.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
-			client.CreateChannel(null, false, 2, null);
+			GameClient host = OtherDevice(game.Item1);
+			host.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+			host.CreateChannel(null, false, 2, null);
 			NetworkChannelData data = new NetworkChannelData(string.Empty);
-			data.PlayerName = host.Split(':')[0];
-			data.Gold = int.Parse(host.Split(':')[1]);
-			client.channelData = data.Serialize();
+			data.PlayerName = game.Item1;
+			data.Gold = game.Item2;
+			host.channelData = data.Serialize();
 		}
 
 		NetworkChannelList channels = new NetworkChannelList();

@@ -1,5 +1,7 @@
 // Stand-in for the NGUI user-interface plug-in: the base of the tweens. A tween runs on the frame
-// loop, moving its value from "from" to "to" over duration seconds, and turns itself off at the end.
+// loop, moving its value from "from" to "to" over duration seconds, turns itself off at the end and
+// calls its finished callbacks (what the editor wires to a tween's "On Finished").
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,6 +15,11 @@ public abstract class UITweener : MonoBehaviour
 	/// Seconds a whole run takes.
 	/// </summary>
 	public float duration = 1f;
+
+	/// <summary>
+	/// Called, in order, each time a run reaches its end.
+	/// </summary>
+	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	private float _factor;
 	private float _direction = 1f;
@@ -34,7 +41,7 @@ public abstract class UITweener : MonoBehaviour
 		Sample(_factor, finished);
 		if (finished)
 		{
-			enabled = false;
+			Finish();
 		}
 	}
 
@@ -102,7 +109,16 @@ public abstract class UITweener : MonoBehaviour
 		if (duration <= 0f)
 		{
 			Sample(1f, true);
-			enabled = false;
+			Finish();
+		}
+	}
+
+	private void Finish()
+	{
+		enabled = false;
+		foreach (EventDelegate callback in onFinished.ToArray())
+		{
+			callback.Execute();
 		}
 	}
 
