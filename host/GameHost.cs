@@ -1,0 +1,130 @@
+// The engine player's part: the first scene, the scene hook, the prefabs, and the buttons typed on the console.
+using System;
+using System.Reflection;
+using System.Xml.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+/// <summary>
+/// Starts the game: sets the engine's scene and prefab hooks and builds the title scene. Which objects a
+/// scene holds comes from how the code finds them (tags, Instance look-ups, GetComponent on known objects).
+/// </summary>
+public static class GameHost
+{
+	public const string kFirstScene = "TitleScreen";
+
+	public static void Start()
+	{
+		Engine.SceneLoader = BuildScene;
+		Engine.PrefabBuilder = EditorData.Build;
+		BuildScene(kFirstScene);
+	}
+
+	/// <summary>Builds the named scene's objects (the engine has already removed the old scene's).</summary>
+	public static void BuildScene(string name)
+	{
+		SceneBuilder scene = new SceneBuilder(false);
+		switch (name)
+		{
+			case kFirstScene:
+				scene.Add("PersistentGO", PersistentGameObject.kTag, typeof(PersistentGameObject), typeof(LevelLoader),
+					typeof(TransitionController), typeof(AudioController));
+				scene.Add("IAPManager", "IAPManager", typeof(IAPManagerDebug));
+				scene.Add("MatchmakingService", null, typeof(MatchmakingServiceFactory));
+				scene.Add("MainMenu", null, typeof(MainMenuController), typeof(CheckOnlineVersion));
+				break;
+			case "Cutscene":
+				scene.Add("Cutscene", null, typeof(CutsceneController));
+				break;
+			case "MapRoom":
+				// The campaign map: the interface's camera, its controller and a map location for each campaign mission.
+				scene.Add("Camera", null, typeof(Camera), typeof(UICamera));
+				GameObject map = scene.Add("CampaignController", null, typeof(CampaignController));
+				foreach (Mission.TypeID mission in Enum.GetValues(typeof(Mission.TypeID)))
+				{
+					if (mission.ToString().StartsWith("Campaign"))
+					{
+						scene.AddChild(map, mission.ToString(), typeof(CampaignMapLocation)).GetComponent<CampaignMapLocation>().MissionID = mission;
+					}
+				}
+				break;
+			case "Help":
+				scene.Add("HelpGuide", null, typeof(HelpController));
+				break;
+			default:
+				// A battle map: the board the editor built from the map's data, and the battle's managers.
+				XElement board = FENVIBEXTools.GetXElementFromAsset("Data/Maps/" + name);
+				if (board == null)
+				{
+					Debug.LogError("No scene named " + name + ".");
+					return;
+				}
+				HexBoardFactory.CreateBoard(board);
+				scene.Add("GameController", EffectFactory.kTag, typeof(GameController));
+				scene.Add("InteractionManager", null, typeof(InteractionManager));
+				scene.Add("UnitManager", UnitManager.kTag, typeof(UnitManager));
+				scene.Add("UIManager", GameUIManager.kTag, typeof(GameUIManager));
+				scene.Add("Anchor2D", "Effect2D", typeof(Anchor2DController));
+				scene.Add("CameraController", null, typeof(CameraController));
+				break;
+		}
+		scene.Finish();
+	}
+
+	/// <summary>
+	/// Calls "Component.Method" on the scene's active component of that class (or base class), as the button
+	/// the editor wired to it would; parameters with defaults take them. "Component.Method Name" picks the
+	/// component on the object of that name, for buttons of which there are many (units, hexes).
+	/// </summary>
+	public static void Call(string line)
+	{
+		line = line.Trim();
+		int space = line.IndexOf(' ');
+		string objectName = space > 0 ? line.Substring(space + 1).Trim() : null;
+		line = space > 0 ? line.Substring(0, space) : line;
+		int dot = line.LastIndexOf('.');
+		if (dot <= 0)
+		{
+			if (line.Length > 0)
+			{
+				Debug.LogWarning("Type Component.Method [object name], e.g. MainMenuController.ShowOptions.");
+			}
+			return;
+		}
+		string typeName = line.Substring(0, dot);
+		string methodName = line.Substring(dot + 1);
+		foreach (MonoBehaviour target in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
+		{
+			if (objectName != null && target.name != objectName)
+			{
+				continue;
+			}
+			for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				if (t.Name != typeName)
+				{
+					continue;
+				}
+				foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				{
+					ParameterInfo[] ps = m.GetParameters();
+					if (m.Name == methodName && Array.TrueForAll(ps, p => p.HasDefaultValue))
+					{
+						try
+						{
+							m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, Array.ConvertAll(ps, p => p.DefaultValue), null);
+						}
+						catch (Exception e)
+						{
+							Debug.LogException(e);
+						}
+						return;
+					}
+				}
+				Debug.LogWarning(typeName + " has no public method " + methodName + " without arguments.");
+				return;
+			}
+		}
+		Debug.LogWarning("No active " + typeName + (objectName != null ? " on " + objectName : "") + " in the scene.");
+	}
+}
