@@ -2,6 +2,7 @@
 // what the code finds on the objects that scenes refer to.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -16,6 +17,8 @@ public static class EditorData
 	static readonly Dictionary<string, Type[]> s_beside = new Dictionary<string, Type[]>
 	{
 		{ "UnitSingleAnimController", new[] { typeof(Animator) } },
+		{ "UnitSingleAnimController.MovingGameObject", new[] { typeof(SkinnedMeshRenderer) } },
+		{ "UnitSingleAnimController.IdleGameObject", new[] { typeof(MeshRenderer) } },
 		{ "MainMenuController.PanelStore", new[] { typeof(MenuStore) } },
 		{ "MainMenuController.PanelReplayMission", new[] { typeof(MenuPickMission) } },
 		{ "MainMenuController.PanelCampaignMenu", new[] { typeof(CampaignMenuController) } },
@@ -38,7 +41,7 @@ public static class EditorData
 	static readonly Dictionary<string, Type[]> s_prefabs = new Dictionary<string, Type[]>
 	{
 		{ "Prefabs/HexBoard", new[] { typeof(HexBoard) } },
-		{ "Prefabs/Hex", new[] { typeof(HexController), typeof(MeshRenderer), typeof(Interactable), typeof(Collider) } },
+		{ "Prefabs/Hex", new[] { typeof(HexController), typeof(MeshRenderer) } },
 		{ "NetworkLobbyBrowserBase.PrefabServerUI", new[] { typeof(NetworkLobbyListItem) } },
 		{ "NetworkOnlineLobbyBrowser.PrefabLobbyUI", new[] { typeof(NetworkChannelListItem) } },
 		{ "MenuPickMission.PrefabMissionPicker", new[] { typeof(MenuPickMissionListItem) } },
@@ -54,6 +57,7 @@ public static class EditorData
 		{ "CampaignController.PrefabTutorialPin", new[] { typeof(CampaignMapPin) } },
 	};
 
+	const string kHexPath = "Prefabs/Hex";
 	const string kUnitPath = "Prefabs/Units/Unit_";
 	const string kEffectPath = "Prefabs/Effects/";
 
@@ -87,13 +91,142 @@ public static class EditorData
 		{
 			return null;
 		}
-		GameObject root = prefab.Add(name, null, typeof(UnitController));
+		UnitValues values;
+		bool known = s_units.TryGetValue(type, out values);
+		List<Type> components = new List<Type> { typeof(UnitController) };
+		components.AddRange(values.Abilities ?? Type.EmptyTypes);
+		GameObject root = prefab.Add(name, null, components.ToArray());
 		UnitData data = root.GetComponent<UnitData>();
 		data.UnitID = type;
+		if (known)
+		{
+			values.Set(data);
+			if (!data.IsSingleUnit)
+			{
+				// A squad of models: the hit penalty at one model left (UnitAbilityWeakens).
+				root.AddComponent<UnitAbilityWeakens>();
+			}
+		}
+		foreach (UnitAbilityBase ability in root.GetComponents<UnitAbilityBase>())
+		{
+			SetAbility(ability, data);
+		}
 		Type view = data.IsSingleUnit ? typeof(UnitViewSingle) : typeof(UnitViewSquad);
 		GameObject viewObject = prefab.AddChild(root, "View", view, typeof(Collider), typeof(Rigidbody));
 		root.GetComponent<UnitController>().UnitView = viewObject.GetComponent<UnitViewBase>();
+		UnitViewSquad squad = viewObject.GetComponent<UnitViewSquad>();
+		if (squad != null)
+		{
+			// One model per point of health.
+			squad.SquadModels = new UnitSingleAnimController[data.MaxHP];
+			for (int i = 0; i < data.MaxHP; i++)
+			{
+				squad.SquadModels[i] = prefab.AddChild(viewObject, "Model" + i, typeof(UnitSingleAnimController)).GetComponent<UnitSingleAnimController>();
+			}
+		}
 		return root;
+	}
+
+	/// <summary>
+	/// The values the editor set on a unit prefab: its UnitData and the ability components on it. No data
+	/// file holds them, so these stand in, chosen plainly from the code: keywords from the unit's name
+	/// (guard, archer, rider, golem, mage) and the checks of its command card (Onslaught: Infantry and
+	/// Melee, Darken the Skies: Archer, Mounted Charge and Predator: Cavalry), Legend for Immovable's
+	/// "Legend ability"; ranged units (GameUICombatDie's bullseye list) attack at 2 hexes and the rest at 1
+	/// ("should be 1 or 2", PhaseAttack); cavalry moves 2 and the rest 1; 4 HP (a squad's 4 models, "one
+	/// model per point of health", its Formation placing the last 3), a hero (UnitData.IsHeroUnit) 6;
+	/// 3 dice, 4 for units costing 6 or more (UnitData's costs), above the forest's cap of 2. The abilities
+	/// are those the code ties to the unit type: UnitData.GetAbilitiesForUnit (with its levels), the heroic
+	/// die faces (GameUICombatDie.GetDieFaceForHeroic), the ranged units' bullseye (UnitAbilityRanged), the
+	/// baron's (WinConditionEscortBaron), Ravos's Consume and the Doom Bringer's Burrow (their effects'
+	/// names), the bandits' forest rule.
+	/// </summary>
+	struct UnitValues
+	{
+		public int MaxHP, MoveRadius, AttackRadius, CombatValue;
+		public UnitData.UnitKeyword Keywords;
+		public Type[] Abilities;
+
+		public UnitValues(int maxHP, int move, int attack, int combat, UnitData.UnitKeyword keywords, params Type[] abilities)
+		{
+			MaxHP = maxHP;
+			MoveRadius = move;
+			AttackRadius = attack;
+			CombatValue = combat;
+			Keywords = keywords;
+			Abilities = abilities;
+		}
+
+		public void Set(UnitData data)
+		{
+			data.MaxHP = data.CurrentHP = MaxHP;
+			data.MoveRadius = MoveRadius;
+			data.AttackRadius = AttackRadius;
+			data.CombatValue = CombatValue;
+			data.Keywords = Keywords;
+			data.IsRanged = data.HasKeyword(UnitData.UnitKeyword.Ranged);
+			data.IsOrderable = true;
+			data.AttackAnimationDuration = 1f;
+			data.HeroicAnimationDuration = 1f;
+			data.DeathAnimationDuration = UnitViewBase.kDeathDuration;
+		}
+	}
+
+	const UnitData.UnitKeyword kFoot = UnitData.UnitKeyword.Foot | UnitData.UnitKeyword.Infantry | UnitData.UnitKeyword.Melee;
+	const UnitData.UnitKeyword kArcher = UnitData.UnitKeyword.Foot | UnitData.UnitKeyword.Archer | UnitData.UnitKeyword.Ranged;
+	const UnitData.UnitKeyword kRider = UnitData.UnitKeyword.Cavalry | UnitData.UnitKeyword.Melee;
+	const UnitData.UnitKeyword kCreature = UnitData.UnitKeyword.Creature | UnitData.UnitKeyword.Melee;
+	const UnitData.UnitKeyword kRanged = UnitData.UnitKeyword.Foot | UnitData.UnitKeyword.Ranged;
+
+	/// <summary>The skirmish armies' units (Mission.XElementAddAllStandardDeploymentUnitsForFaction).</summary>
+	static readonly Dictionary<UnitData.UnitType, UnitValues> s_units = new Dictionary<UnitData.UnitType, UnitValues>
+	{
+		{ UnitData.UnitType.Daqan_CitadelGuard, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityPursue), typeof(UnitAbilitySuperiorTactics)) },
+		{ UnitData.UnitType.Daqan_YeomanArcher, new UnitValues(4, 1, 2, 3, kArcher, typeof(UnitAbilityRanged), typeof(UnitAbilityDoubleShot)) },
+		{ UnitData.UnitType.Daqan_RiverwatchRider, new UnitValues(4, 2, 1, 4, kRider, typeof(UnitAbilityVigilant), typeof(UnitAbilityFlanking)) },
+		{ UnitData.UnitType.Daqan_RuneGolem, new UnitValues(4, 1, 1, 4, kCreature | UnitData.UnitKeyword.Legend, typeof(UnitAbilityImmovable), typeof(UnitAbilityStunningBlow)) },
+		{ UnitData.UnitType.Daqan_Roc, new UnitValues(4, 1, 1, 4, kCreature, typeof(UnitAbilityMobility), typeof(UnitAbilityFlying)) },
+		{ UnitData.UnitType.Daqan_KelleranCavalry, new UnitValues(4, 2, 1, 4, kRider) },
+		{ UnitData.UnitType.Daqan_Baron, new UnitValues(6, 1, 1, 4, kFoot | UnitData.UnitKeyword.Legend, typeof(UnitAbilityPursue), typeof(UnitAbilityImmovable)) },
+		{ UnitData.UnitType.Daqan_Ironbound, new UnitValues(4, 1, 1, 4, kFoot) },
+		{ UnitData.UnitType.Daqan_GreyhavenBattlemage, new UnitValues(4, 1, 2, 3, kRanged | UnitData.UnitKeyword.Caster, typeof(UnitAbilityRanged)) },
+		{ UnitData.UnitType.Uthuk_BloodHarvester, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityFrenzy)) },
+		{ UnitData.UnitType.Uthuk_ViperLegion, new UnitValues(4, 1, 2, 3, kArcher, typeof(UnitAbilityRanged), typeof(UnitAbilityViperBite)) },
+		{ UnitData.UnitType.Uthuk_Fleshripper, new UnitValues(4, 2, 1, 4, kRider | UnitData.UnitKeyword.Creature, typeof(UnitAbilityBloodthirst)) },
+		{ UnitData.UnitType.Uthuk_Obscene, new UnitValues(4, 1, 1, 4, kCreature) },
+		{ UnitData.UnitType.Uthuk_ChaosLord, new UnitValues(4, 1, 1, 4, UnitData.UnitKeyword.Melee, typeof(UnitAbilityTerrify)) },
+		{ UnitData.UnitType.Uthuk_Ravos, new UnitValues(6, 1, 1, 4, UnitData.UnitKeyword.Melee, typeof(UnitAbilitySweep), typeof(UnitAbilityConsume)) },
+		{ UnitData.UnitType.Uthuk_BloodSister, new UnitValues(6, 1, 2, 4, kRanged, typeof(UnitAbilityRanged), typeof(UnitAbilityStinger)) },
+		{ UnitData.UnitType.Uthuk_DoomBringer, new UnitValues(4, 1, 1, 4, kCreature, typeof(UnitAbilityDevour), typeof(UnitAbilityBurrow)) },
+		{ UnitData.UnitType.Uthuk_Grotesque, new UnitValues(4, 1, 1, 4, kCreature, typeof(UnitAbilityLacerate)) },
+		{ UnitData.UnitType.Bandit_Swordsman, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityBanditPoison), typeof(UnitAbilityBanditForest)) },
+		{ UnitData.UnitType.Bandit_Crossbowman, new UnitValues(4, 1, 2, 3, kArcher, typeof(UnitAbilityRanged), typeof(UnitAbilityBanditForest)) },
+		{ UnitData.UnitType.Bandit_King, new UnitValues(6, 1, 2, 4, kRanged, typeof(UnitAbilityRanged), typeof(UnitAbilityBanditForest)) },
+	};
+
+	/// <summary>An ability's text keys (as UnitData.GetAbilitiesForUnit names them) and level: Pursue 1,
+	/// Immovable 1, Mobility 2 as there; a ranged unit's range.</summary>
+	static void SetAbility(UnitAbilityBase ability, UnitData data)
+	{
+		string key = "Ability_" + ability.GetType().Name.Substring("UnitAbility".Length);
+		typeof(UnitAbilityBase).GetField("Name", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ability, key + "_Title");
+		typeof(UnitAbilityBase).GetField("Description", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ability, key + "_Description");
+		if (ability is UnitAbilityPursue)
+		{
+			((UnitAbilityPursue)ability).PursuitLevel = 1;
+		}
+		else if (ability is UnitAbilityImmovable)
+		{
+			((UnitAbilityImmovable)ability).ImmovableLevel = 1;
+		}
+		else if (ability is UnitAbilityMobility)
+		{
+			((UnitAbilityMobility)ability).MobilityLevel = 2;
+		}
+		else if (ability is UnitAbilityRanged)
+		{
+			((UnitAbilityRanged)ability).RangeLevel = data.AttackRadius;
+		}
 	}
 
 	/// <summary>What the editor set on a referenced component beyond the reference, where the code depends
@@ -107,12 +240,20 @@ public static class EditorData
 			} },
 		{ "HexBoard", (board, _) =>
 			{
+				// The board's three sections (left, middle, right): 4 hexes wide, HexBoard's example
+				// and a third of the skirmish board's 12.
+				board.GetComponent<HexBoardData>().SectionWidth = 4;
 				// One highlight look per highlight type, as the board's list holds; the art is missing.
 				foreach (HexBoard.HexHighlightType type in Enum.GetValues(typeof(HexBoard.HexHighlightType)))
 				{
 					((HexBoard)board).highlightColors.Add(new HexBoard.HexHighlightColor { type = type, color = Color.white,
 						sprite = Resources.Load<Sprite>("HexBoard.highlightColors") });
 				}
+			} },
+		{ "GameUILoreSlot.TextureLorePicture", (slot, texture) =>
+			{
+				// The slot's picture greys through its material's saturation; the art is missing.
+				((UITexture)texture).material = new Material((Shader)null);
 			} },
 		{ "MenuDialog.TweenScale", (owner, tween) =>
 			{
@@ -135,6 +276,10 @@ public static class EditorData
 	{
 		{ "UICampaignMenu.MenuButtons", 3 },
 		{ "GameUIMenu.MenuButtons", 4 },
+		// The lore area: a slot per card of a full hand, and a card view per hand slot (with the card
+		// drawn over the limit, to pick the discard).
+		{ "GameUILoreArea.LoreAbilitySlots", LoreHand.MAX_CARDS_IN_HAND },
+		{ "GameUILoreArea.MiniViews", LoreHand.MAX_CARDS_BEFORE_ATTACK },
 	};
 
 	public static int Count(string key)
@@ -164,6 +309,11 @@ public static class EditorData
 		if (s_prefabs.TryGetValue(path, out types))
 		{
 			root = prefab.Add(name, null, types);
+			if (path == kHexPath)
+			{
+				// The hex's tap target is a child (the board's clean-up strips the hex's other scripts).
+				prefab.AddChild(root, "Tap", typeof(Interactable), typeof(Collider));
+			}
 		}
 		else if (path.StartsWith(kUnitPath))
 		{

@@ -74,7 +74,8 @@ public static class GameHost
 	/// <summary>
 	/// Calls "Component.Method" on the scene's active component of that class (or base class), as the button
 	/// the editor wired to it would; parameters with defaults take them. "Component.Method Name" picks the
-	/// component on the object of that name, for buttons of which there are many (units, hexes).
+	/// component on (or under) the object of that name, for buttons of which there are many (units, hexes);
+	/// "Component.Method #N" the Nth of them in the scene's order (a list's buttons).
 	/// </summary>
 	public static void Call(string line)
 	{
@@ -93,15 +94,24 @@ public static class GameHost
 		}
 		string typeName = line.Substring(0, dot);
 		string methodName = line.Substring(dot + 1);
+		int nth;
+		if (objectName == null || !objectName.StartsWith("#") || !int.TryParse(objectName.Substring(1), out nth))
+		{
+			nth = 1;
+		}
+		else
+		{
+			objectName = null;
+		}
 		foreach (MonoBehaviour target in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 		{
-			if (objectName != null && target.name != objectName)
+			if (objectName != null && !Named(target.transform, objectName))
 			{
 				continue;
 			}
 			for (Type t = target.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				if (t.Name != typeName)
+				if (t.Name != typeName || --nth > 0)
 				{
 					continue;
 				}
@@ -126,5 +136,18 @@ public static class GameHost
 			}
 		}
 		Debug.LogWarning("No active " + typeName + (objectName != null ? " on " + objectName : "") + " in the scene.");
+	}
+
+	/// <summary>The object or one it belongs to has the name (a hex's tap target is a child of the hex).</summary>
+	static bool Named(Transform t, string name)
+	{
+		for (; t != null; t = t.parent)
+		{
+			if (t.name == name)
+			{
+				return true;
+			}
+		}
+		return false;
 	}
 }

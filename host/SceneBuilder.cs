@@ -194,8 +194,13 @@ public sealed class SceneBuilder
 					OpCode op = opcodes[value];
 					if (op == OpCodes.Stfld)
 					{
-						set.Add(m.Module.ResolveField(BitConverter.ToInt32(il, i), t.IsGenericType ? t.GetGenericArguments() : null,
-							m.IsGenericMethod ? m.GetGenericArguments() : null).MetadataToken);
+						FieldInfo stored = m.Module.ResolveField(BitConverter.ToInt32(il, i), t.IsGenericType ? t.GetGenericArguments() : null,
+							m.IsGenericMethod ? m.GetGenericArguments() : null);
+						// A token names a field only within its own assembly (the engine's fields have their own).
+						if (stored.Module.Assembly == s_game)
+						{
+							set.Add(stored.MetadataToken);
+						}
 					}
 					i += OperandSize(op.OperandType, il, i);
 				}

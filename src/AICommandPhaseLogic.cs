@@ -68,9 +68,10 @@ public static class AICommandPhaseLogic {
 		AIOrders currentBestOrders = null;
 		bool tookTooLong = false;
 		// Cards are sorted with exhausted ones last, so the first exhausted card means every later
-		// one is exhausted too and the loop can stop.
+		// one is exhausted too and the loop can stop. The forfeit card, searched after the other
+		// playable cards, is what is left when they are all exhausted.
 		foreach (CommandCardBase card in allCards) {
-			if (card.IsExhausted || card.TypeID == CommandCardType.CC_Forfeit) {
+			if (card.IsExhausted) {
 				break;
 			}
 			yield return PersistentGameObject.Instance.StartCoroutine(
@@ -444,10 +445,10 @@ public static class AICommandPhaseLogic {
 		}
 
 		if (a is CommandCardForfeit && !(b is CommandCardForfeit)) {
-			return -1;
+			return 1;
 		}
 		else if (!(a is CommandCardForfeit) && b is CommandCardForfeit) {
-			return 1;
+			return -1;
 		}
 
 		return (b.TotalOrders.CompareTo(a.TotalOrders));

@@ -311,14 +311,11 @@ public class GameController : MonoBehaviour
 		{
 			oldPhase.EndPhase();
 			PhaseEnded(oldPhase);
+			// A phase's state is its own: each phase starts as a new component and the old one goes.
+			Destroy(oldPhase);
 		}
 
-		// The phase of exactly this type: PhaseMobility is also a PhaseMove.
-		T newPhase = GetComponents<T>().FirstOrDefault(phase => phase.GetType() == typeof(T));
-		if (newPhase == null)
-		{
-			newPhase = gameObject.AddComponent<T>();
-		}
+		T newPhase = gameObject.AddComponent<T>();
 
 		DebugBehaviour.Log("Phase: " + oldPhase + " -> " + newPhase);
 		_currentPhase = newPhase;

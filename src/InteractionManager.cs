@@ -112,14 +112,14 @@ public class InteractionManager : MonoBehaviour
 			return;
 		}
 
-		UnitController unit = tapped.GetComponent<UnitController>();
+		UnitController unit = tapped.transform.GetComponentInParent<UnitController>();
 		if (unit != null)
 		{
 			SelectedUnit(unit);
 			return;
 		}
 
-		HexController hex = tapped.GetComponent<HexController>();
+		HexController hex = tapped.transform.GetComponentInParent<HexController>();
 		if (hex != null)
 		{
 			SelectedHex(hex);

@@ -357,6 +357,9 @@ public abstract class PhaseBase: MonoBehaviour
         // If CanPlay, draw it, then delay .3, then play adhoc card, then continue
         PlayerController curController = _gameController.CurrentPlayer;
         AIOrders.LoreOrderAI loreOrderAI = curController.LoreHand.CurOrders.LoreOrders;
+        // There is nothing to play when the AI has no lore orders.
+        if (loreOrderAI == null)
+            yield break;
         bool performOffensive = (loreOrderAI.PlayOffensiveCard);
         // Defensive cards are only considered for a player who is not an enemy of the local
         // player.

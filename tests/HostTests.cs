@@ -49,11 +49,11 @@ public class HostTests : IDisposable
 	}
 
 	/// <summary>
-	/// Runs frames until the condition holds (at most ten seconds of game time).
+	/// Runs frames until the condition holds (at most ten seconds of game time, or the frames given).
 	/// </summary>
-	private static bool RunUntil(Func<bool> condition)
+	private static bool RunUntil(Func<bool> condition, int frames = 300)
 	{
-		for (int i = 0; i < 300 && !condition(); i++)
+		for (int i = 0; i < frames && !condition(); i++)
 		{
 			Engine.Step(1f / 30f);
 		}
@@ -102,5 +102,83 @@ public class HostTests : IDisposable
 		Assert.False(IAPManager.Instance.WasIAPPackPurchased(IAPManager.IAPPackID.Locust));
 		Assert.False(PlayerPrefs.HasKey("LocustExpansionPurchaseKey"));
 		Assert.Empty(_exceptions);
+	}
+
+	[Fact]
+	public void ASkirmishAgainstTheAIPlaysATurnOfEachSide()
+	{
+		RunUntil(IntroShown);
+		GameHost.Call("MenuUIIntroScreen.OnProceedIntro");
+		Assert.True(RunUntil(() => Menu.PanelMainMenu.gameObject.activeInHierarchy));
+		GameHost.Call("MainMenuController.StartSkirmishAI");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<GameUILobby>() != null));
+		GameHost.Call("GameUILobby.OnStart");
+		// Taps through the mission's title and goal until the army to deploy shows.
+		int taps = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (++taps % 30 == 0 && UnityEngine.Object.FindObjectOfType<GameUIStartArea>() != null)
+			{
+				GameHost.Call("GameUIStartArea.OnClick");
+			}
+			return UnityEngine.Object.FindObjectOfType<GameUIDeployUnit>() != null;
+		}, 900));
+
+		// Three units, one to each section of the board, on the deployment rows of either side
+		// (only the player's own row takes them).
+		for (int i = 1; i <= 3; i++)
+		{
+			GameHost.Call("GameUIDeployUnit.OnClick #" + i);
+			RunUntil(() => false, 5);
+			GameHost.Call("Interactable.OnClick X:" + (8 * i - 8) + ", Z:0");
+			GameHost.Call("Interactable.OnClick X:" + (8 * i - 7) + ", Z:7");
+			RunUntil(() => false, 30);
+		}
+		GameController game = GameController.Instance;
+		PlayerController human = game.LocalPlayer;
+		Assert.Equal(3, Array.FindAll(UnityEngine.Object.FindObjectsOfType<UnitController>(),
+			unit => unit.UnitData.PlayerID == human.Data.ID && unit.CurrentHex != null).Length);
+		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+
+		// The player's side of each turn, tapped once the phase has settled (and again while it stays).
+		HashSet<PlayerController> turnsEnded = new HashSet<PlayerController>();
+		game.PlayerTurnEnd += player => turnsEnded.Add(player);
+		PhaseBase phase = null;
+		int frames = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (game.CurrentPhase != phase)
+			{
+				phase = game.CurrentPhase;
+				frames = 0;
+			}
+			if (game.CurrentPlayer == human && ++frames % 150 == 90)
+			{
+				Play(phase, human);
+			}
+			return game.IsGameOver || turnsEnded.Count == 2;
+		}, 9000));
+		Assert.Empty(_exceptions);
+	}
+
+	/// <summary>
+	/// What a player taps in a phase: a command card and their units to order, then the advance
+	/// button (and the warning's confirm, when orders or moves are left).
+	/// </summary>
+	private static void Play(PhaseBase phase, PlayerController human)
+	{
+		if (phase is PhaseCommand)
+		{
+			GameHost.Call("GameUICommandBrowser.OnCommitCurrentCard");
+			RunUntil(() => false, 30);
+			foreach (UnitController unit in human.GetAllUnits())
+			{
+				GameHost.Call("Interactable.OnClick " + unit.name);
+				RunUntil(() => false, 20);
+			}
+		}
+		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+		RunUntil(() => false, 10);
+		GameHost.Call("GameUIPhaseArea.OnSkipConfirmTapped");
 	}
 }
