@@ -115,10 +115,11 @@ public static class GameHost
 				{
 					continue;
 				}
-				foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+				// NGUI sends its events (OnClick, OnPress …) by name, private handlers included.
+				foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{
 					ParameterInfo[] ps = m.GetParameters();
-					if (m.Name == methodName && Array.TrueForAll(ps, p => p.HasDefaultValue))
+					if (m.Name == methodName && (m.IsPublic || m.Name.StartsWith("On")) && Array.TrueForAll(ps, p => p.HasDefaultValue))
 					{
 						try
 						{
@@ -131,7 +132,7 @@ public static class GameHost
 						return;
 					}
 				}
-				Debug.LogWarning(typeName + " has no public method " + methodName + " without arguments.");
+				Debug.LogWarning(typeName + " has no method " + methodName + " without arguments that a button calls.");
 				return;
 			}
 		}
