@@ -79,10 +79,13 @@ public static class AICommandPhaseLogic {
 							card,
 							null,
 							(AIOrders arrangement) => {
-								currentBestOrders = arrangement;
 								if (arrangement != null && arrangement.OrderCount > 0) {
-									// The no-lore arrangement is recorded as the baseline that
-									// lore variants must beat.
+									// The best arrangement so far is the high score that later
+									// cards and lore variants must beat; on a tie the card searched
+									// first (forfeit is last) keeps it.
+									if (currentBestOrders == null || arrangement.Score > currentBestOrders.Score) {
+										currentBestOrders = arrangement;
+									}
 									s_potentialResults.Add(arrangement);
 								}
 							}
@@ -101,15 +104,15 @@ public static class AICommandPhaseLogic {
 								card,
 								loreCard,
 								(AIOrders arrangement) => {
-									// A lore variant is kept only if it beats the plain
-									// arrangement for the same card, so lore is never spent for no
-									// gain.
+									// A lore variant is kept only if it beats the best
+									// arrangement so far, so lore is never spent for no gain.
 									if (arrangement != null && arrangement.OrderCount > 0 && currentBestOrders != null && arrangement.Score > currentBestOrders.Score) {
 										// If we found a new high score for a card that modifies a lore card, then that card
 										// accompanies these orders.
 										if (multiUnitLore != null) {
 											arrangement.AssignLoreCardOrder(loreCard);
 										}
+										currentBestOrders = arrangement;
 										s_potentialResults.Add(arrangement);
 									}
 								}
@@ -173,13 +176,15 @@ public static class AICommandPhaseLogic {
 								card,
 								null,
 								(AIOrders arrangement) => {
-									currentBestOrders = arrangement;
-									if (currentBestOrders != null && currentBestOrders.OrderCount > 0) {
+									if (arrangement != null && arrangement.OrderCount > 0) {
+										if (arrangement.Score > currentBestOrders.Score) {
+											currentBestOrders = arrangement;
+										}
 										if (s_loreAvailableDuringSearch >= 2) {
-											s_potentialResults.Add(currentBestOrders);
+											s_potentialResults.Add(arrangement);
 										}
 										else {
-											s_potentialResults.Add(currentBestOrders);
+											s_potentialResults.Add(arrangement);
 										}
 									}
 								}
@@ -206,7 +211,6 @@ public static class AICommandPhaseLogic {
 			yield return PersistentGameObject.Instance.StartCoroutine(CoroutineIssueOrders(currentBestOrders));
 		}
 		else {
-			// Results are taken in the order they were found, not sorted by score.
 			yield return PersistentGameObject.Instance.StartCoroutine(CoroutineIssueOrders(ChooseBestOrders(s_potentialResults, difficulty)));
 		}
 
@@ -507,14 +511,16 @@ public static class AICommandPhaseLogic {
 	}
 
 	/// <summary>
-	/// Hard and other levels always take index 0. Medium takes a random index from the first 3
-	/// results, and Easy from the first 5 (Random upper bound taken as exclusive).
+	/// Hard and other levels always take the best score. Medium takes a random one of the best 3
+	/// results, and Easy of the best 5 (Random upper bound taken as exclusive).
 	/// </summary>
 	static AIOrders ChooseBestOrders(List<AIOrders> sortedOrders, AIBaseLogic.AIDifficulty difficulty) {
 		if (sortedOrders == null || sortedOrders.Count == 0) {
 			DebugBehaviour.LogError("Giving invalid orders");
 			return null;
 		}
+		// Stable, so on a tie the result found first stays ahead.
+		sortedOrders = sortedOrders.OrderByDescending(orders => orders.Score).ToList();
 
 		int randMax = 0;
 		int choice = 0;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -105,7 +106,7 @@ public class HostTests : IDisposable
 	}
 
 	[Fact]
-	public void ASkirmishAgainstTheAIPlaysATurnOfEachSide()
+	public void ASkirmishAgainstTheAIPlaysTwoTurnsOfEachSideAndTheAIPlaysItsBestPlan()
 	{
 		RunUntil(IntroShown);
 		GameHost.Call("MenuUIIntroScreen.OnProceedIntro");
@@ -113,6 +114,9 @@ public class HostTests : IDisposable
 		GameHost.Call("MainMenuController.StartSkirmishAI");
 		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<GameUILobby>() != null));
 		GameHost.Call("GameUILobby.OnStart");
+		// The battle's random numbers follow a fixed seed, so the computer deploys the same army.
+		Assert.True(RunUntil(() => GameController.Instance != null));
+		PersistentGameObject.Instance.SeedValue = 1;
 		// Taps through the mission's title and goal until the army to deploy shows.
 		int taps = 0;
 		Assert.True(RunUntil(() =>
@@ -140,9 +144,32 @@ public class HostTests : IDisposable
 			unit => unit.UnitData.PlayerID == human.Data.ID && unit.CurrentHex != null).Length);
 		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
 
+		// The computer's command phases: the first as dealt; before the second it gets a lore card
+		// that helps its archers (and the lore to pay for it).
+		// Each plan is read when its phase ends: the orders are reset once carried out.
+		List<Tuple<CommandCardType, int, LoreCardBase>> aiOrders = new List<Tuple<CommandCardType, int, LoreCardBase>>();
+		LoreCardBase enchantedArrows = LoreCardFactory.CreateCardFromTypeID(LoreCardID.Daqan_EnchantedArrows);
+		game.PhaseBegan += began =>
+		{
+			if (began is PhaseCommand && game.CurrentPlayer.IsAI && aiOrders.Count == 1)
+			{
+				game.CurrentPlayer.LoreHand.Remove(game.CurrentPlayer.LoreHand.Cards.FirstOrDefault(card => card != null));
+				game.CurrentPlayer.LoreHand.Add(enchantedArrows);
+				game.CurrentPlayer.Data.LoreCount = enchantedArrows.Cost;
+			}
+		};
+		game.PhaseEnded += ended =>
+		{
+			if (ended is PhaseCommand && game.CurrentPlayer.IsAI)
+			{
+				AIOrders orders = AIBaseLogic.CurrentOrders;
+				aiOrders.Add(Tuple.Create(orders.Card.TypeID, orders.OrderCount, orders.LoreOrders == null ? null : orders.LoreOrders.OffensiveCardToPlay));
+			}
+		};
+
 		// The player's side of each turn, tapped once the phase has settled (and again while it stays).
-		HashSet<PlayerController> turnsEnded = new HashSet<PlayerController>();
-		game.PlayerTurnEnd += player => turnsEnded.Add(player);
+		int turnsEnded = 0;
+		game.PlayerTurnEnd += player => turnsEnded++;
 		PhaseBase phase = null;
 		int frames = 0;
 		Assert.True(RunUntil(() =>
@@ -156,9 +183,17 @@ public class HostTests : IDisposable
 			{
 				Play(phase, human);
 			}
-			return game.IsGameOver || turnsEnded.Count == 2;
-		}, 9000));
+			return game.IsGameOver || turnsEnded == 4;
+		}, 18000));
 		Assert.Empty(_exceptions);
+
+		// Each time the best plan found is issued: at the start, a card that orders several units
+		// rather than the forfeit; then the lore card with the orders it improves.
+		Assert.Equal(2, aiOrders.Count);
+		Assert.NotEqual(CommandCardType.CC_Forfeit, aiOrders[0].Item1);
+		Assert.True(aiOrders[0].Item2 > 1);
+		Assert.Null(aiOrders[0].Item3);
+		Assert.Same(enchantedArrows, aiOrders[1].Item3);
 	}
 
 	/// <summary>
@@ -169,6 +204,8 @@ public class HostTests : IDisposable
 	{
 		if (phase is PhaseCommand)
 		{
+			// The card shown first was played last turn: the next one.
+			GameHost.Call("GameUICommandBrowser.MoveNext");
 			GameHost.Call("GameUICommandBrowser.OnCommitCurrentCard");
 			RunUntil(() => false, 30);
 			foreach (UnitController unit in human.GetAllUnits())
