@@ -36,6 +36,7 @@ public static class EditorData
 		{ "GameUIManager.camUI", new[] { typeof(Camera) } },
 		{ "HexBoard.HexSelection", new[] { typeof(HexSelection), typeof(TweenScale) } },
 		{ "HexBoard.DestinationView", new[] { typeof(Rigidbody) } },
+		{ "CreditsMenu.ScrollView", new[] { typeof(UIPanel) } },
 	};
 
 	static readonly Dictionary<string, Type[]> s_prefabs = new Dictionary<string, Type[]>
@@ -255,6 +256,11 @@ public static class EditorData
 				// The slot's picture greys through its material's saturation; the art is missing.
 				((UITexture)texture).material = new Material((Shader)null);
 			} },
+		{ "CreditsMenu", (credits, _) =>
+			{
+				// UI units a second: the credits' 6100 (CreditsMenu.kScrollPosEnd) in about a minute and a half.
+				((CreditsMenu)credits).ScrollSpeed = 70f;
+			} },
 		{ "MenuDialog.TweenScale", (owner, tween) =>
 			{
 				((TweenScale)tween).from = Vector3.zero;
@@ -280,12 +286,30 @@ public static class EditorData
 		// drawn over the limit, to pick the discard).
 		{ "GameUILoreArea.LoreAbilitySlots", LoreHand.MAX_CARDS_IN_HAND },
 		{ "GameUILoreArea.MiniViews", LoreHand.MAX_CARDS_BEFORE_ATTACK },
+		// The store: a slot per item of its longest list (the tabletop games, MenuStore.OnTabletopClicked).
+		{ "MenuStore.StoreItemSlots", 4 },
 	};
 
 	public static int Count(string key)
 	{
 		int count;
 		return s_counts.TryGetValue(key, out count) ? count : 0;
+	}
+
+	/// <summary>What the game shows itself through its own Show method (a dialog, a card view, an effect of
+	/// the lore hand) and nothing hides first: the editor left it hidden until the code shows it.</summary>
+	static readonly Type[] s_hidden =
+	{
+		typeof(MenuDialog), typeof(WaitingDialogController), typeof(MenuCampaignWarningDialog),
+		typeof(GameUIResultDialog), typeof(GameUIGoalDialog), typeof(GameUIPersonDialog), typeof(GameUIDialogError),
+		typeof(GameUINewPlayerDialog), typeof(GameUIMenu), typeof(GameUIDarkeningLayer), typeof(GameUINotificationBase),
+		typeof(GameUICombatResults), typeof(GameUIUnitInfoBase), typeof(GameUILoreDialog), typeof(GameUILoreMiniDialog),
+		typeof(GameUILoreCancelFx), typeof(GameUILoreShield),
+	};
+
+	public static bool StartsHidden(Type type)
+	{
+		return Array.Exists(s_hidden, hidden => hidden.IsAssignableFrom(type));
 	}
 
 	public static bool Knows(string key)

@@ -78,6 +78,13 @@ public sealed class SceneBuilder
 		{
 			Wire(_toWire.Dequeue());
 		}
+		foreach (Component c in _queued)
+		{
+			if (EditorData.StartsHidden(c.GetType()) && Root(c.gameObject) != c.transform)
+			{
+				c.gameObject.SetActive(false);
+			}
+		}
 		if (!_asset)
 		{
 			foreach (GameObject go in _roots)
