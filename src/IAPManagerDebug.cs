@@ -37,6 +37,8 @@ public class IAPManagerDebug : IAPManager {
 	protected override IEnumerator CoroutinePlatformSpecificRestore()
 	{
 		yield return null;
+		
+		CompleteRestore();
 	}
 
 	#endregion

@@ -105,6 +105,26 @@ public class HostTests : IDisposable
 	}
 
 	[Fact]
+	public void TheStoreListsTheExpansionAndRestoreAnswersBeforeAPurchaseAnsweredAtOnceUnpaid()
+	{
+		RunUntil(IntroShown);
+		GameHost.Call("MainMenuController.ShowStore");
+		RunUntil(() => false, 30);
+		MenuStore store = Menu.PanelStore.GetComponent<MenuStore>();
+		GameHost.Call("MenuStoreItem.OnClick #1");
+		Assert.True(RunUntil(() => store.DialogExpansion.gameObject.activeInHierarchy, 30));
+
+		GameHost.Call("MenuStore.RestorePurchases");
+		Assert.True(RunUntil(() => store.RestoreDialog.gameObject.activeSelf, 5));
+		GameHost.Call("MenuDialogExpansion.BuyExpansion");
+		Assert.True(RunUntil(() => _warnings.Contains("ERROR Could not purchase !"), 5));
+
+		Assert.False(IAPController.UnlockedDLC1);
+		Assert.False(PlayerPrefs.HasKey("LocustExpansionPurchaseKey"));
+		Assert.Empty(_exceptions);
+	}
+
+	[Fact]
 	public void ASkirmishAgainstTheAIPlaysATurnOfEachSide()
 	{
 		RunUntil(IntroShown);
