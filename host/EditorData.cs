@@ -286,6 +286,8 @@ public static class EditorData
 		// drawn over the limit, to pick the discard).
 		{ "GameUILoreArea.LoreAbilitySlots", LoreHand.MAX_CARDS_IN_HAND },
 		{ "GameUILoreArea.MiniViews", LoreHand.MAX_CARDS_BEFORE_ATTACK },
+		// A unit's help page: a row per ability of the unit (UnitData.GetAbilitiesForUnit gives up to two).
+		{ "HelpTemplateUnit.Abilities", 2 },
 		// The store: a slot per item of its longest list (the tabletop games, MenuStore.OnTabletopClicked).
 		{ "MenuStore.StoreItemSlots", 4 },
 	};
@@ -304,7 +306,7 @@ public static class EditorData
 		typeof(GameUIResultDialog), typeof(GameUIGoalDialog), typeof(GameUIPersonDialog), typeof(GameUIDialogError),
 		typeof(GameUINewPlayerDialog), typeof(GameUIMenu), typeof(GameUIDarkeningLayer), typeof(GameUINotificationBase),
 		typeof(GameUICombatResults), typeof(GameUIUnitInfoBase), typeof(GameUILoreDialog), typeof(GameUILoreMiniDialog),
-		typeof(GameUILoreCancelFx), typeof(GameUILoreShield),
+		typeof(GameUILoreCancelFx), typeof(GameUILoreShield), typeof(IHelpTemplate),
 	};
 
 	public static bool StartsHidden(Type type)

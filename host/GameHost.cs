@@ -49,7 +49,15 @@ public static class GameHost
 				}
 				break;
 			case "Help":
-				scene.Add("HelpGuide", null, typeof(HelpController));
+				// The guide, and under its topic list a topic button for each page of the guide (named by its id).
+				GameObject guide = scene.Add("HelpGuide", null, typeof(HelpController));
+				GameObject topics = scene.AddChild(guide, "LayoutTopics", typeof(UITable));
+				guide.GetComponent<HelpController>().LayoutTopics = topics.GetComponent<UITable>();
+				foreach (XElement page in FENVIBEXTools.GetXElementFromAsset("Data/HelpGuide").Element("HelpPages").Elements("Page"))
+				{
+					string id = (string)page.Attribute("id");
+					scene.AddChild(topics, id, typeof(HelpTopicButton)).GetComponent<HelpTopicButton>().PageID = id;
+				}
 				break;
 			default:
 				// A battle map: the board the editor built from the map's data, and the battle's managers.

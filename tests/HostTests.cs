@@ -125,6 +125,40 @@ public class HostTests : IDisposable
 	}
 
 	[Fact]
+	public void EachHelpTopicOpensItsPageInItsTemplateAndTheGuideCloses()
+	{
+		RunUntil(IntroShown);
+		GameHost.Call("MainMenuController.ShowHelp");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<HelpController>() != null));
+		RunUntil(() => false, 5);
+		HelpController guide = UnityEngine.Object.FindObjectOfType<HelpController>();
+		Dictionary<string, UILabel> pages = new Dictionary<string, UILabel>
+		{
+			{ "Turn", guide.TemplateText.LblMainText },
+			{ "Board", guide.TemplateImageText.LblMain },
+			{ "Lore", guide.TemplateLore.LblLoreDescription },
+			{ "Units", guide.TemplateUnit.LblUnitStats },
+		};
+		MonoBehaviour[] templates = { guide.TemplateText, guide.TemplateImageText, guide.TemplateLore, guide.TemplateUnit };
+
+		foreach (KeyValuePair<string, UILabel> page in pages)
+		{
+			GameHost.Call("HelpTopicButton.OnClick " + page.Key);
+			RunUntil(() => false, 2);
+
+			// Its own template shows the page's text, alone.
+			Assert.Equal(new[] { page.Value.transform.parent.gameObject }, Array.ConvertAll(Array.FindAll(templates,
+				template => template.gameObject.activeSelf), template => template.gameObject));
+			Assert.False(string.IsNullOrEmpty(page.Value.text));
+		}
+		GameHost.Call("HelpController.CloseButton");
+
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<HelpController>() == null, 5));
+		Assert.Empty(_warnings.FindAll(warning => warning.Contains("help page") || warning.StartsWith("No active")));
+		Assert.Empty(_exceptions);
+	}
+
+	[Fact]
 	public void ASkirmishAgainstTheAIPlaysATurnOfEachSide()
 	{
 		RunUntil(IntroShown);
