@@ -56,6 +56,10 @@ public static class EditorData
 		{ "ProjectileOrigin.ProjectilePrefab", new[] { typeof(Projectile) } },
 		{ "CampaignController.PrefabMissionPin", new[] { typeof(CampaignMapPin) } },
 		{ "CampaignController.PrefabTutorialPin", new[] { typeof(CampaignMapPin) } },
+		// The lore cards Plunder, Ransack and Pillage layer their effect against a lore label.
+		{ kEffectPath + "Plunder", new[] { typeof(EffectBase), typeof(RenderQueueModifier) } },
+		{ kEffectPath + "Pillage", new[] { typeof(EffectBase), typeof(RenderQueueModifier) } },
+		{ kEffectPath + "PillageEnemy", new[] { typeof(EffectBase), typeof(RenderQueueModifier) } },
 	};
 
 	const string kHexPath = "Prefabs/Hex";
