@@ -9,8 +9,12 @@ using UnityEngine;
 public class CheckOnlineVersion : MonoBehaviour 
 {
 	private const int MAX_RETRIES = 10;
+	/// <summary>
+	/// The setting (PlayerPrefs) that names the version file's URL; unless it is changed, this machine.
+	/// </summary>
+	private const string kKeyVersionUrl = "Network_VersionUrl";
 
-	private string _url = "http://ls1.gamehost.example/battlelore/prod/version.txt";
+	private string _url = "http://127.0.0.1:5126/version.txt";
 	private static string _buildNumber = null;
 	private static bool _versionReady = false;
 
@@ -18,6 +22,7 @@ public class CheckOnlineVersion : MonoBehaviour
 
 	void Start()
 	{
+		_url = PlayerPrefs.GetString(kKeyVersionUrl, _url);
 		StartCoroutine(CoroutineRetrieveLatestVersion());
 	}
 

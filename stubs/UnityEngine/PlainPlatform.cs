@@ -1,8 +1,11 @@
-// Stand-in for the Unity engine (UnityEngine): the device and the network. There is no movie player and no
-// network here: a WWW request ends with an error.
+// Stand-in for the Unity engine (UnityEngine): the device and the network. There is no movie player; a WWW
+// request fetches an http:// URL with a plain GET and reads a file:// URL, and ends with an error otherwise.
 using System;
+using System.IO;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -37,27 +40,47 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A web request; there is no network, so it ends, one frame after it starts, with an error.</summary>
+	/// <summary>A web request: an http:// URL is fetched with a plain GET, a file:// URL is read, on a worker
+	/// thread; isDone turns true when it has ended, with the text or the error.</summary>
 	public sealed class WWW : IDone
 	{
+		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+
 		readonly string _url;
-		readonly int _doneFrame;
+		readonly Task<string> _request;
 
 		public WWW(string url)
 		{
 			_url = url;
-			_doneFrame = Time.frameCount + 1;
+			_request = Fetch(url);
 		}
 
-		public bool isDone { get { return Time.frameCount >= _doneFrame; } }
+		static async Task<string> Fetch(string url)
+		{
+			Uri uri = new Uri(url);
+			if (uri.IsFile)
+			{
+				return await File.ReadAllTextAsync(uri.LocalPath);
+			}
+			if (uri.Scheme != Uri.UriSchemeHttp)
+			{
+				throw new NotSupportedException("Only http:// and file:// URLs can be fetched here.");
+			}
+			return await s_client.GetStringAsync(uri);
+		}
+
+		public bool isDone { get { return _request.IsCompleted; } }
 
 		bool IDone.Done { get { return isDone; } }
 
-		public string error { get { return isDone ? "Cannot reach " + _url + ": there is no network." : null; } }
+		public string error
+		{
+			get { return _request.IsFaulted ? _request.Exception.GetBaseException().Message : null; }
+		}
 
-		public string text { get { return string.Empty; } }
+		public string text { get { return _request.IsCompletedSuccessfully ? _request.Result : string.Empty; } }
 
-		/// <summary>The downloaded texture: a blank one, as nothing was downloaded.</summary>
+		/// <summary>The downloaded texture: a blank placeholder, as nothing is drawn here.</summary>
 		public Texture2D textureNonReadable
 		{
 			get
