@@ -230,7 +230,7 @@ public static class EditorData
 	}
 
 	/// <summary>What the editor set on a referenced component beyond the reference, where the code depends
-	/// on it: a tween's start, and the method its "On Finished" calls.</summary>
+	/// on it: a tween's start, the method its "On Finished" calls, and a networked object's id.</summary>
 	static readonly Dictionary<string, Action<Component, Component>> s_settings = new Dictionary<string, Action<Component, Component>>
 	{
 		{ "TransitionController.TweenVisible", (owner, tween) =>
@@ -260,6 +260,10 @@ public static class EditorData
 				((TweenScale)tween).from = Vector3.zero;
 				((TweenScale)tween).onFinished.Add(new EventDelegate(((MenuDialog)owner).OnDialogDoneShrinking));
 			} },
+		// A scene's networked objects: the ids the editor gave them, the same in every copy of the game.
+		{ "NetworkLobbyController", (lobby, _) => lobby.GetComponent<TNObject>().uid = 1 },
+		{ "NetworkOnlineLobbyController", (lobby, _) => lobby.GetComponent<TNObject>().uid = 2 },
+		{ "NetworkMessageController", (messages, _) => messages.GetComponent<TNObject>().uid = 3 },
 	};
 
 	public static void Set(string key, Component owner, Component value)

@@ -66,6 +66,7 @@ public static class GameHost
 				scene.Add("UIManager", GameUIManager.kTag, typeof(GameUIManager));
 				scene.Add("Anchor2D", "Effect2D", typeof(Anchor2DController));
 				scene.Add("CameraController", null, typeof(CameraController));
+				scene.Add("NetworkMessageController", null, typeof(NetworkMessageController));
 				break;
 		}
 		scene.Finish();

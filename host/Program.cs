@@ -12,7 +12,8 @@ public static class Program
 
 	/// <summary>
 	/// Options: --frames N or --seconds S (game time) to stop after that long; otherwise it runs until
-	/// Application.Quit. Each line on standard input (Component.Method [object]) is called between frames.
+	/// Application.Quit; --data FOLDER keeps settings and saves there instead of PersistentData/ beside the
+	/// program. Each line on standard input (Component.Method [object]) is called between frames.
 	/// </summary>
 	public static int Main(string[] args)
 	{
@@ -20,10 +21,15 @@ public static class Program
 		float value;
 		for (int i = 0; i < args.Length; i += 2)
 		{
+			if (args[i] == "--data" && i + 1 < args.Length)
+			{
+				Engine.PersistentDataPath = System.IO.Path.GetFullPath(args[i + 1]);
+				continue;
+			}
 			if (i + 1 == args.Length || !float.TryParse(args[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out value)
 				|| (args[i] != "--frames" && args[i] != "--seconds"))
 			{
-				Console.Error.WriteLine("usage: Host [--frames N | --seconds S]");
+				Console.Error.WriteLine("usage: Host [--frames N | --seconds S] [--data FOLDER]");
 				return 1;
 			}
 			frames = args[i] == "--frames" ? (int)value : (int)Math.Ceiling(value / kFrameTime);

@@ -75,8 +75,15 @@ public class NetworkGameTimer : MonoBehaviour
 
 	private void Awake()
 	{
-		_player = GetComponent<PlayerController>();
 		_timers.Add(this);
+	}
+
+	/// <summary>
+	/// The PlayerController that requires this clock is added after it, so it is found here.
+	/// </summary>
+	private void Start()
+	{
+		_player = GetComponent<PlayerController>();
 	}
 
 	private void OnDestroy()

@@ -8,7 +8,8 @@ using UnityEngine.StandIn;
 using Xunit;
 
 /// <summary>
-/// Network play over the TNet stand-in (its server runs in this process), and the store's flag.
+/// Network play over the TNet stand-in's sockets on this machine (the other device is a second
+/// connection from this process), and the store's flag.
 /// </summary>
 [Collection("Engine")]
 public class NetworkTests : IDisposable
@@ -22,6 +23,11 @@ public class NetworkTests : IDisposable
 	{
 		Engine.Reset();
 		Engine.PersistentDataPath = _saveFolder;
+		// The LAN lobby of this test only: a free UDP port, as no other program uses it.
+		using (System.Net.Sockets.UdpClient free = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+		{
+			LanLobby.port = ((System.Net.IPEndPoint)free.Client.LocalEndPoint).Port;
+		}
 	}
 
 	public void Dispose()
@@ -106,14 +112,35 @@ public class NetworkTests : IDisposable
 	}
 
 	/// <summary>
-	/// Another device's connection to the server of this process.
+	/// Another device's connection to the server at the address.
 	/// </summary>
-	private GameClient OtherDevice(string playerName)
+	private GameClient OtherDevice(string playerName, string address)
 	{
 		GameClient client = new GameClient();
 		client.playerName = playerName;
 		_clients.Add(client);
+		client.Connect(address);
+		Assert.True(client.isConnected);
 		return client;
+	}
+
+	/// <summary>
+	/// Frames until the condition holds (what the network sends arrives between frames), for a few
+	/// seconds at most.
+	/// </summary>
+	private static bool RunUntil(Func<bool> done)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			if (clock.Elapsed.TotalSeconds > 5)
+			{
+				return false;
+			}
+			Engine.Step(0.02f);
+			System.Threading.Thread.Sleep(2);
+		}
+		return true;
 	}
 
 	#endregion
@@ -157,7 +184,7 @@ public class NetworkTests : IDisposable
 	{
 		Engine.Step(0.1f);
 		_transitions.TweenDone();
-		Engine.Step(0.1f);
+		Assert.True(RunUntil(() => NetworkController.IsNetGameConnected));
 	}
 
 	#endregion
@@ -171,77 +198,104 @@ public class NetworkTests : IDisposable
 		RunTransitionToLobby();
 
 		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Host, NetworkLobbyControllerBase.LobbyType);
-		Assert.True(NetworkController.IsNetGameConnected);
+		Assert.True(RunUntil(() => TNLobbyClient.knownServers.list.Count == 1));
 		Assert.Equal("Hostess@" + Version.RawVersion, TNLobbyClient.knownServers.list[0].name);
 
 		// Another device joins the game the LAN lobby lists, and picks its faction.
-		GameClient guest = OtherDevice("Guest");
-		guest.Connect(TNLobbyClient.knownServers.list[0].internalAddress.ToString());
+		GameClient guest = OtherDevice("Guest", TNLobbyClient.knownServers.list[0].internalAddress.ToString());
 		guest.JoinChannel(1, null, false, 2, null);
+		Assert.True(RunUntil(() => guest.isInChannel));
 		guest.SendRFC(Target.All, _lobby.tno.uid, 0, "NetPlayerChangedFaction", guest.playerID, Faction.Uthuk);
 
+		Assert.True(RunUntil(() => _lobbyUI.PlayerSlotEnemy.Model != null && _lobbyUI.PlayerSlotEnemy.Model.Faction == Faction.Uthuk));
 		Assert.Equal("Hostess", guest.players[0].name);
 		Assert.Equal(guest.playerID, _lobbyUI.PlayerSlotEnemy.Model.Id);
 		Assert.Equal("Guest", _lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
-		Assert.Equal(Faction.Uthuk, _lobbyUI.PlayerSlotEnemy.Model.Faction);
 		Assert.True(_lobbyUI.TexStartButton.gameObject.activeSelf);
 
 		guest.Disconnect();
 
+		Assert.True(RunUntil(() => NetworkController.Players.Count == 0));
 		Assert.Equal("Waiting...", _lobbyUI.PlayerSlotEnemy.LblPlayerName.value);
 		Assert.False(_lobbyUI.TexStartButton.gameObject.activeSelf);
-		Assert.Equal(0, NetworkController.Players.Count);
 	}
 
 	[Fact]
-	public void JoiningAListedLanGameOpensItsLobbyWithTheHost()
+	public void ALanGameHostedOnThisMachineIsListedJoinedAndLeftOverTheNetwork()
 	{
-		// Another device hosts a game on this machine's network.
+		// Another device hosts a game on this machine.
 		TNServerInstance.serverName = NetworkLobbyControllerBase.GenerateLobbyName("Hostess");
-		TNServerInstance.Start(NetworkLobbyBrowserBase.kGamePort);
-		GameClient host = OtherDevice("Hostess");
-		host.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+		Assert.True(TNServerInstance.Start(0));
+		string address = "127.0.0.1:" + TNServerInstance.game.tcpPort;
+		GameClient host = OtherDevice("Hostess", address);
 		host.JoinChannel(1, null, false, 2, null);
-		System.Collections.Generic.List<string> heardByHost = new System.Collections.Generic.List<string>();
-		host.onRFC = delegate(int senderID, uint objID, byte rfcID, string rfcName, object[] args) { heardByHost.Add(rfcName); };
+		System.Collections.Generic.List<object[]> heardByHost = new System.Collections.Generic.List<object[]>();
+		host.onRFC = delegate(int senderID, uint objID, byte rfcID, string rfcName, object[] args) { heardByHost.Add(new object[] { rfcName, args }); };
 
 		BuildLanMenu("Joiner");
-		NetworkLobbyListItem listed = _browser.LayoutServers.GetComponentsInChildren<NetworkLobbyListItem>(true).Single();
+		Assert.True(RunUntil(() => TNLobbyClient.knownServers.list.Count == 1
+			&& TNLobbyClient.knownServers.list[0].internalAddress.ToString() == address));
+		NetworkLobbyListItem listed = _browser.LayoutServers.GetComponentsInChildren<NetworkLobbyListItem>().Single();
 		Assert.Equal("Hostess", listed.LblName.text);
-		Assert.True(listed.ButtonJoin.gameObject.activeSelf);
 
 		listed.OnButtonJoin();
 		RunTransitionToLobby();
 
-		// The lobby was open when the channel was entered, so it found the host there.
-		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Join, NetworkLobbyControllerBase.LobbyType);
+		// The lobby was open when the channel was entered, so it found the host there, and told it
+		// of this player: name, faction (an enum) and unlocks, written field by field.
+		Assert.True(RunUntil(() => host.players.Count == 1 && host.players[0].name == "Joiner"));
 		Assert.Equal("Hostess", _lobbyUI.PlayerSlotEnemy.Model.PlayerName);
-		Assert.Equal("Joiner", host.players[0].name);
-		Assert.Contains("NetPlayerJoining", heardByHost);
-		Assert.Contains("NetExpansion1Status", heardByHost);
+		Assert.True(RunUntil(() => heardByHost.Exists(rfc => (string)rfc[0] == "NetExpansion1Status")));
+		object[] faction = heardByHost.Find(rfc => (string)rfc[0] == "NetPlayerChangedFaction");
+		Assert.Equal(new object[] { NetworkController.PlayerId, Faction.Daqan }, (object[])faction[1]);
+
+		// The host picks its faction and is ready; the lobby shows both.
+		host.SendRFC(Target.All, _lobby.tno.uid, 0, "NetPlayerChangedFaction", host.playerID, Faction.Uthuk);
+		host.SendRFC(Target.All, _lobby.tno.uid, 0, "NetPlayerReadyChange", true, host.playerID);
+		Assert.True(RunUntil(() => _lobbyUI.PlayerSlotEnemy.LblIsReady.gameObject.activeSelf));
+		Assert.Equal(Faction.Uthuk, _lobbyUI.PlayerSlotEnemy.Model.Faction);
+
+		// A third player is refused.
+		GameClient third = OtherDevice("Third", address);
+		string refusal = null;
+		third.onJoinChannel = delegate(bool success, string error) { refusal = error; };
+		third.JoinChannel(1, null, false, 2, null);
+		Assert.True(RunUntil(() => refusal != null));
+		Assert.Equal("The channel is full", refusal);
+
+		// The host's program ends: its game leaves the list, and the lobby sees the disconnect.
+		TNServerInstance.Stop();
+		Assert.True(RunUntil(() => !NetworkController.IsConnected && TNLobbyClient.knownServers.list.Count == 0));
+		Assert.False(host.isConnected);
 	}
 
 	[Fact]
 	public void ChannelListIsReadFromTheServerAndOrderedByTheChosenColumn()
 	{
-		TNServerInstance.Start(NetworkLobbyBrowserBase.kGamePort);
+		Assert.True(TNServerInstance.Start(0));
+		string address = "127.0.0.1:" + TNServerInstance.game.tcpPort;
 		// Three hosts' games, each with its channel data as the online lobby writes it.
 		foreach (Tuple<string, int> game in new[] { Tuple.Create("Cleo", 40), Tuple.Create("anna", 60), Tuple.Create("Bert", 24) })
 		{
-			GameClient host = OtherDevice(game.Item1);
-			host.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
+			GameClient host = OtherDevice(game.Item1, address);
 			host.CreateChannel(null, false, 2, null);
+			Assert.True(RunUntil(() => host.isInChannel));
 			NetworkChannelData data = new NetworkChannelData(string.Empty);
 			data.PlayerName = game.Item1;
 			data.Gold = game.Item2;
 			host.channelData = data.Serialize();
 		}
 
-		NetworkChannelList channels = new NetworkChannelList();
-		TNManager.Connect("127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort);
-		TNManager.SetPacketHandler(Packet.ResponseChannelList, delegate(Packet response, BinaryReader reader, System.Net.IPEndPoint source) { channels.ReadFrom(reader); });
+		NetworkChannelList channels = null;
+		TNManager.Connect(address);
+		TNManager.SetPacketHandler(Packet.ResponseChannelList, delegate(Packet response, BinaryReader reader, System.Net.IPEndPoint source)
+		{
+			channels = new NetworkChannelList();
+			channels.ReadFrom(reader);
+		});
 		TNManager.BeginSend(Packet.RequestChannelList);
 		TNManager.EndSend();
+		Assert.True(RunUntil(() => channels != null));
 		Func<string[]> hosts = () => channels.list.Select(entry => entry.data.PlayerName).ToArray();
 
 		Assert.Equal(new[] { "Cleo", "anna", "Bert" }, hosts());

@@ -1,5 +1,6 @@
-// Stand-in for the TNet networking plug-in's Buffer: the bytes of one packet, written by the sender
-// and read back by the receiver of the in-process server (GameServer.cs, GameClient.cs).
+// Stand-in for the TNet networking plug-in's Buffer: the bytes of one packet, written by the sender and
+// read back by the receiver. Between the game server (GameServer.cs) and its clients (GameClient.cs) each
+// packet travels over TCP as its length (4 bytes) and then its bytes.
 
 using System.IO;
 
@@ -11,12 +12,21 @@ namespace TNet
 
 	public class Buffer
 	{
-		private MemoryStream _stream = new MemoryStream();
+		private MemoryStream _stream;
 		private BinaryWriter _writer;
 		private BinaryReader _reader;
 
-		public Buffer ()
+		public Buffer () : this(new MemoryStream()) { }
+
+		/// <summary>
+		/// A received packet.
+		/// </summary>
+
+		internal Buffer (byte[] bytes) : this(new MemoryStream(bytes)) { }
+
+		private Buffer (MemoryStream stream)
 		{
+			_stream = stream;
 			_writer = new BinaryWriter(_stream);
 			_reader = new BinaryReader(_stream);
 		}
@@ -46,6 +56,48 @@ namespace TNet
 		{
 			_stream.Position = 0;
 			return _reader;
+		}
+
+		/// <summary>
+		/// The packet's bytes.
+		/// </summary>
+
+		internal byte[] ToArray () { return _stream.ToArray(); }
+
+		/// <summary>
+		/// Send the packet's bytes on a stream: their count, then the bytes.
+		/// </summary>
+
+		internal static void WriteFrame (Stream stream, byte[] bytes)
+		{
+			byte[] frame = new byte[4 + bytes.Length];
+			System.BitConverter.TryWriteBytes(new System.Span<byte>(frame, 0, 4), bytes.Length);
+			System.Array.Copy(bytes, 0, frame, 4, bytes.Length);
+			stream.Write(frame, 0, frame.Length);
+		}
+
+		/// <summary>
+		/// The next packet on a stream, or null when the stream has closed.
+		/// </summary>
+
+		internal static Buffer ReadFrame (Stream stream)
+		{
+			byte[] size = ReadExactly(stream, 4);
+			if (size == null) return null;
+			byte[] bytes = ReadExactly(stream, System.BitConverter.ToInt32(size, 0));
+			return bytes != null ? new Buffer(bytes) : null;
+		}
+
+		private static byte[] ReadExactly (Stream stream, int count)
+		{
+			byte[] bytes = new byte[count];
+			for (int read = 0; read < count; )
+			{
+				int n = stream.Read(bytes, read, count - read);
+				if (n <= 0) return null;
+				read += n;
+			}
+			return bytes;
 		}
 	}
 }

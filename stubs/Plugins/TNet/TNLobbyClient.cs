@@ -1,6 +1,6 @@
 // Stand-in for the TNet networking plug-in's lobby client: the list of game servers a lobby knows of.
-// There is no lobby server here; the game servers started in this process list themselves
-// (GameServer.LobbyServerLink), which is what a LAN lobby on this machine would find.
+// Here that is the LAN lobby on this machine (LanLobby.cs): from the first use of the list, the game
+// servers that answer there are listed, and leave the list when they stop answering.
 
 using TNet;
 
@@ -8,15 +8,34 @@ public static class TNLobbyClient
 {
 	public delegate void OnListChange ();
 
+	private static ServerList s_knownServers = new ServerList();
+	private static OnListChange s_onChange;
+
+	/// <summary>
+	/// Whether the list is in use, so kept up to date.
+	/// </summary>
+
+	internal static bool isActive;
+
 	/// <summary>
 	/// The known game servers.
 	/// </summary>
 
-	public static ServerList knownServers = new ServerList();
+	public static ServerList knownServers { get { Listen(); return s_knownServers; } }
 
 	/// <summary>
-	/// Called when a server is added to or removed from the list.
+	/// Called, on the main thread between frames, when a server is added to or removed from the list.
 	/// </summary>
 
-	public static OnListChange onChange;
+	public static OnListChange onChange
+	{
+		get { Listen(); return s_onChange; }
+		set { Listen(); s_onChange = value; }
+	}
+
+	private static void Listen ()
+	{
+		isActive = true;
+		Pump.Ensure();
+	}
 }

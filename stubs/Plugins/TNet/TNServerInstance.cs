@@ -1,6 +1,5 @@
-// Stand-in for the TNet networking plug-in's TNServerInstance: starts and stops this process's game server.
-// The server is in-process (GameServer.cs): clients of this process connect to it by a loopback or
-// own address and its port; nothing listens on a socket.
+// Stand-in for the TNet networking plug-in's TNServerInstance: starts and stops this process's game server
+// (GameServer.cs), which listens on a TCP port of this machine and is listed in the LAN lobby.
 
 using TNet;
 
@@ -31,18 +30,22 @@ public static class TNServerInstance
 		set
 		{
 			s_serverName = value;
-			if (s_game != null) s_game.lobbyLink.entry.name = value;
+			if (s_game != null) s_game.name = value;
 		}
 	}
 
 	/// <summary>
-	/// Start a server on the given port, stopping the one already running.
+	/// Start a server on the given TCP port (0: a free one), stopping the one already running. False when the
+	/// port is taken.
 	/// </summary>
 
 	public static bool Start (int tcpPort)
 	{
 		Stop();
-		s_game = new GameServer(tcpPort);
+		GameServer game = new GameServer();
+		game.name = s_serverName;
+		if (!game.Start(tcpPort)) return false;
+		s_game = game;
 		return true;
 	}
 

@@ -48,25 +48,5 @@ namespace TNet
 				return IPAddress.Loopback;
 			}
 		}
-
-		/// <summary>
-		/// Whether the host name or address names this machine (loopback, its own name or one of its addresses).
-		/// Names other than "localhost" and this machine's own are not looked up.
-		/// </summary>
-
-		internal static bool IsThisMachine (string host)
-		{
-			if (string.Equals(host, "localhost", System.StringComparison.OrdinalIgnoreCase) ||
-				string.Equals(host, Dns.GetHostName(), System.StringComparison.OrdinalIgnoreCase)) return true;
-
-			IPAddress ip;
-			if (!IPAddress.TryParse(host, out ip)) return false;
-			if (IPAddress.IsLoopback(ip)) return true;
-
-			foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
-				foreach (UnicastIPAddressInformation info in ni.GetIPProperties().UnicastAddresses)
-					if (info.Address.Equals(ip)) return true;
-			return false;
-		}
 	}
 }
