@@ -320,6 +320,17 @@ public class NetworkTests : IDisposable
 	}
 
 	[Fact]
+	public void APlayersTurnClockIsFoundForThePlayerMadeAtRunTime()
+	{
+		// As GameController makes its players: the clock the player requires comes first.
+		PlayerController player = new GameObject("Player1").AddComponent<PlayerController>();
+		player.Data.ID = 1;
+		Engine.Step(0.1f);
+
+		Assert.Same(player.Timer, NetworkGameTimer.GetTimerForPlayer(1));
+	}
+
+	[Fact]
 	public void PurchaseTheStoreAnswersUnpaidLeavesTheExpansionLocked()
 	{
 		BuildPersistentObject();

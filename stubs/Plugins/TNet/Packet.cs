@@ -53,9 +53,6 @@ namespace TNet
 		/// <summary>Leave the channel.</summary>
 		RequestLeaveChannel,
 
-		/// <summary>This client left its channel.</summary>
-		ResponseLeaveChannel,
-
 		/// <summary>Close the channel to players who have not joined it.</summary>
 		RequestCloseChannel,
 

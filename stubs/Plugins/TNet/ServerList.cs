@@ -1,5 +1,5 @@
 // Stand-in for the TNet networking plug-in's ServerList: the game servers a lobby knows of.
-// Here the lobby is this process: a started TNServerInstance adds itself (see GameServer.LobbyServerLink).
+// The LAN lobby (LanLobby.cs) fills it with the game servers that answer on this machine.
 
 using System.Net;
 
