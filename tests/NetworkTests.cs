@@ -39,6 +39,8 @@ public class NetworkTests : IDisposable
 		}
 		TNManager.Disconnect();
 		TNServerInstance.Stop();
+		// The browser subscribes to the lobby list, which outlives this test's objects.
+		TNLobbyClient.onChange = null;
 		if (Directory.Exists(_saveFolder))
 		{
 			Directory.Delete(_saveFolder, true);
@@ -194,11 +196,16 @@ public class NetworkTests : IDisposable
 	{
 		BuildLanMenu("Hostess");
 
-		_browser.HostGame();
-		RunTransitionToLobby();
+		// As HostGame does it, on a free port rather than the game's own (another program may hold it).
+		Assert.True(TNServerInstance.Start(0));
+		NetworkLobbyControllerBase.LobbyType = NetworkLobbyControllerBase.NetworkLobbyType.Host;
+		_lobby.gameObject.SetActive(true);
+		_lobby.Initialize();
+		TNManager.Connect("127.0.0.1:" + TNServerInstance.game.tcpPort);
+		TNManager.JoinChannel(1, null, false, 2, null);
 
-		Assert.Equal(NetworkLobbyControllerBase.NetworkLobbyType.Host, NetworkLobbyControllerBase.LobbyType);
-		Assert.True(RunUntil(() => TNLobbyClient.knownServers.list.Count == 1));
+		Assert.True(RunUntil(() => NetworkController.IsNetGameConnected && TNLobbyClient.knownServers.list.Count == 1
+			&& TNLobbyClient.knownServers.list[0].internalAddress.Port == TNServerInstance.game.tcpPort));
 		Assert.Equal("Hostess@" + Version.RawVersion, TNLobbyClient.knownServers.list[0].name);
 
 		// Another device joins the game the LAN lobby lists, and picks its faction.
