@@ -25,6 +25,8 @@ public static class EditorData
 		{ "MainMenuController.PanelPatchNotes", new[] { typeof(MenuUINewAdditions) } },
 		{ "MainMenuController.PanelOptionsMenu", new[] { typeof(MenuOptions) } },
 		{ "MainMenuController.PanelCredits", new[] { typeof(CreditsMenu) } },
+		// The online browser lists the game servers of the online lobby server while it shows.
+		{ "NetworkOnlineLobbyBrowser", new[] { typeof(TNTcpLobbyClient) } },
 		{ "GameUIScoreboard.PipTemplate", new[] { typeof(UISprite) } },
 		{ "GameUIHealthPips.pipTemplate", new[] { typeof(UISprite) } },
 		{ "MenuUILobbySlot.LblPlayerName", new[] { typeof(Collider) } },
@@ -274,6 +276,8 @@ public static class EditorData
 		{ "NetworkLobbyController", (lobby, _) => lobby.GetComponent<TNObject>().uid = 1 },
 		{ "NetworkOnlineLobbyController", (lobby, _) => lobby.GetComponent<TNObject>().uid = 2 },
 		{ "NetworkMessageController", (messages, _) => messages.GetComponent<TNObject>().uid = 3 },
+		// The online lobby server's address: the setting.
+		{ "TNTcpLobbyClient", (lobby, _) => ((TNTcpLobbyClient)lobby).remoteAddress = NetworkController.LobbyServerAddress },
 	};
 
 	public static void Set(string key, Component owner, Component value)

@@ -33,11 +33,11 @@ public static class NetworkController
 
 	/// <summary>
 	/// Address ("host:port") of the online lobby server. A setting (PlayerPrefs); unless it is
-	/// changed it is the game port on this machine.
+	/// changed it is the online server stand-in's lobby port on this machine.
 	/// </summary>
 	public static string LobbyServerAddress
 	{
-		get { return PlayerPrefs.GetString(kKeyLobbyServer, "127.0.0.1:" + NetworkLobbyBrowserBase.kGamePort); }
+		get { return PlayerPrefs.GetString(kKeyLobbyServer, "127.0.0.1:5129"); }
 	}
 
 	/// <summary>

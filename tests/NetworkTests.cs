@@ -319,6 +319,87 @@ public class NetworkTests : IDisposable
 		Assert.Equal(new[] { "anna", "Bert", "Cleo" }, hosts());
 	}
 
+	#region Online
+
+	/// <summary>
+	/// The title scene as the program starts it, with the online settings pointing at this machine.
+	/// </summary>
+	private MainMenuController StartGame(int lobbyPort, string versionFile)
+	{
+		Engine.Reset();
+		Engine.PersistentDataPath = _saveFolder;
+		PlayerPrefs.SetString("Network_LobbyServer", "127.0.0.1:" + lobbyPort);
+		PlayerPrefs.SetString("Network_VersionUrl", new Uri(versionFile).AbsoluteUri);
+		GameHost.Start();
+		GameHost.Call("MenuUIIntroScreen.OnProceedIntro");
+		return UnityEngine.Object.FindObjectOfType<MainMenuController>();
+	}
+
+	[Fact]
+	public void OnlineBrowserConnectsThroughTheLobbyAtTheSettingAndAGameHostedThereIsListedAndJoined()
+	{
+		// The online server, as the server stand-in runs it: a lobby server listing a game server.
+		TcpLobbyServer lobby = new TcpLobbyServer();
+		GameServer online = new GameServer();
+		online.lobbyLink = new TcpLobbyServerLink(online, lobby);
+		Assert.True(lobby.Start(0) && online.Start(0));
+		string versionFile = Path.Combine(_saveFolder, "version.txt");
+		Directory.CreateDirectory(_saveFolder);
+		try
+		{
+			// A published build other than this one: the update message, and no browser.
+			File.WriteAllText(versionFile, "0\n");
+			MainMenuController menu = StartGame(lobby.port, versionFile);
+			Assert.True(RunUntil(() => CheckOnlineVersion.BuildNumber == "0"));
+			GameHost.Call("MainMenuController.ShowOnlineMultiplayerGames");
+			Assert.StartsWith("Please update", menu.MessageDialog.LabelDescription.text);
+			Assert.False(menu.PanelOnlineLobby.gameObject.activeSelf);
+
+			File.WriteAllText(versionFile, Version.BuildNumber + "\n");
+			menu = StartGame(lobby.port, versionFile);
+			Assert.True(RunUntil(() => CheckOnlineVersion.BuildNumber == Version.BuildNumber));
+			GameHost.Call("MainMenuController.ShowOnlineMultiplayerGames");
+			NetworkOnlineLobbyBrowser browser = UnityEngine.Object.FindObjectOfType<NetworkOnlineLobbyBrowser>();
+
+			// Connected to the game server that the lobby lists, whose user count (this player) shows.
+			Assert.True(RunUntil(() => browser.LblUserCount.text == Localization.Get("UI_Multiplayer_LobbyUser_Count")));
+			Assert.Equal(online.tcpPort, TNLobbyClient.knownServers.list[0].externalAddress.Port);
+			Assert.Equal(1, TNLobbyClient.knownServers.list[0].playerCount);
+			Assert.True(browser.LobbyPanel.activeSelf);
+			Assert.True(menu.PanelOnlineLobby.gameObject.activeInHierarchy && NetworkController.OnlineLobbyEnabled);
+
+			GameHost.Call("NetworkOnlineLobbyBrowser.HostGame");
+			Assert.True(RunUntil(() => NetworkController.IsNetGameConnected
+				&& NetworkLobbyControllerBase.LobbyType == NetworkLobbyControllerBase.NetworkLobbyType.Host));
+
+			// Another device finds the game open on the online server, at this build, and joins it.
+			GameClient guest = OtherDevice("Guest", "127.0.0.1:" + online.tcpPort);
+			NetworkChannelList channels = null;
+			guest.SetPacketHandler(Packet.ResponseChannelList, delegate(Packet response, BinaryReader reader, System.Net.IPEndPoint source)
+			{
+				channels = new NetworkChannelList();
+				channels.ReadFrom(reader);
+			});
+			guest.BeginSend(Packet.RequestChannelList);
+			guest.EndSend();
+			Assert.True(RunUntil(() => channels != null));
+			NetworkChannelList.Entry game = channels.list.Single();
+			Assert.Equal(NetworkChannelData.STATUS_OPEN, game.data.Status);
+			Assert.Equal(Version.BuildNumber, game.data.BuildNumber);
+
+			guest.JoinChannel(game.id, null, false, 2, null);
+			Assert.True(RunUntil(() => guest.isInChannel && NetworkController.Players.Count == 1));
+			Assert.Equal("Guest", NetworkController.Players[0].name);
+		}
+		finally
+		{
+			online.Stop();
+			lobby.Stop();
+		}
+	}
+
+	#endregion
+
 	[Fact]
 	public void PurchaseTheStoreAnswersUnpaidLeavesTheExpansionLocked()
 	{

@@ -72,7 +72,7 @@ namespace TNet
 
 			internal LobbyServerLink (GameServer server) { _server = server; }
 
-			internal void Start ()
+			internal virtual void Start ()
 			{
 				Stop();
 				_responder = LanLobby.Responder.Start(_server);
@@ -82,7 +82,7 @@ namespace TNet
 			/// Take the server off the lobby's list, so that it is no longer offered to players.
 			/// </summary>
 
-			public void Stop ()
+			public virtual void Stop ()
 			{
 				if (_responder != null) _responder.Stop();
 				_responder = null;

@@ -1,6 +1,7 @@
 // Part of the TNet networking plug-in's stand-in: what TNManager's own Update does in TNet. A hidden object
 // that outlives scene loads hands what arrived from the network to the game once a frame, on the main
-// thread: the packets of every connected GameClient, and the LAN lobby's list (LanLobby.Poll).
+// thread: the packets of every connected GameClient, and the LAN lobby's list (LanLobby.Poll) while no online
+// lobby client (TcpLobby.cs) keeps it.
 
 using UnityEngine;
 
@@ -26,7 +27,7 @@ namespace TNet
 		{
 			TNManager.RunDelayedCalls();
 			GameClient.ProcessAllPackets();
-			if (TNLobbyClient.isActive) LanLobby.Poll();
+			if (TNLobbyClient.isActive && TNTcpLobbyClient.active == null) LanLobby.Poll();
 		}
 	}
 }

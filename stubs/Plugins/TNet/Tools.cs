@@ -1,5 +1,6 @@
 // Stand-in for the TNet networking plug-in's Tools: this machine's addresses. It contacts no outside
-// service, so the external (internet) address is never learned and never reliable.
+// service: the games are played on this machine, so its own address serves as the external (internet)
+// address too, and counts as reliable.
 
 using System.Net;
 using System.Net.NetworkInformation;
@@ -16,18 +17,18 @@ namespace TNet
 		public delegate void OnResolvedIPs (IPAddress local, IPAddress ext);
 
 		/// <summary>
-		/// Whether the external address was learned from an outside service: never, here.
+		/// Whether the external address can be relied on: on this machine, always.
 		/// </summary>
 
-		public static bool isExternalIPReliable { get { return false; } }
+		public static bool isExternalIPReliable { get { return true; } }
 
 		/// <summary>
-		/// Report this machine's local address, and no external address, at once.
+		/// Report this machine's address, as its local and its external address, at once.
 		/// </summary>
 
 		public static void ResolveIPs (OnResolvedIPs callback)
 		{
-			callback(localAddress, null);
+			callback(localAddress, localAddress);
 		}
 
 		/// <summary>
