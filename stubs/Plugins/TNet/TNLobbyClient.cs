@@ -1,6 +1,7 @@
 // Stand-in for the TNet networking plug-in's lobby client: the list of game servers a lobby knows of.
 // Here that is the LAN lobby on this machine (LanLobby.cs): from the first use of the list, the game
-// servers that answer there are listed, and leave the list when they stop answering.
+// servers that answer there are listed, and leave the list when they stop answering. While an online lobby
+// client is enabled (TNTcpLobbyClient, TcpLobby.cs), the list is the online lobby server's instead.
 
 using TNet;
 
