@@ -140,7 +140,7 @@ namespace TNet
 
 /// <summary>
 /// The online lobby's client: while enabled, TNLobbyClient's list is the game servers that the lobby server
-/// at remoteAddress lists (none while it cannot be reached), in place of the LAN lobby's.
+/// at remoteAddress lists (none while it cannot be reached), in place of the LAN lobby's, which come back after.
 /// </summary>
 
 public class TNTcpLobbyClient : MonoBehaviour
@@ -166,9 +166,15 @@ public class TNTcpLobbyClient : MonoBehaviour
 	private volatile int _asks;
 	private volatile ServerList.Entry[] _answer = new ServerList.Entry[0];
 	private ServerList.Entry[] _listed = new ServerList.Entry[0];
+	private ServerList.Entry[] _aside = new ServerList.Entry[0];
 
 	private void OnEnable ()
 	{
+		// The LAN lobby's servers are put aside while this list shows.
+		List<ServerList.Entry> list = TNLobbyClient.knownServers.list;
+		_aside = new ServerList.Entry[list.Count];
+		for (int i = 0; i < _aside.Length; ++i) _aside[i] = list[i];
+		list.Clear();
 		active = this;
 		int ask = ++_asks;
 		string address = remoteAddress;
@@ -183,6 +189,9 @@ public class TNTcpLobbyClient : MonoBehaviour
 		if (active == this) active = null;
 		_answer = new ServerList.Entry[0];
 		Show();
+		foreach (ServerList.Entry entry in _aside) TNLobbyClient.knownServers.list.Add(entry);
+		if (_aside.Length > 0 && TNLobbyClient.onChange != null) TNLobbyClient.onChange();
+		_aside = new ServerList.Entry[0];
 	}
 
 	private void Update ()
