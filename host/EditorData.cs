@@ -139,11 +139,13 @@ public static class EditorData
 	/// are those the code ties to the unit type: UnitData.GetAbilitiesForUnit (with its levels), the heroic
 	/// die faces (GameUICombatDie.GetDieFaceForHeroic), the ranged units' bullseye (UnitAbilityRanged), the
 	/// baron's (WinConditionEscortBaron), Ravos's Consume and the Doom Bringer's Burrow (their effects'
-	/// names), the bandits' forest rule.
+	/// names), the bandits' forest rule. The caravan and the livestock are the missions' NPCs (found by
+	/// PlayerController.FindNPCUnits, moved by their win conditions and NPCWanderController, never ordered).
 	/// </summary>
 	struct UnitValues
 	{
 		public int MaxHP, MoveRadius, AttackRadius, CombatValue;
+		public bool Npc;
 		public UnitData.UnitKeyword Keywords;
 		public Type[] Abilities;
 
@@ -155,6 +157,7 @@ public static class EditorData
 			CombatValue = combat;
 			Keywords = keywords;
 			Abilities = abilities;
+			Npc = false;
 		}
 
 		public void Set(UnitData data)
@@ -165,7 +168,8 @@ public static class EditorData
 			data.CombatValue = CombatValue;
 			data.Keywords = Keywords;
 			data.IsRanged = data.HasKeyword(UnitData.UnitKeyword.Ranged);
-			data.IsOrderable = true;
+			data.IsNPC = Npc;
+			data.IsOrderable = !Npc;
 			data.AttackAnimationDuration = 1f;
 			data.HeroicAnimationDuration = 1f;
 			data.DeathAnimationDuration = UnitViewBase.kDeathDuration;
@@ -178,7 +182,7 @@ public static class EditorData
 	const UnitData.UnitKeyword kCreature = UnitData.UnitKeyword.Creature | UnitData.UnitKeyword.Melee;
 	const UnitData.UnitKeyword kRanged = UnitData.UnitKeyword.Foot | UnitData.UnitKeyword.Ranged;
 
-	/// <summary>The skirmish armies' units (Mission.XElementAddAllStandardDeploymentUnitsForFaction).</summary>
+	/// <summary>The skirmish armies' units (Mission.XElementAddAllStandardDeploymentUnitsForFaction) and the missions' NPCs.</summary>
 	static readonly Dictionary<UnitData.UnitType, UnitValues> s_units = new Dictionary<UnitData.UnitType, UnitValues>
 	{
 		{ UnitData.UnitType.Daqan_CitadelGuard, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityPursue), typeof(UnitAbilitySuperiorTactics)) },
@@ -202,6 +206,9 @@ public static class EditorData
 		{ UnitData.UnitType.Bandit_Swordsman, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityBanditPoison), typeof(UnitAbilityBanditForest)) },
 		{ UnitData.UnitType.Bandit_Crossbowman, new UnitValues(4, 1, 2, 3, kArcher, typeof(UnitAbilityRanged), typeof(UnitAbilityBanditForest)) },
 		{ UnitData.UnitType.Bandit_King, new UnitValues(6, 1, 2, 4, kRanged, typeof(UnitAbilityRanged), typeof(UnitAbilityBanditForest)) },
+		{ UnitData.UnitType.Daqan_Caravan, new UnitValues(4, 1, 0, 0, 0) { Npc = true } },
+		{ UnitData.UnitType.Daqan_Livestock_Sheep, new UnitValues(1, 1, 0, 0, 0) { Npc = true } },
+		{ UnitData.UnitType.Daqan_Livestock_Pig, new UnitValues(1, 1, 0, 0, 0) { Npc = true } },
 	};
 
 	/// <summary>An ability's text keys (as UnitData.GetAbilitiesForUnit names them) and level: Pursue 1,
