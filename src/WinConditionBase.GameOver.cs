@@ -4,9 +4,11 @@
 public abstract partial class WinConditionBase
 {
   /// <summary>
-  /// Whether this condition's player has won, and how: the opponent has no unit left; a timed
-  /// condition (one that is won by holding out) has reached its round limit; any other has its
-  /// point goal (PointGoal, else the scoreboard's pips) reached by the player's score.
+  /// Whether this condition's player has won, and how: the opponent has no unit left; the goals
+  /// that run out (the assassin's targets, the caravan) are gone; a timed condition (one that is
+  /// won by holding out) has reached its round limit; any other, the victory points too (whose
+  /// round limit is set as high as it goes), has its point goal (PointGoal, else the scoreboard's
+  /// pips) reached by the player's score.
   /// </summary>
   public bool HasPlayerWon(out GameResult.GameOverID reason)
   {
@@ -18,7 +20,16 @@ public abstract partial class WinConditionBase
       reason = GameResult.GameOverID.GameOver_Units_Eliminated;
       return true;
     }
-    if (IsTimedGame())
+    if (this is WinConditionAssassination || this is WinConditionCaravanOffense)
+    {
+      System.Collections.Generic.IList<HexController> goals = FindGoalHexes();
+      if (goals == null || goals.Count == 0)
+      {
+        reason = GetGoalReachedResult();
+        return true;
+      }
+    }
+    if (IsTimedGame() && _roundLimit != int.MaxValue)
     {
       if (!ExceededRoundLimit())
         return false;
