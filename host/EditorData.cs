@@ -178,7 +178,7 @@ public static class EditorData
 	const UnitData.UnitKeyword kCreature = UnitData.UnitKeyword.Creature | UnitData.UnitKeyword.Melee;
 	const UnitData.UnitKeyword kRanged = UnitData.UnitKeyword.Foot | UnitData.UnitKeyword.Ranged;
 
-	/// <summary>The skirmish armies' units (Mission.XElementAddAllStandardDeploymentUnitsForFaction).</summary>
+	/// <summary>The skirmish armies' units (Mission.XElementAddAllStandardDeploymentUnitsForFaction) and those missions place.</summary>
 	static readonly Dictionary<UnitData.UnitType, UnitValues> s_units = new Dictionary<UnitData.UnitType, UnitValues>
 	{
 		{ UnitData.UnitType.Daqan_CitadelGuard, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityPursue), typeof(UnitAbilitySuperiorTactics)) },
@@ -189,6 +189,8 @@ public static class EditorData
 		{ UnitData.UnitType.Daqan_KelleranCavalry, new UnitValues(4, 2, 1, 4, kRider) },
 		{ UnitData.UnitType.Daqan_Baron, new UnitValues(6, 1, 1, 4, kFoot | UnitData.UnitKeyword.Legend, typeof(UnitAbilityPursue), typeof(UnitAbilityImmovable)) },
 		{ UnitData.UnitType.Daqan_Ironbound, new UnitValues(4, 1, 1, 4, kFoot) },
+		// Campaign 10A's peasants (WinCondition10ADefense): two models, no weapon to speak of, a die.
+		{ UnitData.UnitType.Daqan_Peasant, new UnitValues(2, 1, 1, 1, UnitData.UnitKeyword.Foot) },
 		{ UnitData.UnitType.Daqan_GreyhavenBattlemage, new UnitValues(4, 1, 2, 3, kRanged | UnitData.UnitKeyword.Caster, typeof(UnitAbilityRanged)) },
 		{ UnitData.UnitType.Uthuk_BloodHarvester, new UnitValues(4, 1, 1, 3, kFoot, typeof(UnitAbilityFrenzy)) },
 		{ UnitData.UnitType.Uthuk_ViperLegion, new UnitValues(4, 1, 2, 3, kArcher, typeof(UnitAbilityRanged), typeof(UnitAbilityViperBite)) },
