@@ -184,9 +184,9 @@ public class MissionDataLateTests : IDisposable
 	[Fact]
 	public void KillingTheMarkedUnitsWins()
 	{
-		// 12AOffense: the Blood Sister and the Blood Harvester, the opponent's units; 10AOffense: two of the peasants.
+		// 12AOffense: the Blood Sister and her two guards, the opponent's units; 10AOffense: two of the peasants.
 		Assert.Contains("WinningPlayerID=0, Result=GameOver_Units_Eliminated", Play(Mission.TypeID.Campaign12A, unit => true,
-			() => Kill(unit => unit.UnitData.PlayerID == 1, 2), "1 2 0"));
+			() => Kill(unit => unit.UnitData.PlayerID == 1, 3), "1 2 0"));
 		Assert.Contains("WinningPlayerID=1, Result=GameOver_Protect_The_People", Play(Mission.TypeID.Campaign10A, unit => true,
 			() => Kill(unit => unit.UnitData.UnitID == UnitData.UnitType.Daqan_Peasant, 2), "1 20 0"));
 	}
