@@ -185,7 +185,7 @@ public class MissionDataLateTests : IDisposable
 	public void KillingTheMarkedUnitsWins()
 	{
 		// 12AOffense: the Blood Sister and her two guards, the opponent's units; 10AOffense: two of the peasants.
-		Assert.Contains("WinningPlayerID=0, Result=GameOver_Units_Eliminated", Play(Mission.TypeID.Campaign12A, unit => true,
+		Assert.Contains("WinningPlayerID=0, Result=GameOver_Assassination", Play(Mission.TypeID.Campaign12A, unit => true,
 			() => Kill(unit => unit.UnitData.PlayerID == 1, 3), "1 2 0"));
 		Assert.Contains("WinningPlayerID=1, Result=GameOver_Protect_The_People", Play(Mission.TypeID.Campaign10A, unit => true,
 			() => Kill(unit => unit.UnitData.UnitID == UnitData.UnitType.Daqan_Peasant, 2), "1 20 0"));
