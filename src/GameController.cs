@@ -574,8 +574,19 @@ public class GameController : MonoBehaviour
 		LevelLoader.Instance.LoadMap(_currentMission.MapScene);
 	}
 
+	/// <summary>
+	/// Back to the campaign map; a won mission that ends the campaign plays its victory cutscene,
+	/// which goes on to the main menu.
+	/// </summary>
 	public void ReturnToMap()
 	{
+		CampaignData campaign = GetCampaignData();
+		if (campaign != null && campaign.CurrentMissionResult == Mission.Result.Success
+			&& CutsceneController.NeedsCutsceneAfterMissionCompletion(campaign.CurrentMissionID))
+		{
+			LevelLoader.Instance.LoadCutscene();
+			return;
+		}
 		LevelLoader.Instance.LoadCampaign();
 	}
 

@@ -191,6 +191,20 @@ public class MissionDataLateTests : IDisposable
 			() => Kill(unit => unit.UnitData.UnitID == UnitData.UnitType.Daqan_Peasant, 2), "1 20 0"));
 	}
 
+	[Fact]
+	public void WinningTheLastMissionEndsTheCampaign()
+	{
+		CampaignData campaign = PersistentGameObject.Instance.gameObject.AddComponent<CampaignData>();
+		campaign.ResetCampaign();
+		campaign.Save(MainMenuController.kCampaignSlotName);
+		Assert.Contains("WinningPlayerID=0", Play(Mission.TypeID.Campaign12B, unit => true, null, "1 2 0"));
+
+		// The victory cutscene, then the main menu, which closes the finished campaign.
+		Tap("GameUIResultDialog.OnContinueTapped");
+		Assert.True(Run(1500, () => !CampaignData.DoesCampaignSlotExist(MainMenuController.kCampaignSlotName)));
+		Assert.NotNull(UnityEngine.Object.FindObjectOfType<MainMenuController>());
+	}
+
 	private static void Kill(Predicate<UnitController> which, int count)
 	{
 		foreach (UnitController unit in UnitManager.FindUnits(which).Take(count).ToList())
