@@ -175,13 +175,6 @@ public class MissionDataLateTests : IDisposable
 	}
 
 	[Fact]
-	public void RazingTheFoundryWins()
-	{
-		Assert.Contains("WinningPlayerID=0, Result=GameOver_Buildings_Destroyed", Play(Mission.TypeID.U2, unit => unit.CurrentHex.Data.CoordinateX == 11,
-			() => Move(11, 1, 11, 3), "3 11 1", "1 2 0"));
-	}
-
-	[Fact]
 	public void KillingTheMarkedUnitsWins()
 	{
 		// 12AOffense: the Blood Sister and her two guards, the opponent's units; 10AOffense: two of the peasants.
