@@ -307,6 +307,9 @@ public static class EditorData
 		// drawn over the limit, to pick the discard).
 		{ "GameUILoreArea.LoreAbilitySlots", LoreHand.MAX_CARDS_IN_HAND },
 		{ "GameUILoreArea.MiniViews", LoreHand.MAX_CARDS_BEFORE_ATTACK },
+		// The command browser's discard choice: a view per card a hand can hold (every card type but
+		// INVALID and the three range markers).
+		{ "GameUICommandBrowser.DiscardViews", Enum.GetValues(typeof(CommandCardType)).Length - 4 },
 		// A unit's help page: a row per ability of the unit (UnitData.GetAbilitiesForUnit gives up to two).
 		{ "HelpTemplateUnit.Abilities", 2 },
 		// The store: a slot per item of its longest list (the tabletop games, MenuStore.OnTabletopClicked).
@@ -327,7 +330,7 @@ public static class EditorData
 		typeof(GameUIResultDialog), typeof(GameUIGoalDialog), typeof(GameUIPersonDialog), typeof(GameUIDialogError),
 		typeof(GameUINewPlayerDialog), typeof(GameUIMenu), typeof(GameUIDarkeningLayer), typeof(GameUINotificationBase),
 		typeof(GameUICombatResults), typeof(GameUIUnitInfoBase), typeof(GameUILoreDialog), typeof(GameUILoreMiniDialog),
-		typeof(GameUILoreCancelFx), typeof(GameUILoreShield), typeof(IHelpTemplate),
+		typeof(GameUILoreCancelFx), typeof(GameUILoreShield), typeof(IHelpTemplate), typeof(GameUICommandDiscardView),
 	};
 
 	public static bool StartsHidden(Type type)

@@ -162,25 +162,7 @@ public class HostTests : IDisposable
 	[Fact]
 	public void ASkirmishAgainstTheAIPlaysTwoTurnsOfEachSideAndTheAIPlaysItsBestPlan()
 	{
-		RunUntil(IntroShown);
-		GameHost.Call("MenuUIIntroScreen.OnProceedIntro");
-		Assert.True(RunUntil(() => Menu.PanelMainMenu.gameObject.activeInHierarchy));
-		GameHost.Call("MainMenuController.StartSkirmishAI");
-		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<GameUILobby>() != null));
-		GameHost.Call("GameUILobby.OnStart");
-		// The battle's random numbers follow a fixed seed, so the computer deploys the same army.
-		Assert.True(RunUntil(() => GameController.Instance != null));
-		PersistentGameObject.Instance.SeedValue = 1;
-		// Taps through the mission's title and goal until the army to deploy shows.
-		int taps = 0;
-		Assert.True(RunUntil(() =>
-		{
-			if (++taps % 30 == 0 && UnityEngine.Object.FindObjectOfType<GameUIStartArea>() != null)
-			{
-				GameHost.Call("GameUIStartArea.OnClick");
-			}
-			return UnityEngine.Object.FindObjectOfType<GameUIDeployUnit>() != null;
-		}, 900));
+		StartSkirmishAgainstTheAI();
 
 		// Three units, one to each section of the board, on the deployment rows of either side
 		// (only the player's own row takes them).
@@ -248,6 +230,70 @@ public class HostTests : IDisposable
 		Assert.True(aiOrders[0].Item2 > 1);
 		Assert.Null(aiOrders[0].Item3);
 		Assert.Same(enchantedArrows, aiOrders[1].Item3);
+	}
+
+	[Fact]
+	public void CommittingTheLastCardForfeitsTheCardPickedFromTheHand()
+	{
+		StartSkirmishAgainstTheAI();
+		GameHost.Call("GameUIDeployUnit.OnClick #1");
+		RunUntil(() => false, 5);
+		GameHost.Call("Interactable.OnClick X:8, Z:0");
+		GameHost.Call("Interactable.OnClick X:9, Z:7");
+		RunUntil(() => false, 30);
+		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+		GameController game = GameController.Instance;
+		PlayerController human = game.LocalPlayer;
+		int taps = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (++taps % 60 == 0)
+			{
+				GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+			}
+			return game.CurrentPhase is PhaseCommand && game.CurrentPlayer == human;
+		}, 1800));
+		RunUntil(() => false, 60);
+
+		// The last slot is the forfeit: committing it offers the hand, and the card picked is given up.
+		GameHost.Call("GameUICommandBrowser.MovePrev");
+		GameHost.Call("GameUICommandBrowser.OnCommitCurrentCard");
+		RunUntil(() => false, 30);
+		GameUICommandDiscardView[] shown = Array.FindAll(UnityEngine.Object.FindObjectsOfType<GameUICommandDiscardView>(), view => view.gameObject.activeInHierarchy);
+		Assert.Equal(human.GetCommandCardHand().Count, shown.Length);
+		GameHost.Call("GameUICommandDiscardView.OnClicked #1");
+		GameHost.Call("GameUICommandBrowser.OnConfirmDiscard");
+		RunUntil(() => false, 30);
+		Assert.Empty(_exceptions);
+		Assert.True(shown[0].Model.IsForfeited);
+		UnitController unit = human.GetAllUnits().First();
+		GameHost.Call("Interactable.OnClick " + unit.CurrentHex.name);
+		Assert.True(RunUntil(() => unit.IsActivated, 60));
+	}
+
+	/// <summary>
+	/// From the title screen to a skirmish against the computer (with a fixed seed, so the computer
+	/// deploys the same army), tapped through the mission's title and goal until the army to deploy shows.
+	/// </summary>
+	private static void StartSkirmishAgainstTheAI()
+	{
+		RunUntil(IntroShown);
+		GameHost.Call("MenuUIIntroScreen.OnProceedIntro");
+		Assert.True(RunUntil(() => Menu.PanelMainMenu.gameObject.activeInHierarchy));
+		GameHost.Call("MainMenuController.StartSkirmishAI");
+		Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<GameUILobby>() != null));
+		GameHost.Call("GameUILobby.OnStart");
+		Assert.True(RunUntil(() => GameController.Instance != null));
+		PersistentGameObject.Instance.SeedValue = 1;
+		int taps = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (++taps % 30 == 0 && UnityEngine.Object.FindObjectOfType<GameUIStartArea>() != null)
+			{
+				GameHost.Call("GameUIStartArea.OnClick");
+			}
+			return UnityEngine.Object.FindObjectOfType<GameUIDeployUnit>() != null;
+		}, 900));
 	}
 
 	/// <summary>
