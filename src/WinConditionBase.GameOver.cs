@@ -4,11 +4,11 @@
 public abstract partial class WinConditionBase
 {
   /// <summary>
-  /// Whether this condition's player has won, and how: the opponent has no unit left; the goals
-  /// that run out (the assassin's targets, the caravan) are gone; a timed condition (one that is
-  /// won by holding out) has reached its round limit; any other, the victory points too (whose
-  /// round limit is set as high as it goes), has its point goal (PointGoal, else the scoreboard's
-  /// pips) reached by the player's score.
+  /// Whether this condition's player has won, and how: the opponent has no unit left (a gold
+  /// deathmatch's own result); the goals that run out (the assassin's targets, the caravan) are
+  /// gone; a timed condition (one that is won by holding out) has reached its round limit; any
+  /// other, the victory points too (whose round limit is set as high as it goes), has its point
+  /// goal (PointGoal, else the scoreboard's pips) reached by the player's score.
   /// </summary>
   public bool HasPlayerWon(out GameResult.GameOverID reason)
   {
@@ -17,7 +17,8 @@ public abstract partial class WinConditionBase
       return false;
     if (_opponent.UnitCount == 0)
     {
-      reason = GameResult.GameOverID.GameOver_Units_Eliminated;
+      // The gold deathmatch is won this way alone, and names its own result.
+      reason = this is WinConditionDeathmatchGold ? GameResult.GameOverID.GameOver_Deathmatch_Gold : GameResult.GameOverID.GameOver_Units_Eliminated;
       return true;
     }
     if (this is WinConditionAssassination || this is WinConditionCaravanOffense)
@@ -50,8 +51,6 @@ public abstract partial class WinConditionBase
   {
     switch (this)
     {
-      case WinConditionDeathmatchGold _:
-        return GameResult.GameOverID.GameOver_Deathmatch_Gold;
       case WinConditionHoldTheLineOffense _:
       case WinConditionHoldTheLineDefense _:
         return GameResult.GameOverID.GameOver_Hold_The_Line;

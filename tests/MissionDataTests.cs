@@ -185,7 +185,7 @@ public class MissionDataTests : IDisposable
 	[InlineData(Mission.TypeID.Campaign6, 1, "GameOver_Assassination", "Daqan_Baron")]	// Assassination
 	[InlineData(Mission.TypeID.Campaign4A, 1, "GameOver_Caravan", "Daqan_Caravan")]	// CaravanOffense
 	[InlineData(Mission.TypeID.Campaign4B, 1, "GameOver_Farmlands_Offense", "Daqan_Livestock")]	// FarmlandsOffense
-	[InlineData(Mission.TypeID.Skirmish4, 0, "GameOver_Units_Eliminated", "Uthuk_")]	// DeathmatchGold
+	[InlineData(Mission.TypeID.Skirmish4, 0, "GameOver_Deathmatch_Gold", "Uthuk_")]	// DeathmatchGold
 	public void KillingTheGoalUnitsWins(Mission.TypeID id, int winner, string result, string goalUnits)
 	{
 		GameController game = Start(id);
