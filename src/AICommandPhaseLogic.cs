@@ -132,6 +132,7 @@ public static class AICommandPhaseLogic {
 			ReapplyStatusEffects();
 			if (s_potentialResults == null || s_potentialResults.Count == 0) {
 				DebugBehaviour.LogError("No results returned in time.");
+				IssueNoOrders(allCards);
 				yield break;
 			}
 			yield return PersistentGameObject.Instance.StartCoroutine(CoroutineIssueOrders(ChooseBestOrders(s_potentialResults, difficulty)));
@@ -204,6 +205,7 @@ public static class AICommandPhaseLogic {
 		ReapplyStatusEffects();
 		if (s_potentialResults == null || s_potentialResults.Count == 0) {
 			DebugBehaviour.LogError("No results returned in time.");
+			IssueNoOrders(allCards);
 			yield break;
 		}
 
@@ -341,6 +343,14 @@ public static class AICommandPhaseLogic {
 		}
 
 		yield return PersistentGameObject.Instance.StartCoroutine(wcForPlayer.CoroutineGetBestUnit(activateableUnits, modifyingLoreCard, finishedDelegate));
+	}
+
+	/// <summary>
+	/// No card can order a unit (only the units the win condition moves itself are left): the
+	/// forfeit card is played with no orders, so the phase still has a plan to commit.
+	/// </summary>
+	static void IssueNoOrders(List<CommandCardBase> allCards) {
+		AIBaseLogic.CurrentOrders = new AIOrders(allCards.Find(card => card.TypeID == CommandCardType.CC_Forfeit) ?? allCards[allCards.Count - 1]);
 	}
 
 	static IEnumerator CoroutineIssueOrders(AIOrders orders) {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -185,6 +186,15 @@ public class MissionDataLateTests : IDisposable
 	}
 
 	[Fact]
+	public void TheComputerLeftWithOnlyTheUnitItsWinConditionMovesPlaysOn()
+	{
+		// 8BOffense: Ravos, activated by his win condition, is all the computer has left, so no card
+		// can order a unit; its turns still pass until the player has held out.
+		Assert.Contains("Game over: ", Play(Mission.TypeID.Campaign8B, unit => true,
+			() => Kill(unit => unit.UnitData.PlayerID == 1 && unit.UnitData.UnitID != UnitData.UnitType.Uthuk_Ravos, 20), "1 2 0"));
+	}
+
+	[Fact]
 	public void WinningTheLastMissionEndsTheCampaign()
 	{
 		CampaignData campaign = PersistentGameObject.Instance.gameObject.AddComponent<CampaignData>();
@@ -200,7 +210,7 @@ public class MissionDataLateTests : IDisposable
 
 	private static void Kill(Predicate<UnitController> which, int count)
 	{
-		foreach (UnitController unit in UnitManager.FindUnits(which).Take(count).ToList())
+		foreach (UnitController unit in (UnitManager.FindUnits(which) ?? new HashSet<UnitController>()).Take(count).ToList())
 		{
 			unit.Kill();
 		}
