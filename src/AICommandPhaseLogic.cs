@@ -350,7 +350,7 @@ public static class AICommandPhaseLogic {
 	/// forfeit card is played with no orders, so the phase still has a plan to commit.
 	/// </summary>
 	static void IssueNoOrders(List<CommandCardBase> allCards) {
-		AIBaseLogic.CurrentOrders = new AIOrders(allCards.Find(card => card.TypeID == CommandCardType.CC_Forfeit) ?? allCards[allCards.Count - 1]);
+		AIBaseLogic.CurrentOrders = new AIOrders(allCards.Find(card => card.TypeID == CommandCardType.CC_Forfeit));
 	}
 
 	static IEnumerator CoroutineIssueOrders(AIOrders orders) {
