@@ -11,33 +11,17 @@ using Xunit;
 /// menu's buttons.
 /// </summary>
 [Collection("Engine")]
-public class HostTests : IDisposable
+public class HostTests : GameHostTest
 {
-	private readonly string _saveFolder = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
 	private readonly List<string> _exceptions = new List<string>();
 	private readonly List<string> _warnings = new List<string>();
 
 	public HostTests()
 	{
-		Engine.Reset();
-		Engine.PersistentDataPath = _saveFolder;
-		Engine.LogWriter = null;
-		Engine.Logged += OnLogged;
 		GameHost.Start();
 	}
 
-	public void Dispose()
-	{
-		Engine.Logged -= OnLogged;
-		Engine.Reset();
-		Engine.LogWriter = Console.Out;
-		if (Directory.Exists(_saveFolder))
-		{
-			Directory.Delete(_saveFolder, true);
-		}
-	}
-
-	private void OnLogged(LogType type, string message)
+	protected override void OnLogged(LogType type, string message)
 	{
 		if (type == LogType.Exception)
 		{

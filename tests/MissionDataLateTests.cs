@@ -12,34 +12,18 @@ using Xunit;
 /// battle with its own result.
 /// </summary>
 [Collection("Engine")]
-public class MissionDataLateTests : IDisposable
+public class MissionDataLateTests : GameHostTest
 {
-	private readonly string _saveFolder = Path.Combine(Path.GetTempPath(), "late-" + Guid.NewGuid().ToString("N"));
 	private string _gameOver;
 	private string _exception;
 
 	public MissionDataLateTests()
 	{
-		Engine.Reset();
-		Engine.PersistentDataPath = _saveFolder;
-		Engine.LogWriter = null;
-		Engine.Logged += OnLogged;
 		GameHost.Start();
 		Run(60);
 	}
 
-	public void Dispose()
-	{
-		Engine.Logged -= OnLogged;
-		Engine.Reset();
-		Engine.LogWriter = Console.Out;
-		if (Directory.Exists(_saveFolder))
-		{
-			Directory.Delete(_saveFolder, true);
-		}
-	}
-
-	private void OnLogged(LogType type, string message)
+	protected override void OnLogged(LogType type, string message)
 	{
 		if (type == LogType.Exception)
 		{

@@ -12,33 +12,17 @@ using Xunit;
 /// on the goal hexes (the file's Units) or the goal units killed, until the game is over.
 /// </summary>
 [Collection("Engine")]
-public class MissionDataTests : IDisposable
+public class MissionDataTests : GameHostTest
 {
-	private readonly string _saveFolder = Path.Combine(Path.GetTempPath(), "missions-" + Guid.NewGuid().ToString("N"));
 	private string _result;
 
 	public MissionDataTests()
 	{
-		Engine.Reset();
-		Engine.PersistentDataPath = _saveFolder;
-		Engine.LogWriter = null;
-		Engine.Logged += OnLogged;
 		GameHost.Start();
 		Run(30);
 	}
 
-	public void Dispose()
-	{
-		Engine.Logged -= OnLogged;
-		Engine.Reset();
-		Engine.LogWriter = Console.Out;
-		if (Directory.Exists(_saveFolder))
-		{
-			Directory.Delete(_saveFolder, true);
-		}
-	}
-
-	private void OnLogged(LogType type, string message)
+	protected override void OnLogged(LogType type, string message)
 	{
 		if (message.StartsWith("Game over: "))
 		{
