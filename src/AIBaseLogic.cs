@@ -282,10 +282,10 @@ public static class AIBaseLogic
 		// Find the card corresponding to the random number generated
 		if( eligibleCards.Count > 0 )
 		{
-			// The sum starts at the first card's cost and grows after each check, so card i covers
+			// The sum starts at zero and grows by each card's cost before its check, so card i covers
 			// rolls below the total cost of cards 0..i. For costs 1 and 2, a roll of 0 picks the
 			// first card, 1 or 2 picks the second, and anything higher picks none.
-			int costSum = eligibleCards[0].Cost;
+			int costSum = 0;
 			for( int i = 0; i < eligibleCards.Count; ++i )
 			{
 				if( eligibleCards[i] == null )
@@ -299,14 +299,14 @@ public static class AIBaseLogic
 					return null;
 				}
 
+				// Increase the sum to include this card
+				costSum += eligibleCards[i].Cost;
+
 				// If our random number is in the range up to our sum, return it.
 				if( randomNumber < costSum )
 				{
 					return eligibleCards[i];
 				}
-
-				// Increase the sumj, for the next iteration
-				costSum += eligibleCards[i].Cost;
 			}
 		}
 
