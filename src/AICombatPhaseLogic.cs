@@ -321,7 +321,7 @@ public static class AICombatPhaseLogic
 				int actualRetreats = retreatPath.Count - 1;
 				if( !destinationReached && actualRetreats < ( numberOfRetreats ) )
 				{
-					result += ( actualRetreats - numberOfRetreats ) * 1f;
+					result += ( numberOfRetreats - actualRetreats ) * 1f;
 				}
 			}
 		}
