@@ -181,18 +181,20 @@ public class AStarManager {
                     if(!neighborOpenSet) {
                         openSet.Add(neighbor);
                     }
+                    else {
+                        openSet.UpdateKey(neighbor);
+                    }
                 }
             }
         }
 
-        // Scores each visited node by its heuristic distance to the goal minus its cost so far,
+        // Scores each visited node by its heuristic distance to the goal,
         // and keeps the smallest. The origin is always visited, so closest is always set.
         float bestDistance = float.MaxValue;
         float currentDist = 0f;
         AStarNode closest = origin;
         foreach(AStarNode node in setVisited) {
-            netIndex = HexBoard.GetNetIndex1D(node.X, node.Y);
-            currentDist = Heuristic(node, goal) - _gCost[netIndex];
+            currentDist = Heuristic(node, goal);
             if(currentDist < bestDistance) {
                 bestDistance = currentDist;
                 closest = node;

@@ -240,6 +240,13 @@ public class TerrainTests : IDisposable
 		Assert.DoesNotContain(Hex(6, 2).Node, path);
 		Assert.Equal(Hex(8, 2).Node, path.Last());
 
+		// With the hexes around the goal left out, the path ends on a hex as near to the goal as the
+		// unit can get: where it stands, not one reached the long way round.
+		enterable.ExceptWith(HexBoard.GetNeighborHexes(Hex(8, 2), 1, hex => true));
+		enterable.Add(Hex(8, 2));
+		path = MovementLogic.GetPathFromHexToHex(unit.CurrentHex, Hex(8, 2), enterable, false);
+		Assert.Equal(new[] { unit.CurrentHex.Node }, path);
+
 		// Distance maps never step onto water either.
 		Dictionary<HexController, int> distances = AStarManager.BuildPureDistanceMap(unit.CurrentHex);
 		Assert.False(distances.ContainsKey(Hex(6, 2)));
