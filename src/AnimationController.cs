@@ -60,10 +60,9 @@ public class AnimationController : MonoBehaviour
     [ExecuteInEditMode]
 	void OnDestroy()
 	{
-		ShutdownScene();
-		
 		if (_instance == this)
 		{
+			ShutdownScene();
 			_instance = null;
 		}
 	}
@@ -287,7 +286,7 @@ public class AnimationController : MonoBehaviour
 	{
 		if(!DoesUnitHaveAnimationData(type)){return null;}
 		
-		int indexOfMeshArray = ConvertUnitTypeIntoBakesMeshIndex(type);
+		int indexOfMeshArray = ConvertUnitTypeIntoBakesMeshIndex(type == UnitData.UnitType.Daqan_KelleranCavalry ? UnitData.UnitType.Daqan_RiverwatchRider : type);
 		
 		// Assumes frameNum is within the baked frame range for that type.
 		return _bakedMeshes[indexOfMeshArray][frameNum];
