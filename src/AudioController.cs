@@ -353,7 +353,7 @@ public class AudioController : MonoBehaviour {
             // Restored so the next track plays at the user's volume rather than at 0.
             sourceToFade.volume = startVolume;
             UnloadAmbientTrack();
-            UnloadMusicTrack();
+            if (sourceToFade != AudioSourceAmbient) UnloadMusicTrack();
         }
 
         _fadingAudioSources.Remove(sourceToFade);
