@@ -309,6 +309,7 @@ public class CameraController : MonoBehaviour
 					fingerTwo.phase == TouchPhase.Ended)
 				{
 					ResetTouchData();
+					return;
 				}
 
 				// Stored every frame, so the next TouchZoom only uses the change since this frame.
@@ -1038,7 +1039,7 @@ public class CameraController : MonoBehaviour
 		if (!_freeOrbit)
 		{
 			// If we are orbiting past the threshold, alow our angling.
-			if (Mathf.Abs(_curOrbitAngle - _startOrbitAngle) > _orbitThreshold)
+			if (Mathf.Abs(Mathf.DeltaAngle(_startOrbitAngle, _curOrbitAngle)) > _orbitThreshold)
 			{
 				_freeOrbit = true;
 				_lastOrbitAngle = _curOrbitAngle;
@@ -1047,7 +1048,7 @@ public class CameraController : MonoBehaviour
 		else
 		{
 			// Orbit the camera around the area
-			float orbitAmount = (_curOrbitAngle - _lastOrbitAngle);
+			float orbitAmount = Mathf.DeltaAngle(_lastOrbitAngle, _curOrbitAngle);
 			OrbitCamera(orbitAmount*kOrbitScaler);
 			_rotateMomentum = Vector2.Lerp(_rotateMomentum, _rotateMomentum + kMomentumAmount*Vector2.one*orbitAmount, .67f);
 
