@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml.Linq;
@@ -271,7 +272,7 @@ public class CampaignAudioLog : MonoBehaviour {
 		
 		foreach(var subBundle in audioBundle.Elements(kSubtitleElement))
 		{
-			if(!float.TryParse(subBundle.Attribute(kSubtitleTimeAttribute).Value, out timestampResult))
+			if(!float.TryParse(subBundle.Attribute(kSubtitleTimeAttribute).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out timestampResult))
 			{
 				DebugBehaviour.LogWarning("CampaignAudioLog - Unable to parse timestamp: " + subBundle.Attribute(kSubtitleTimeAttribute).Value);
 			}
