@@ -47,10 +47,7 @@ public class CampaignController : MonoBehaviour
 			// Create autosave
 			_campaignData.Save("Slot1");
 			
-				_campaignData.AddCompletedMission(Mission.TypeID.Campaign1);
-			
-				_campaignData.AddCompletedMission(Mission.TypeID.Campaign8A);
-			_campaignData.CurrentMissionID = Mission.TypeID.Campaign8A;
+			_campaignData.CurrentMissionID = Mission.TypeID.Campaign0;
 		
 			_campaignData.CurrentMissionResult = Mission.Result.Success;
 			
