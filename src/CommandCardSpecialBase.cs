@@ -200,11 +200,12 @@ public abstract class CommandCardSpecialBase : CommandCardBase, IModifierSource
     protected List<T> GetModifiersForTarget<T>(GameObject obj) where T : ModifierBase
     {
         List<T> mods = null;
-        // The cast in the foreach fails if any applied modifier is not a T. Returns null rather
+        // Applied modifiers that are not a T are skipped. Returns null rather
         // than an empty list when nothing matches.
-        foreach (T mod in _appliedMods)
+        foreach (var appliedMod in _appliedMods)
         {
-            if (mod.gameObject == obj)
+            T mod = appliedMod as T;
+            if (mod != null && mod.gameObject == obj)
             {
                 if (mods == null)
                 {
