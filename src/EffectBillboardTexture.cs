@@ -72,7 +72,7 @@ public class EffectBillboardTexture : EffectBase
 	private IEnumerator CoroutineDestroyWhenDone()
 	{
 		// Waits for the alpha tween to finish so the icon fades out before removal.
-		while(_tweenVisible.enabled == true)
+		while(_tweenVisible != null && _tweenVisible.enabled == true)
 		{
 			yield return null;
 		}
