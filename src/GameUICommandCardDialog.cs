@@ -96,7 +96,8 @@ public class GameUICommandCardDialog : MonoBehaviour
         LblRight.text   = stdCard.Right.ToString();
         SpriteRight.gameObject.SetActive(stdCard.Right != 0);
 
-        // LblForfeit is not reset here, so it stays on if an earlier card was forfeited.
+        // LblForfeit is reset here, so it stays off even if an earlier card was forfeited.
+        LblForfeit.gameObject.SetActive(false);
         TexDescriptionArea.gameObject.SetActive(false);
     }
     private void LoadSpecialCard(CommandCardBase specialCard)
