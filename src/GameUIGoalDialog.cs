@@ -15,6 +15,7 @@ public class GameUIGoalDialog : MonoBehaviour
     public void Show(string text)
     {
         AudioController.Play(SoundHookID.UI_MenuSlideIn);
+        StopAllCoroutines();
         _isHiding = false;
         gameObject.SetActive(true);
         TweenVisible.PlayForward();
