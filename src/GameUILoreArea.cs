@@ -237,6 +237,7 @@ public class GameUILoreArea : MonoBehaviour, IGameDialog
         // In discard mode the confirmed card is removed; otherwise confirming casts it.
         if (_needsDiscard)
         {
+            _isAnimating = true;
             StartCoroutine(CoroutineDiscardCard(_selectedMiniView));
         }
         else
@@ -617,7 +618,7 @@ public class GameUILoreArea : MonoBehaviour, IGameDialog
         yield return new WaitForSeconds(0.5f);
 
         // The discard is reported only after the animation and a 0.5 s pause; _isAnimating stays
-        // as it was until then.
+        // true until then.
         LoreCardDiscarded(toDiscard.Model);
         
         _isAnimating = false;

@@ -255,6 +255,53 @@ public class HostTests : GameHostTest
 		Assert.True(RunUntil(() => unit.IsActivated, 60));
 	}
 
+	[Fact]
+	public void OverTheLoreHandLimitATapOnAnotherCardWhileTheDiscardPlaysDiscardsNothingMore()
+	{
+		StartSkirmishAgainstTheAI();
+		GameHost.Call("GameUIDeployUnit.OnClick #1");
+		RunUntil(() => false, 5);
+		GameHost.Call("Interactable.OnClick X:8, Z:0");
+		GameHost.Call("Interactable.OnClick X:9, Z:7");
+		RunUntil(() => false, 30);
+		GameController game = GameController.Instance;
+		PlayerController human = game.LocalPlayer;
+		// A full hand before the player's lore phase, so the card drawn puts it over the limit.
+		game.PhaseBegan += began =>
+		{
+			if (began is PhaseLore && game.CurrentPlayer == human)
+			{
+				while (human.GetLoreHandQty() < LoreHand.MAX_CARDS_IN_HAND)
+				{
+					human.AddLoreCardToHand(human.LoreDeck.DrawLoreCard());
+				}
+			}
+		};
+		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+		int taps = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (++taps % 60 == 0 && !(game.CurrentPhase is PhaseLore && game.CurrentPlayer == human))
+			{
+				GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+			}
+			return game.CurrentPhase is PhaseLore && game.CurrentPlayer == human && human.HasTooManyLoreCards;
+		}, 1800));
+		RunUntil(() => false, 150);
+
+		GameHost.Call("GameUILoreArea.OnCloseWarningDialog");
+		RunUntil(() => false, 60);
+		GameHost.Call("GameUILoreMiniDialog.OnClick #1");
+		RunUntil(() => false, 30);
+		GameHost.Call("GameUILoreArea.OnSelectedCardConfirmed");
+		RunUntil(() => false, 2);
+		GameHost.Call("GameUILoreMiniDialog.OnClick #2");
+		GameHost.Call("GameUILoreArea.OnSelectedCardConfirmed");
+		RunUntil(() => false, 90);
+		Assert.Empty(_exceptions);
+		Assert.Equal(LoreHand.MAX_CARDS_IN_HAND, human.GetLoreHandQty());
+	}
+
 	/// <summary>
 	/// From the title screen to a skirmish against the computer (with a fixed seed, so the computer
 	/// deploys the same army), tapped through the mission's title and goal until the army to deploy shows.
