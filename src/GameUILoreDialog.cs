@@ -44,6 +44,7 @@ public class GameUILoreDialog : MonoBehaviour, IGameDialog
     private string _castRingSprite;
 
     private LoreCardShowType _displayMode;
+    private IEnumerator _hideRoutine;
     
     /// <summary>
     /// Tint used by SetTintColor for the cast overlay; ShowCard resets the tint to white.
@@ -66,6 +67,7 @@ public class GameUILoreDialog : MonoBehaviour, IGameDialog
 
     public void ShowCard(LoreCardBase cardToLoad, PlayerController castingPlayer, LoreCardShowType displayType)
     {   
+        if (_hideRoutine != null) { StopCoroutine(_hideRoutine); _hideRoutine = null; }
         gameObject.SetActive(true);
         GameUIManager.Instance.DialogDarkening.ShowDarkening();
         GameUIManager.Instance.ActiveDialog = this;
@@ -179,10 +181,11 @@ public class GameUILoreDialog : MonoBehaviour, IGameDialog
 
         // Darkening and ActiveDialog are cleared even when already hidden, but DialogDismissed
         // fires only if the hide animation runs.
-        if (gameObject.activeInHierarchy)
+        if (gameObject.activeInHierarchy && _hideRoutine == null)
         {
             AudioController.Play(SoundHookID.UI_Lore_Power_Close);
-            StartCoroutine(CoroutineAnimateHideForType(_displayMode));
+            _hideRoutine = CoroutineAnimateHideForType(_displayMode);
+            StartCoroutine(_hideRoutine);
         }
     }
 
@@ -280,6 +283,7 @@ public class GameUILoreDialog : MonoBehaviour, IGameDialog
             yield return null;
         }
 
+        _hideRoutine = null;
         gameObject.SetActive(false);
         DialogDismissed();
     }
