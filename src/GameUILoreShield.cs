@@ -93,6 +93,7 @@ public class GameUILoreShield : MonoBehaviour {
 		// The collapse runs on the same scale tween, replacing the grow tween that is still
 		// running.
 		FENVIBEXTools.StartTween(TweenScaleShield, ShowScale, Vector3.zero, kShowScaleDur);
+		ParticleExplosion.gameObject.SetActive(true);
 		ParticleExplosion.Play(true);
 		if (mod != null) {
 			mod.Target = prevWidget;
