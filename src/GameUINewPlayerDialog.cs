@@ -27,6 +27,7 @@ public class GameUINewPlayerDialog : MonoBehaviour
 
     private bool _isHiding;
     private bool _isWaitingForInput;
+    private int _showCount;
     
     
     private void OnDestroy()
@@ -62,6 +63,7 @@ public class GameUINewPlayerDialog : MonoBehaviour
     {
         // _isHiding is cleared so that a HideDialog call for this showing is accepted.
         _isHiding = false;
+        _showCount++;
         var playerColor = player.Data.TintColor;
         TextureLeftBG.color = playerColor;
         TextureRightBG.color = playerColor;
@@ -125,6 +127,7 @@ public class GameUINewPlayerDialog : MonoBehaviour
     
     IEnumerator CoroutineHideDialog()
     {
+        int showCount = _showCount;
         // Only the looping clip is stopped and faded out here. The default clip is left playing.
         if(DialogAnimation.IsPlaying(kClipLoop))
         {
@@ -132,8 +135,10 @@ public class GameUINewPlayerDialog : MonoBehaviour
             FENVIBEXTools.ResetPlayReverse(TweenVisible);
         }
         yield return new WaitForSeconds(2f);
-        // The object is deactivated after a fixed 2 s wait. The flag is then cleared so the next
-        // hide is accepted.
+        if (showCount != _showCount)
+            yield break;
+        // The object is deactivated after a fixed 2 s wait unless a new showing has started. The
+        // flag is then cleared so the next hide is accepted.
         gameObject.SetActive(false);
         _isHiding = false;
     }
