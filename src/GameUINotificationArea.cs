@@ -45,6 +45,7 @@ public class GameUINotificationArea : MonoBehaviour
         var noteLocalPos = note.transform.localPosition;
         noteLocalPos.y = 0;
         note.transform.localPosition = noteLocalPos;
+        TweenNotificationsToNewPositions();
     }
 
     private void TweenNotificationsToNewPositions()
