@@ -13,6 +13,8 @@ public class GameUINotificationCommand : GameUINotificationBase
     public void ShowCard(CommandCardBase cardToShow, Faction playingFaction)
     {
         Show();
+        StopAllCoroutines();
+        TweenHide.enabled = false;
         // Restores the hide tween's value, which a previous hide may have changed.
         TweenHide.value = 1f;
         _isHiding = false;
