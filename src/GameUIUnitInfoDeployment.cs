@@ -15,6 +15,7 @@ public class GameUIUnitInfoDeployment : GameUIUnitInfoBase {
         if(!_isVisible){
             AudioController.Play(SoundHookID.UI_PaperSlide);
         }
+        StopAllCoroutines();
         base.ShowUnit(unitToShow);
         _isVisible = true;
         TweenVisible.PlayForward();
