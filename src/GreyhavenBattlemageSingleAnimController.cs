@@ -18,6 +18,8 @@ public class GreyhavenBattlemageSingleAnimController : UnitSingleAnimController
 		if (IdleGameObject != null && MovingGameObject != null)
 		{
 			MovingGameObject.SetActive(!isIdle);
+			
+			_battlemagePassive_Moving.SetActive(!isIdle);
 		}
 	}
 	
