@@ -15,6 +15,8 @@ public class HexDestination : MonoBehaviour {
 
     private DestinationType _prevType;
 
+    private bool _hiding;
+
     /// <summary>
     /// Far off-screen point the marker is moved to while its particles fade before it is
     /// deactivated.
@@ -40,8 +42,14 @@ public class HexDestination : MonoBehaviour {
                 gameObject.SetActive(false);
 		}
         else {
-            // Particles restart only when reactivating, so moving an already visible marker keeps
-            // its effect running.
+            // Particles restart only when reactivating or when a pending hide is cancelled, so
+            // moving an already visible marker keeps its effect running.
+            if (_hiding) {
+                StopAllCoroutines();
+                _hiding = false;
+                ParticleDestination.Clear();
+                ParticleDestination.Play();
+            }
             if (!gameObject.activeInHierarchy) {
                 gameObject.SetActive(true);
                 ParticleDestination.Clear();
@@ -84,11 +92,13 @@ public class HexDestination : MonoBehaviour {
 
     private IEnumerator CoroutineHideDestination()
     {
+        _hiding = true;
         // Calls rigidbody.MovePosition, which throws if no Rigidbody is attached.
         gameObject.rigidbody.MovePosition(_hidePos);
         ParticleDestination.Stop();
 
         yield return new WaitForSeconds(0.133f);
+        _hiding = false;
         gameObject.SetActive(false);
     }
 
