@@ -28,7 +28,7 @@ public static class HexHelper
 	// Create a new Hex Game Object 
 	public static void CreateHexObject(float size, Vector3 v3Center)
 	{
-		Mesh meshHex = HexHelper.GetHexMeshForSize(1, Vector3.zero);
+		Mesh meshHex = HexHelper.GetHexMeshForSize(size, v3Center);
 
 		// Create a new GameObject for the Hex
 		GameObject hexMeshObject = new GameObject("Hex");
