@@ -118,7 +118,7 @@ public class LOSManager
 
         // The occupant of the start hex supplies the ignore flags; an empty start hex ignores
         // nothing.
-        UnitController unit = startHex.Data.CurrentUnit;
+        UnitController unit = (startHex != null) ? startHex.Data.CurrentUnit : null;
         if (unit != null)
         {
             ignoreFlags = unit.LineOfSightIgnoreFlags;
