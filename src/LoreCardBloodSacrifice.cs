@@ -82,7 +82,7 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 				}
 			}
 		}
-		if (unitsToHurt.Count == 0 || unitsToHeal.Count == 0)
+		if (unitsToHurt.Count == 0 || unitsToHeal.Count == currentPlayerUnits.Count)
 		{
 			return -1f;
 		}
