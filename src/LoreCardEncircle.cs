@@ -102,7 +102,7 @@ public class LoreCardEncircle : LoreCardSelectUnitBase, ILoreAdhoc, IModifierSou
                                                                                                && hex.Data.CurrentUnit.UnitData.PlayerID == curPlayerID);
         // NOTE: Not checking if the units are in melee range. An attack doesn't make sense otherwise, but other considerations
         //       are UI elements getting very ugly without the units to attack them.
-        return hexes.Count >= 2;
+        return hexes.Count >= 1;
     }
 
     protected override void ApplyCardInternal(UnitController unitToMod)
