@@ -46,7 +46,7 @@ public class LoreCardPillage : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer, ILor
             return;
         }
         // Effects should be applied wherever the card is played
-        StartCard();
+        PersistentGameObject.Instance.StartCoroutine(StartCard());
     }
     public void RemoveFromTarget(PlayerController target)
     {
