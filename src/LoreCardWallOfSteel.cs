@@ -40,7 +40,7 @@ public class LoreCardWallOfSteel : LoreCardSelectUnitBase, ILoreAdhoc, IModifier
 			// Each pass picks a random remaining die, drops it from combat.Dice and adds a Miss in
 			// its place. So the total die count stays the same, and the count in the list only
 			// shrinks by the misses taken.
-			for (int i = 0; i < numMisses; i++)
+			for (int i = 0; i < numMisses && remainingResults.Count > 0; i++)
 			{
 				randIndex = FENVIBEXRandom.Random(0, remainingResults.Count);
 				modifiedResults.Add(new CombatDieWithEffects(DieResult.Miss, EffectType.Invalid, EffectType.PipLoreBG));
