@@ -39,6 +39,12 @@ public class MatchmakingController : MonoBehaviour
 		}
 	}
 
+	void OnEnable ()
+	{
+		MatchmakingServiceFactory.Instance.InviteReceivedEvent -= HandleInviteRequest;
+		MatchmakingServiceFactory.Instance.InviteReceivedEvent += HandleInviteRequest;
+	}
+
 	public void OnDisable()
 	{
 		if(MatchmakingServiceFactory.Instance != null)
