@@ -194,6 +194,11 @@ public class MenuDialogExpansion : MenuDialog
                 }
             }
 		}
+
+        if (result == null || !result.isSuccess)
+        {
+            this.ShowContent(_iapPackID);
+        }
 	}
 
 
