@@ -20,10 +20,12 @@ public class NetID : MonoBehaviour {
             networkObjects.Add(ID, this);
     }
 
-    // Clears this dictionary on Destroy to ensure garbage collection is not blocked.
+    // Removes this object's entry on Destroy to ensure garbage collection is not blocked.
     private void OnDestroy()
     {
-        networkObjects.Clear();
+        NetID registered;
+        if(networkObjects.TryGetValue(ID, out registered) && registered == this)
+            networkObjects.Remove(ID);
     }
 
     // Set the ID of this object on the fly.
