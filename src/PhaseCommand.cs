@@ -292,8 +292,6 @@ public class PhaseCommand : PhaseBase {
     // phase no longer act on it.
     _selectedCommandCard = null;
 
-    StartCoroutine(_curWC.CoroutineEndCommandPhaseLogic());
-
     GameController.Instance.TransitionToPhase<PhaseMove>();
   }
 
