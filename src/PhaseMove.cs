@@ -80,6 +80,10 @@ public class PhaseMove : PhaseBase
 			}
 			if (unitToSelect == null)
 			{
+				if (_activatedUnits.Count == 0)
+				{
+					return;
+				}
 				unitToSelect = _activatedUnits[0];
 			}
 
@@ -1027,7 +1031,11 @@ public class PhaseMove : PhaseBase
 				_orderedUnits.Add(order.UnitToMove);
 			}
 
-			yield return StartCoroutine(CoroutineDisplayAfterPhaseModifiersAndCommit());
+			if (Committing != null)
+			{
+				Committing(this);
+				yield return null;
+			}
 
 			yield return StartCoroutine(CoroutinePerformAfterPhaseModifiers());
 
