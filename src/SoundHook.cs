@@ -158,6 +158,7 @@ public class SoundHook {
     #region xml_handling
     private void LoadXML(XElement xmlElement) {
         List<SoundResource> availableSounds = new List<SoundResource>();
+        List<int> unsharedIndices = new List<int>();
 
         XAttribute idAttribute = xmlElement.Attribute(kAttributeID);
         if (idAttribute == null) {
@@ -201,12 +202,17 @@ public class SoundHook {
                     DebugBehaviour.LogWarning("SoundHook.LoadXML - Unable to parse percentage attribute id: " + _hookID + " per: " + keyAttribute.Value);
                 }
             } else {
-                // A lone resource with no share keeps 1.0, or the last parsed share.
-                if (numResources > 1)
-                    curPer = toSplitPer / numResources;
+                // A lone resource with no share keeps 1.0; otherwise unshared resources split the remainder after all are read.
+                if (numResources > 1) {
+                    curPer = 0f;
+                    unsharedIndices.Add(availableSounds.Count);
+                }
             }
             availableSounds.Add(new SoundResource(resourcePath, curPer));
         }
+
+        for (int i = 0; i < unsharedIndices.Count; i++)
+            availableSounds[unsharedIndices[i]].PlayPercent = toSplitPer / unsharedIndices.Count;
 
         _sounds = availableSounds.ToArray();
     }
