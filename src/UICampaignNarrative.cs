@@ -258,11 +258,11 @@ public class UICampaignNarrative : UICampaignDialogBase
             yield return null;
         }
         AudioNarrative.volume = 0.0f;
-        // One extra frame at zero volume before the clip is stopped and unloaded.
+        // One extra frame at zero volume before the clip is stopped.
         yield return null;
         
-        // Unload our resources
-        UnloadResources();
+        // Stop the narration; resources are unloaded once the hide completes
+        AudioNarrative.Stop();
 
         // Now let it finish hiding
         PersistentGameObject.Instance.StartCoroutine(CoroutineDisableAfterHide());
