@@ -176,6 +176,7 @@ public class UnitAbilityDoubleShot : UnitAbilityStationaryBase
         {
             // Reapply the modifiers if the unit is restored to its original position
             AddNewModifiers();
+            ModifierCombatMultiAttack.ModifyAdditionalAttacks(_unit, _secondAttack.DeltaAttacks);
         }
     }
 
