@@ -44,6 +44,7 @@ public class UnitAbilitySweep : UnitAbilityBase
 		combat.DieResultProcessing = DieResult.Heroic;
 
 		Coroutine lastCoroutine = null;
+		Coroutine defenderCoroutine = null;
 		if (unitsToDmg.Count > 0)
 		{
 			for (int i = 0; i < unitsToDmg.Count; i++)
@@ -52,15 +53,19 @@ public class UnitAbilitySweep : UnitAbilityBase
 				// updated; other units take out-of-combat damage.
 				if(unitsToDmg[i] == combat.Defender)
 				{
-					// All damage coroutines run at the same time; only the last one started is
-					// awaited, so earlier ones may still be running.
-					lastCoroutine = StartCoroutine(DamageLogic.CoroutineCombatDamageSequence(-numHeroics, combat));
+					// All damage coroutines run at the same time; the defender's and the last one
+					// started are awaited, so other earlier ones may still be running.
+					defenderCoroutine = StartCoroutine(DamageLogic.CoroutineCombatDamageSequence(-numHeroics, combat));
 					continue;
 				}
 
 				lastCoroutine = StartCoroutine(DamageLogic.CoroutineDamageOutOfCombat(unitsToDmg[i], -numHeroics));
 			}
 			yield return lastCoroutine;
+			if (defenderCoroutine != null)
+			{
+				yield return defenderCoroutine;
+			}
 
 		}
 	}
