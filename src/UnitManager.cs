@@ -188,19 +188,20 @@ public class UnitManager : MonoBehaviour
             }
         }
 
-        List<HashSet<UnitData.UnitType>> allTypesForPlayers = new List<HashSet<UnitData.UnitType>>(_unitTypesForPlayer.Values);
+        List<KeyValuePair<int, HashSet<UnitData.UnitType>>> allTypesForPlayers = new List<KeyValuePair<int, HashSet<UnitData.UnitType>>>(_unitTypesForPlayer);
 
         for (int i = 0; i < allTypesForPlayers.Count; ++i)
         {
-            HashSet<UnitData.UnitType> curPlayerTypes = allTypesForPlayers[i];
+            HashSet<UnitData.UnitType> curPlayerTypes = allTypesForPlayers[i].Value;
+            int curPlayerID = allTypesForPlayers[i].Key;
 
-            // The index i counts dictionary values, not player IDs; it is passed to the material
-            // reload as the player argument.
+            // The dictionary key is the player ID; it is passed to the material reload as the
+            // player argument.
             yield return null;
 
             foreach (UnitData.UnitType curType in curPlayerTypes)
             {
-                yield return _unitMats.ReloadMaterialsForUnitTypeCoroutine(curType, i);
+                yield return _unitMats.ReloadMaterialsForUnitTypeCoroutine(curType, curPlayerID);
             }
         }
     }
