@@ -534,6 +534,11 @@ public abstract class UnitViewBase : MonoBehaviour
             {
                 yield return null;
             }
+            if (_numPendingRangeAttacks > 0)
+            {
+                CleanupRangeAttack();
+                _numPendingRangeAttacks = 0;
+            }
         }  
         
         _isAttacking = false;
@@ -571,10 +576,11 @@ public abstract class UnitViewBase : MonoBehaviour
 
         _isMoving = false;
 
-        // Cleared after the call. A MoveTo made from inside the callback that stores a new
-        // delegate has it wiped here.
-        _moveFinishedDelegate();
+        // Cleared before the call, so a MoveTo made from inside the callback keeps its new
+        // delegate.
+        System.Action finished = _moveFinishedDelegate;
         _moveFinishedDelegate = null;
+        finished();
     }
 
     private IEnumerator CoroutineLookAtSmooth(Vector3 worldPos)
