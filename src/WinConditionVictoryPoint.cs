@@ -110,7 +110,7 @@ public class WinConditionVictoryPoint : WinConditionBase
   public override float GetHexWeight( HexController hex )
   {
     float weight = 0.0f;
-    if( _vpHexes.Contains( hex ) && ContainsUnitWithPlayerId( hex, _player.Data.ID ) )
+    if( _vpHexes.Contains( hex ) )
     {
       // Exponential weight increases with score. With goal 8 and score 3: (4/8)*3 = 1.5, exp gives
       // about 4.48, times 10 is about 44.8.
