@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Text.RegularExpressions;
 
@@ -62,10 +63,10 @@ public class HexBoardView : MonoBehaviour {
 			return false;
 		}
 
-		result.r = float.Parse(regexColor[0].Value);
-		result.g = float.Parse(regexColor[1].Value);
-		result.b = float.Parse(regexColor[2].Value);
-		result.a = float.Parse(regexColor[3].Value);
+		result.r = float.Parse(regexColor[0].Value, CultureInfo.InvariantCulture);
+		result.g = float.Parse(regexColor[1].Value, CultureInfo.InvariantCulture);
+		result.b = float.Parse(regexColor[2].Value, CultureInfo.InvariantCulture);
+		result.a = float.Parse(regexColor[3].Value, CultureInfo.InvariantCulture);
 
 		return true;
 	}
