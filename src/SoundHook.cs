@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -188,7 +189,7 @@ public class SoundHook {
             keyAttribute = resource.Attribute(kAttributePercent);
 
             if (keyAttribute != null) {
-                if (float.TryParse(keyAttribute.Value, out curPer)) {
+                if (float.TryParse(keyAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out curPer)) {
                     // A share larger than what remains is clamped to the remainder, leaving
                     // nothing for later resources.
                     if (curPer > toSplitPer) {
