@@ -18,6 +18,7 @@ public class MenuCampaignWarningDialog : MonoBehaviour {
     public void Show(){
         AudioController.Play(SoundHookID.UI_MenuSlideIn);
         gameObject.SetActive(true);
+        StopAllCoroutines();
         _isHiding = false;
         TweenDarkening.PlayForward();
         TweenShow.PlayForward();
