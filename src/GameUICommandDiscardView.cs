@@ -15,6 +15,7 @@ public class GameUICommandDiscardView : MonoBehaviour
     public void LoadCardAndShow(CommandCardBase toLoad)
     {
         gameObject.SetActive(true);
+        StopAllCoroutines();
         _model = toLoad;
         LabelTitle.text = CommandCardBase.GetLocalizedCCName(toLoad.TypeID);
         LabelDescription.text = CommandCardBase.GetLocalizedCCDescription(toLoad.TypeID);
