@@ -68,6 +68,7 @@ public class GameUILoreMiniDialog : MonoBehaviour {
 	public void ShowCard(LoreCardBase cardToLoad, PlayerController castingPlayer) {
 		_modelCard = cardToLoad;
 		gameObject.SetActive(true);
+		StopAllCoroutines();
 
 		UITextureResourceWrapper.ResourceWrapperLoad(TexPicture, cardToLoad.ResourcePathMedImage);
 		LblTitle.text = cardToLoad.ModifierTitle.ToLower();
