@@ -34,6 +34,7 @@ public class GameUINotificationLore : GameUINotificationBase
     public void Show(LoreCardBase loreCard, string notification, bool isLocalPlayer, Faction bgFaction, bool autoDismiss = true)
     {
         Show();
+        StopAllCoroutines();
         TweenVisible.PlayForward();
 
         LblNotificationText.text = notification;
