@@ -80,7 +80,7 @@ public class WinCondition12ADefense : WinConditionAssassinationDefend
                 !ContainsUnitWithPlayerId(neighborHex, _opponent.Data.ID)));
 
             int alliedHexes = 0;
-            int opponentHexes = 0;
+            int emptyHexes = 0;
 
             foreach (HexController neighbor in _sharedSurroundingHexCollection)
             {
@@ -92,11 +92,11 @@ public class WinCondition12ADefense : WinConditionAssassinationDefend
                 {
                     // Neighbours without an allied unit are empty here, since hexes with opponent
                     // units were already filtered out.
-                    opponentHexes++;
+                    emptyHexes++;
                 }
             }
 
-            return 10 * alliedHexes + 5 * opponentHexes;
+            return 10 * alliedHexes + 5 * emptyHexes;
         }
         else { return base.GetHexWeight(hex); }
     }

@@ -54,7 +54,7 @@ public abstract partial class WinConditionBase
   {
     _scoreboardData = new GameUIScoreboard.ScoreboardData(xmlWinCondition);
     // -1 is the default and marks an untimed mission.
-    FENVIBEXTools.TryParseInt(xmlWinCondition.Element((XName) "RoundLimit"), out _roundLimit, -1);
+    FENVIBEXTools.TryParseInt(xmlWinCondition.Element("RoundLimit"), out _roundLimit, -1);
     if (_roundLimit <= -1)
       return;
     _scoreboardData.NumPips = _roundLimit;
@@ -73,9 +73,9 @@ public abstract partial class WinConditionBase
     // Goal hexes are calculated last because FindGoalHexes overrides may read the player fields.
     _bitShiftedPlayerIdToScoreOn = BitShiftPlayerId(player.Data.ID);
     _player = player;
-    player.UnitDied += new Action<UnitController>(OnFriendlyUnitDied);
+    player.UnitDied += OnFriendlyUnitDied;
     _opponent = opponent;
-    opponent.UnitDied += new Action<UnitController>(OnOpponentUnitDied);
+    opponent.UnitDied += OnOpponentUnitDied;
     CalculateGoalHexes();
   }
 
@@ -103,7 +103,7 @@ public abstract partial class WinConditionBase
     // Maps are read only after the build finishes, so a part-built array is never used.
     if (_isBuildingDistanceMaps || _distanceMaps == null)
       return int.MaxValue;
-    if (sourceHex == (HexController) null)
+    if (sourceHex == null)
       return int.MaxValue;
     int minDistance = int.MaxValue;
     for (int index = 0; index < _distanceMaps.Length; ++index)
@@ -172,8 +172,8 @@ public abstract partial class WinConditionBase
 
   public virtual void Cleanup()
   {
-    _player = (PlayerController) null;
-    _opponent = (PlayerController) null;
+    _player = null;
+    _opponent = null;
   }
 
   /// <summary>
@@ -182,10 +182,10 @@ public abstract partial class WinConditionBase
   /// </summary>
   public static WinConditionBase Deserialize(XElement element)
   {
-    XAttribute xattribute1 = element.Attribute((XName) "type");
-    if (xattribute1 == null)
-      return (WinConditionBase) null;
-    switch (xattribute1.Value)
+    XAttribute typeAttribute = element.Attribute("type");
+    if (typeAttribute == null)
+      return null;
+    switch (typeAttribute.Value)
     {
       case "DefendHexes":
         return new WinConditionDefendHexes(element);
@@ -248,8 +248,8 @@ public abstract partial class WinConditionBase
       case "WinConditionGatecrasherOffense":
         return new WinConditionGatecrasherOffense(element);
       default:
-        DebugBehaviour.LogError("Unable to determine win condition for type: " + (object) xattribute1);
-        return (WinConditionBase) null;
+        DebugBehaviour.LogError("Unable to determine win condition for type: " + typeAttribute);
+        return null;
     }
   }
 
@@ -262,7 +262,7 @@ public abstract partial class WinConditionBase
   protected IEnumerator CoroutineInitializeDistanceMaps()
   {
     // Cleared first so an empty goal list leaves no stale maps from earlier goals.
-    _distanceMaps = (Dictionary<HexController, int>[]) null;
+    _distanceMaps = null;
     if (_goalHexes == null || _goalHexes.Count == 0)
     {
       DebugBehaviour.LogWarning("Unable to build distance maps. (No goal hexes)");
@@ -274,7 +274,7 @@ public abstract partial class WinConditionBase
       for (int i = 0; i < _distanceMaps.Length; ++i)
       {
         _distanceMaps[i] = AStarManager.BuildPureDistanceMap(_goalHexes[i]);
-        yield return (object) null;
+        yield return null;
       }
       _isBuildingDistanceMaps = false;
     }
@@ -300,7 +300,7 @@ public abstract partial class WinConditionBase
   /// </summary>
   protected static bool ContainsUnitWithPlayerId(HexController hex, int id)
   {
-    if (hex == (HexController) null || hex.Data.IsEmpty)
+    if (hex == null || hex.Data.IsEmpty)
       return false;
     UnitController currentUnit = hex.Data.CurrentUnit;
     return currentUnit.UnitData.PlayerID == id && !currentUnit.UnitData.IsDead;
@@ -316,7 +316,7 @@ public abstract partial class WinConditionBase
     if (_goalHexes != null)
       _goalHexes.Clear();
     _goalHexes = FindGoalHexes();
-    if (GameController.Instance.CurrentPlayer == (PlayerController) null || !GameController.Instance.CurrentPlayer.IsAI || _isBuildingDistanceMaps || _distanceMaps != null && !NeedToUpdateDistanceMaps())
+    if (GameController.Instance.CurrentPlayer == null || !GameController.Instance.CurrentPlayer.IsAI || _isBuildingDistanceMaps || _distanceMaps != null && !NeedToUpdateDistanceMaps())
       return;
     PersistentGameObject.Instance.StartCoroutine(CoroutineInitializeDistanceMaps());
   }
@@ -355,19 +355,19 @@ public abstract partial class WinConditionBase
       if (!reachableHex.CanUnitOccupy(unitToOrder))
       {
         DebugBehaviour.LogWarning("Non-Empty hex flagged as enterable!");
-        DebugBehaviour.Log((object) reachableHex);
-        DebugBehaviour.Log((object) reachableHex.Data.CurrentUnit);
-        DebugBehaviour.Log((object) unitToOrder);
+        DebugBehaviour.Log(reachableHex);
+        DebugBehaviour.Log(reachableHex.Data.CurrentUnit);
+        DebugBehaviour.Log(unitToOrder);
       }
       else
       {
         int numTargets = 0;
-        float score1 = AIBaseLogic.GetHexScoreForUnit(unitToOrder, reachableHex, out numTargets);
+        float positionScore = AIBaseLogic.GetHexScoreForUnit(unitToOrder, reachableHex, out numTargets);
         // Adds 0.1 for each turn the unit went without an order, so idle units move sooner (3 idle
         // turns add 0.3).
-        float score2 = 0.1f * (float) unitToOrder.TurnsWithoutOrder;
-        float num = hexScore + score1 + score2;
-        scoringCallback(num, reachableHex, numTargets);
+        float idleBonus = 0.1f * (float) unitToOrder.TurnsWithoutOrder;
+        float totalScore = hexScore + positionScore + idleBonus;
+        scoringCallback(totalScore, reachableHex, numTargets);
       }
     }
   }
@@ -379,17 +379,17 @@ public abstract partial class WinConditionBase
     ICollection<HexController> searchSpace,
     int playerId)
   {
-    List<UnitController> unitControllerList = (List<UnitController>) null;
-    foreach (HexController hex in (IEnumerable<HexController>) searchSpace)
+    List<UnitController> units = null;
+    foreach (HexController hex in searchSpace)
     {
       if (ContainsUnitWithPlayerId(hex, playerId))
       {
-        if (unitControllerList == null)
-          unitControllerList = new List<UnitController>();
-        unitControllerList.Add(hex.Data.CurrentUnit);
+        if (units == null)
+          units = new List<UnitController>();
+        units.Add(hex.Data.CurrentUnit);
       }
     }
-    return (IList<UnitController>) unitControllerList;
+    return units;
   }
 
   /// <summary>
@@ -398,15 +398,15 @@ public abstract partial class WinConditionBase
   /// </summary>
   protected float GetGoalWeightedHexScore(HexController hex, int goalScore)
   {
-    float num = 0.0f;
+    float weight = 0.0f;
     if (IsGoalHex(hex))
     {
-      num = (float) (_player.Data.Score + 1) / (float) goalScore * 3f;
+      weight = (float) (_player.Data.Score + 1) / (float) goalScore * 3f;
       if (hex.Data.IsEmpty)
-        num *= 2f;
-      num = Mathf.Exp(num);
+        weight *= 2f;
+      weight = Mathf.Exp(weight);
     }
-    return num * 10f;
+    return weight * 10f;
   }
 
   protected static int BitShiftPlayerId(int playerId) => 1 << playerId;
@@ -414,7 +414,7 @@ public abstract partial class WinConditionBase
   protected static IEnumerator CoroutineActivateSpecialUnit(
     UnitController unitToActivate)
   {
-    if (!((UnityEngine.Object) unitToActivate == (UnityEngine.Object) null))
+    if (!(unitToActivate == null))
     {
       unitToActivate.ActivateUnit();
       yield return PersistentGameObject.Instance.StartCoroutine(AICommandPhaseLogic.CoroutineRemoveStatusEffects(unitToActivate));
@@ -425,30 +425,30 @@ public abstract partial class WinConditionBase
     UnitController npcToMove,
     HexController hexToMoveTo)
   {
-    if (!(npcToMove == (UnityEngine.Object) null))
+    if (!(npcToMove == null))
     {
       HashSet<HexController> potentialMoves = MovementLogic.GetPotentialMoveHexesForUnit(npcToMove, npcToMove.CurrentHex, npcToMove.GetMovementValue());
       if (potentialMoves == null || potentialMoves.Count == 0)
       {
-        DebugBehaviour.LogWarning("Unable to find potential moves for " + (object) npcToMove);
+        DebugBehaviour.LogWarning("Unable to find potential moves for " + npcToMove);
       }
       else
       {
         // With no valid target hex, the AI picks the best order for this one unit and moves it to
         // that order's hex.
-        if (hexToMoveTo == (UnityEngine.Object) null || !potentialMoves.Contains(hexToMoveTo))
+        if (hexToMoveTo == null || !potentialMoves.Contains(hexToMoveTo))
         {
           PersistentGameObject persistent = PersistentGameObject.Instance;
           List<UnitController> activateableUnits = new List<UnitController>();
           activateableUnits.Add(npcToMove);
-          yield return persistent.StartCoroutine(CoroutineGetBestUnit((IEnumerable<UnitController>) activateableUnits, (LoreCardBase) null, (Action<AIOrders.UnitOrderAI>) (order =>
+          yield return persistent.StartCoroutine(CoroutineGetBestUnit(activateableUnits, null, (Action<AIOrders.UnitOrderAI>) (order =>
           {
             if (order == null)
               return;
             hexToMoveTo = order.HexToMoveTo;
           })));
         }
-        if (hexToMoveTo == (UnityEngine.Object) null)
+        if (hexToMoveTo == null)
         {
           DebugBehaviour.LogWarning("No hex to move to");
         }
@@ -463,9 +463,9 @@ public abstract partial class WinConditionBase
           {
             yield return PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineAnimateFocusWorldPositionTo(npcToMove.transform.position, 0.7f));
             // The move and camera tracking run together; only the move is awaited.
-            Coroutine moveEnumerator = PersistentGameObject.Instance.StartCoroutine(npcToMove.CoroutineMoveUnit(pathToDesiredHex));
+            Coroutine moveCoroutine = PersistentGameObject.Instance.StartCoroutine(npcToMove.CoroutineMoveUnit(pathToDesiredHex));
             PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineTrackUnit(npcToMove));
-            yield return (object) moveEnumerator;
+            yield return moveCoroutine;
           }
         }
       }
@@ -476,10 +476,10 @@ public abstract partial class WinConditionBase
 
   protected T GetOpponentWC<T>() where T : WinConditionBase
   {
-    T winConditionForPlayerId = GameController.Instance.CurrentMission.GetWinConditionForPlayerID(_opponent.Data.ID) as T;
-    if ((object) winConditionForPlayerId == null)
+    T opponentWinCondition = GameController.Instance.CurrentMission.GetWinConditionForPlayerID(_opponent.Data.ID) as T;
+    if ((object) opponentWinCondition == null)
       DebugBehaviour.LogWarning("Opponent does not have the request win condition!");
-    return winConditionForPlayerId;
+    return opponentWinCondition;
   }
 
   /// <summary>
@@ -491,7 +491,7 @@ public abstract partial class WinConditionBase
     pointGoal = defaultValue;
     if (element == null)
       return;
-    if (!FENVIBEXTools.TryParseInt(element.Element((XName) "PointGoal"), out pointGoal, defaultValue))
+    if (!FENVIBEXTools.TryParseInt(element.Element("PointGoal"), out pointGoal, defaultValue))
       DebugBehaviour.LogError("Unable to parse PointGoal");
   }
 }

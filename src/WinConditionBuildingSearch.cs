@@ -24,13 +24,13 @@ public class WinConditionBuildingSearch : WinConditionBase
     PlayerController player,
     PlayerController opponent)
   {
-    _potentialBuildings = HexBoard.GetHexes((HexBoard.HexFilterFunc) (hex => (UnityEngine.Object) hex != (UnityEngine.Object) null && hex.HasComponent<TerrainBuilding>()));
+    _potentialBuildings = HexBoard.GetHexes(hex => hex != null && hex.HasComponent<TerrainBuilding>());
     _targetBuildings = new List<HexController>();
     // The goal is capped at the building count so SelectRandomBuildings never runs out of
     // buildings to choose from.
     if (_pointGoal > _potentialBuildings.Count)
     {
-      DebugBehaviour.LogWarning("WinConditionBuildingSearch - We found " + (object) _potentialBuildings.Count + " buildings but have a " + (object) _pointGoal + " point goal from the XML. Setting min value");
+      DebugBehaviour.LogWarning("WinConditionBuildingSearch - We found " + _potentialBuildings.Count + " buildings but have a " + _pointGoal + " point goal from the XML. Setting min value");
       _pointGoal = _potentialBuildings.Count;
     }
     _scoreboardData.NumPips = _pointGoal;
@@ -46,11 +46,11 @@ public class WinConditionBuildingSearch : WinConditionBase
   /// <summary>
   /// Copied so removing a searched building does not change the goal list.
   /// </summary>
-  protected override IList<HexController> FindGoalHexes() => (IList<HexController>) new List<HexController>((IEnumerable<HexController>) _potentialBuildings);
+  protected override IList<HexController> FindGoalHexes() => new List<HexController>(_potentialBuildings);
 
   public override IEnumerator CoroutineScoreTurn()
   {
-    List<HexController> occupiedPotentialBuildings = (List<HexController>) null;
+    List<HexController> occupiedPotentialBuildings = null;
     // Occupants are gathered first because the second loop removes entries from
     // _potentialBuildings.
     foreach (HexController hex in _potentialBuildings)
@@ -70,18 +70,18 @@ public class WinConditionBuildingSearch : WinConditionBase
       // Any searched building is reported as captured; only target buildings add a point.
       if (_targetBuildings.Contains(searchedBuilding))
       {
-        if ((UnityEngine.Object) tentHex != (UnityEngine.Object) null)
+        if (tentHex != null)
           tentHex.CaptureHex(true);
         ++_player.Data.Score;
         GameUIManager.Instance.UpdateScoreForPlayer(_player);
       }
-      else if ((UnityEngine.Object) tentHex != (UnityEngine.Object) null)
+      else if (tentHex != null)
         tentHex.CaptureHex(false);
       // Removed so a building is searched and scored only once.
       _potentialBuildings.Remove(searchedBuilding);
-      yield return (object) new WaitForSeconds(1f);
+      yield return new WaitForSeconds(1f);
     }
-    yield return (object) new WaitForSeconds(1.5f);
+    yield return new WaitForSeconds(1.5f);
   }
 
   /// <summary>
@@ -92,9 +92,9 @@ public class WinConditionBuildingSearch : WinConditionBase
   {
     for (int index = 0; index < _pointGoal; ++index)
     {
-      HexController elementFenvibex = _potentialBuildings.GetRandomElementFENVIBEX<HexController>();
-      _targetBuildings.Add(elementFenvibex);
-      _potentialBuildings.Remove(elementFenvibex);
+      HexController chosenBuilding = _potentialBuildings.GetRandomElementFENVIBEX<HexController>();
+      _targetBuildings.Add(chosenBuilding);
+      _potentialBuildings.Remove(chosenBuilding);
     }
     foreach (HexController targetBuilding in _targetBuildings)
       _potentialBuildings.Add(targetBuilding);

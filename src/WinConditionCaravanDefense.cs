@@ -22,8 +22,8 @@ public class WinConditionCaravanDefense : WinConditionBase
     _caravanUnit = CreateCaravan(_caravanPath[0], player.Data.ID);
     if (_scoreboardData != null)
       _scoreboardData.NumPips = _caravanUnit.UnitData.MaxHP;
-    _caravanUnit.UnitHealthChanged += new System.Action<UnitController>(OnCaravanHealthChanged);
-    _caravanUnit.UnitWillBeDestroyed += new System.Action<UnitController>(OnCaravanWillBeDestroyed);
+    _caravanUnit.UnitHealthChanged += OnCaravanHealthChanged;
+    _caravanUnit.UnitWillBeDestroyed += OnCaravanWillBeDestroyed;
     // Called once so the score matches the caravan's starting HP.
     OnCaravanHealthChanged(_caravanUnit);
   }
@@ -46,9 +46,9 @@ public class WinConditionCaravanDefense : WinConditionBase
   protected override IList<HexController> FindGoalHexes()
   {
     List<HexController> goalHexes = new List<HexController>();
-    if ((UnityEngine.Object) _caravanUnit != (UnityEngine.Object) null)
+    if (_caravanUnit != null)
       goalHexes.Add(_caravanUnit.CurrentHex);
-    return (IList<HexController>) goalHexes;
+    return goalHexes;
   }
 
   /// <summary>
@@ -59,12 +59,12 @@ public class WinConditionCaravanDefense : WinConditionBase
   public static List<HexController> CalculateCaravanPath(
     WinConditionCaravanDefense.CaravanPathSorter pathSorter)
   {
-    HashSet<HexController> hexes = HexBoard.GetHexes((HexBoard.HexFilterFunc) (hex => (UnityEngine.Object) hex != (UnityEngine.Object) null && hex.HasComponent<MissionHexCaravan>()));
+    HashSet<HexController> hexes = HexBoard.GetHexes(hex => hex != null && hex.HasComponent<MissionHexCaravan>());
     if (hexes == null || hexes.Count == 0)
-      return (List<HexController>) null;
-    List<HexController> hexControllerList = new List<HexController>((IEnumerable<HexController>) hexes);
-    hexControllerList.Sort((IComparer<HexController>) pathSorter);
-    return hexControllerList;
+      return null;
+    List<HexController> pathHexes = new List<HexController>(hexes);
+    pathHexes.Sort(pathSorter);
+    return pathHexes;
   }
 
   private void OnCaravanHealthChanged(UnitController caravan)
@@ -78,8 +78,8 @@ public class WinConditionCaravanDefense : WinConditionBase
   /// </summary>
   private void OnCaravanWillBeDestroyed(UnitController caravan)
   {
-    _caravanUnit.UnitHealthChanged -= new System.Action<UnitController>(OnCaravanHealthChanged);
-    _caravanUnit.UnitWillBeDestroyed -= new System.Action<UnitController>(OnCaravanWillBeDestroyed);
+    _caravanUnit.UnitHealthChanged -= OnCaravanHealthChanged;
+    _caravanUnit.UnitWillBeDestroyed -= OnCaravanWillBeDestroyed;
   }
 
   /// <summary>

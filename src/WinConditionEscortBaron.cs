@@ -29,17 +29,17 @@ public class WinConditionEscortBaron : WinConditionAssassinationDefend
 			_baron.UnitData.CombatValue = 2;
 			_baron.UnitData.CurrentHP = 6;
 			_baron.UnitData.MaxHP = 6;
-			UnitAbilityPursue component = _baron.GetComponent<UnitAbilityPursue>();
-			if (component != null)
+			UnitAbilityPursue pursueAbility = _baron.GetComponent<UnitAbilityPursue>();
+			if (pursueAbility != null)
 			{
 				// Removing pursue and immovable abilities lets the baron be moved freely as an
 				// escorted unit instead of acting on its own.
-				UnityEngine.Object.Destroy(component);
+				UnityEngine.Object.Destroy(pursueAbility);
 			}
-			UnitAbilityImmovable component2 = _baron.GetComponent<UnitAbilityImmovable>();
-			if (component2 != null)
+			UnitAbilityImmovable immovableAbility = _baron.GetComponent<UnitAbilityImmovable>();
+			if (immovableAbility != null)
 			{
-				UnityEngine.Object.Destroy(component2);
+				UnityEngine.Object.Destroy(immovableAbility);
 			}
 			_baron.UnitView.SetHealthPips(false);
 		}
@@ -102,10 +102,10 @@ public class WinConditionEscortBaron : WinConditionAssassinationDefend
 	{
 		// Only a living baron counts; if none exists, _baron stays null and the escort can never
 		// reach the goal.
-		IEnumerable<UnitController> enumerable = UnitManager.FindUnits((UnitController unit) => unit != null && !unit.UnitData.IsDead && unit.UnitData.UnitID == UnitData.UnitType.Daqan_Baron);
-		if (enumerable != null)
+		IEnumerable<UnitController> barons = UnitManager.FindUnits((UnitController unit) => unit != null && !unit.UnitData.IsDead && unit.UnitData.UnitID == UnitData.UnitType.Daqan_Baron);
+		if (barons != null)
 		{
-			_baron = enumerable.FirstOrDefault();
+			_baron = barons.FirstOrDefault();
 		}
 	}
 

@@ -17,43 +17,43 @@ public class WinConditionFarmlandsDefense : WinConditionBase
 	public override void InitializeWinCondition(PlayerController player, PlayerController opponent)
 	{
 		base.InitializeWinCondition(player, opponent);
-		List<UnitController> list = new List<UnitController>();
-		IEnumerable<UnitController> enumerable = UnitManager.FindUnits((UnitController unit) => unit != null && (unit.UnitData.UnitID == UnitData.UnitType.Daqan_Livestock_Pig || unit.UnitData.UnitID == UnitData.UnitType.Daqan_Livestock_Sheep));
-		if (enumerable != null)
+		List<UnitController> livestock = new List<UnitController>();
+		IEnumerable<UnitController> foundLivestock = UnitManager.FindUnits((UnitController unit) => unit != null && (unit.UnitData.UnitID == UnitData.UnitType.Daqan_Livestock_Pig || unit.UnitData.UnitID == UnitData.UnitType.Daqan_Livestock_Sheep));
+		if (foundLivestock != null)
 		{
-			list.AddRangeSafe(enumerable);
+			livestock.AddRangeSafe(foundLivestock);
 		}
-		if (list != null)
+		if (livestock != null)
 		{
-			foreach (UnitController item in list)
+			foreach (UnitController animal in livestock)
 			{
 				// Each livestock unit is tagged for protection and activated so that it can be
 				// found as a goal and can wander.
-				item.gameObject.AddComponent<MissionUnitProtect>();
-				item.gameObject.SetActive(true);
+				animal.gameObject.AddComponent<MissionUnitProtect>();
+				animal.gameObject.SetActive(true);
 			}
 		}
-		NPCWanderController.Instance.AddWanderNPCs(list);
+		NPCWanderController.Instance.AddWanderNPCs(livestock);
 		// Score is credited against the opponent's player id.
 		_bitShiftedPlayerIdToScoreOn = BitShiftPlayerId(_opponent.Data.ID);
 	}
 
 	protected override IList<HexController> FindGoalHexes()
 	{
-		List<HexController> list = new List<HexController>();
-		if (list != null)
+		List<HexController> goalHexes = new List<HexController>();
+		if (goalHexes != null)
 		{
-			IEnumerable<UnitController> enumerable = UnitManager.FindUnits((UnitController unit) => unit != null && !unit.UnitData.IsDead && unit.HasComponent<MissionUnitProtect>());
-			if (enumerable != null)
+			IEnumerable<UnitController> protectedUnits = UnitManager.FindUnits((UnitController unit) => unit != null && !unit.UnitData.IsDead && unit.HasComponent<MissionUnitProtect>());
+			if (protectedUnits != null)
 			{
-				foreach (UnitController item in enumerable)
+				foreach (UnitController protectedUnit in protectedUnits)
 				{
 					// AddUniqueItem keeps a hex shared by two animals from being counted twice.
-					list.AddUniqueItem(item.CurrentHex);
+					goalHexes.AddUniqueItem(protectedUnit.CurrentHex);
 				}
 			}
 		}
-		return list;
+		return goalHexes;
 	}
 
 	protected override bool ExceededRoundLimit()

@@ -21,7 +21,7 @@ public class WinConditionHexRushDefense : WinConditionDeathmatch
 
 	protected override IList<HexController> FindGoalHexes()
 	{
-		List<HexController> list = null;
+		List<HexController> goalHexes = null;
 		foreach (HexController fireHex in _fireHexes)
 		{
 			// Only unlit fire hexes that hold an opponent unit become goals for interception.
@@ -29,20 +29,20 @@ public class WinConditionHexRushDefense : WinConditionDeathmatch
 			{
 				continue;
 			}
-			MissionHexRush component = fireHex.GetComponent<MissionHexRush>();
-			if (!(component != null) || component.IsLit)
+			MissionHexRush rushMod = fireHex.GetComponent<MissionHexRush>();
+			if (rushMod == null || rushMod.IsLit)
 			{
 				continue;
 			}
-			if (list == null)
+			if (goalHexes == null)
 			{
-				list = new List<HexController>();
+				goalHexes = new List<HexController>();
 			}
-			list.Add(fireHex);
+			goalHexes.Add(fireHex);
 		}
-		if (list != null)
+		if (goalHexes != null)
 		{
-			return list;
+			return goalHexes;
 		}
 		// When no such hex exists, the rule falls back to the deathmatch goal hexes.
 		return base.FindGoalHexes();

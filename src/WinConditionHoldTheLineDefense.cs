@@ -41,16 +41,15 @@ public class WinConditionHoldTheLineDefense : WinConditionDeathmatch
 		// of the deathmatch goals.
 		if (HasUnitsInEndZone(_opponent.Data.ID))
 		{
-			List<HexController> list = new List<HexController>();
+			List<HexController> goalHexes = new List<HexController>();
 			IEnumerable<UnitController> allUnits = _opponent.GetAllUnits();
 			if (allUnits != null)
 			{
-				list.AddRangeSafe(from unit in allUnits
+				goalHexes.AddRangeSafe(from unit in allUnits
 					where !unit.UnitData.IsDead && _endZoneHexes.Contains(unit.CurrentHex)
-					select unit into unit
 					select unit.CurrentHex);
 			}
-			return list;
+			return goalHexes;
 		}
 		return base.FindGoalHexes();
 	}

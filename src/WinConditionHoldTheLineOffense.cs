@@ -42,23 +42,23 @@ public class WinConditionHoldTheLineOffense : WinConditionDeathmatch
 
 	public override float GetHexWeight(HexController hex)
 	{
-		float num = 0f;
+		float weight = 0f;
 		if (CanWinByCrossing())
 		{
 			if (IsGoalHex(hex))
 			{
 				// Goal hexes closer to the opponent's edge weigh more; the +1 keeps the divisor
 				// from being zero.
-				int num2 = HexHelper.DistanceToPlayerEdge(hex, _opponent.Data.ID) + 1;
-				num = 1f / (float)num2;
+				int edgeDistance = HexHelper.DistanceToPlayerEdge(hex, _opponent.Data.ID) + 1;
+				weight = 1f / edgeDistance;
 				// The bonus grows as the score rises; Min caps the divisor at 1, so with a goal of
 				// 4 a score of 3 or more adds 4.
-				num += (float)_pointGoal / (float)(_pointGoal - Mathf.Min(_player.Data.Score, _pointGoal - 1));
+				weight += (float)_pointGoal / (_pointGoal - Mathf.Min(_player.Data.Score, _pointGoal - 1));
 				if (hex.Data.IsEmpty)
 				{
 					// Empty end-zone hexes are preferred four to one because a unit can step into
 					// them.
-					num *= 4f;
+					weight *= 4f;
 				}
 			}
 		}
@@ -66,9 +66,9 @@ public class WinConditionHoldTheLineOffense : WinConditionDeathmatch
 		{
 			// Spread evenly over the opponent's units; an opponent with zero units would divide by
 			// zero.
-			num = 10f / (float)_opponent.UnitCount;
+			weight = 10f / _opponent.UnitCount;
 		}
-		return num * 10f;
+		return weight * 10f;
 	}
 
 	public override IEnumerator CoroutineScoreTurn()
@@ -93,9 +93,9 @@ public class WinConditionHoldTheLineOffense : WinConditionDeathmatch
 				unitPositions.Add(unitsInZone[i].transform.position);
 			}
 			yield return PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineFrameBattlefield(unitPositions, 0.5f));
-			foreach (UnitController item in unitsInZone)
+			foreach (UnitController unit in unitsInZone)
 			{
-				EffectFactory.Create(EffectType.VPGained, item.transform.position);
+				EffectFactory.Create(EffectType.VPGained, unit.transform.position);
 			}
 			AudioController.Play(SoundHookID.Mission_CaravanVP);
 		}
