@@ -43,12 +43,12 @@ public class LoreCardAssault : LoreCardBase,
 			// Two modifiers per unit: the hit symbol is tied to the Damage timing, the morale
 			// symbol to the Invalid timing; both go into _addedMods so RemoveAllLoreCardEffects
 			// can take them off together.
-			ModifierCombatAddDieSymbol mod = ModifierCombatAddDieSymbol.Create(t as IModifierTarget, DieResult.Hit, 
+			ModifierCombatAddDieSymbol mod = ModifierCombatAddDieSymbol.Create(t, DieResult.Hit, 
 			                                                                   ModifierCombatType.WhenAttacker, ModifierTiming.Damage, this);
 			mod.EffectBG = EffectType.PipLoreBG;
 			_addedMods.Add(mod);
 
-			mod = ModifierCombatAddDieSymbol.Create(t as IModifierTarget, DieResult.Morale, 
+			mod = ModifierCombatAddDieSymbol.Create(t, DieResult.Morale, 
 			                                        ModifierCombatType.WhenAttacker, ModifierTiming.Invalid, this);
 			mod.EffectBG = EffectType.PipLoreBG;
 			_addedMods.Add(mod);

@@ -261,9 +261,8 @@ public abstract class LoreCardBase
         {
             var mod = cancelCardMods.First();
 
-            ModifierPlayerCancelLorePower cancelMod = mod as ModifierPlayerCancelLorePower;
             PersistentGameObject.Instance.StartCoroutine(CoroutineRevealHiddenDefensiveCard(GameController.Instance.GetNextPlayer(), mod.Source as LoreCardBase ));
-            PersistentGameObject.Instance.StartCoroutine(cancelMod.CoroutinePerform());
+            PersistentGameObject.Instance.StartCoroutine(mod.CoroutinePerform());
 
             // Undoes the once-per-turn flag that PayLore set, so the cancelled defensive play does
             // not use up the turn's slot.
@@ -608,7 +607,7 @@ public abstract class LoreCardBase
             GameUIEnemyArea enemyUI = GameUIManager.Instance.EnemyArea;
             GameUIManager.Instance.NotificationArea.LoreNotification.Show(this, Localization.Get("UI_GameNotification_EnemyLoreCard"), castingPlayer.IsLocalPlayer, castingPlayer.Data.Faction, true);
         
-            ModifierPlayerCancelLorePower firstCancel = cancelModifiers.First() as ModifierPlayerCancelLorePower;
+            ModifierPlayerCancelLorePower firstCancel = cancelModifiers.First();
             // Waits for the cancel to finish before the hidden lore is cleared and the card
             // completes.
             yield return PersistentGameObject.Instance.StartCoroutine(firstCancel.CoroutinePerform());

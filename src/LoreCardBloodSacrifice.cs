@@ -59,7 +59,7 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 	public float CalculateBestScore()
 	{
 		List<UnitController> unitsToHurt = new List<UnitController>();
-		List<UnitController> unitsToHeal = new List<UnitController>();
+		List<UnitController> fullHealthUnits = new List<UnitController>();
 		HashSet<UnitController> currentPlayerUnits = GameController.Instance.CurrentPlayer.GetAllUnits();
 		if (currentPlayerUnits == null)
         {
@@ -78,11 +78,11 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 				}
 				if (playerUnit.UnitData.CurrentHP == playerUnit.UnitData.MaxHP)
 				{
-					unitsToHeal.Add(playerUnit);
+					fullHealthUnits.Add(playerUnit);
 				}
 			}
 		}
-		if (unitsToHurt.Count == 0 || unitsToHeal.Count == currentPlayerUnits.Count)
+		if (unitsToHurt.Count == 0 || fullHealthUnits.Count == currentPlayerUnits.Count)
 		{
 			return -1f;
 		}
@@ -93,7 +93,7 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 			select unit;
 		// Except removes full-health units, leaving only damaged ones that the heal can help.
 		// Highest hex score comes first.
-		IEnumerable<UnitController> unitsToHealEnum = from unit in currentPlayerUnits.Except(unitsToHeal)
+		IEnumerable<UnitController> unitsToHealEnum = from unit in currentPlayerUnits.Except(fullHealthUnits)
 			orderby AIBaseLogic.GetHexScoreForUnit(unit) descending
 			select unit;
 		UnitController potentialUnitToHurt = unitsToEvaluate.FirstOrDefault();
@@ -264,10 +264,7 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 	{
 		yield return PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineAnimateFocusWorldPositionTo(unitToHurt.transform.position, 0.85f));
 		AudioController.Play(SoundHookID.LorePower_Uthuk_BloodSacrificeHit);
-		EffectBillboardText fx = EffectFactory.Create(EffectType.BloodSacrificeDamage, unitToHurt.transform.position) as EffectBillboardText;
-		if (fx != null)
-		{
-		}
+		EffectFactory.Create(EffectType.BloodSacrificeDamage, unitToHurt.transform.position);
 		// -1 is the damage value passed to CoroutineApplyDamageOutOfCombat. The 1.5 s wait lets
 		// its animation play instead of waiting for it.
 		PersistentGameObject.Instance.StartCoroutine(unitToHurt.CoroutineApplyDamageOutOfCombat(-1));
@@ -278,10 +275,7 @@ public class LoreCardBloodSacrifice : LoreCardBase, ILoreTarget<UnitController>,
 	{
 		yield return PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineAnimateFocusWorldPositionTo(unitToHeal.transform.position, 0.85f));
 		AudioController.Play(SoundHookID.LorePower_Uthuk_BloodSacrificeHeal);
-		EffectBillboardText fx = EffectFactory.Create(EffectType.BloodSacrificeHeal, unitToHeal.transform.position) as EffectBillboardText;
-		if (fx != null)
-		{
-		}
+		EffectFactory.Create(EffectType.BloodSacrificeHeal, unitToHeal.transform.position);
 		PersistentGameObject.Instance.StartCoroutine(unitToHeal.CoroutineHealUnit(1, true));
 		yield return new WaitForSeconds(1.5f);
 	}

@@ -127,7 +127,7 @@ public class LoreCardChaosOfBattle : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer
         {
             // Runs even if the card was never played; unsubscribing a handler that was not added
             // is harmless in C#.
-            GameController.Instance.PlayerTurnBegin -= OnPlayerTurnEnd;
+            GameController.Instance.PlayerTurnBegin -= OnPlayerTurnBegin;
         }
     }
 
@@ -143,12 +143,12 @@ public class LoreCardChaosOfBattle : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer
 
         // The effect lasts until the caster's next turn begins, so the opponent's whole turn in
         // between is covered.
-        GameController.Instance.PlayerTurnBegin += OnPlayerTurnEnd;
+        GameController.Instance.PlayerTurnBegin += OnPlayerTurnBegin;
 
         CardComplete();
     }
 
-    private void OnPlayerTurnEnd(PlayerController startPlayer)
+    private void OnPlayerTurnBegin(PlayerController startPlayer)
     {
         // Turn starts by other players, including the affected opponent, leave the effect in
         // place.
@@ -166,7 +166,7 @@ public class LoreCardChaosOfBattle : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer
             GameUIManager.Instance.EnemyArea.SetLoreQty(_castingPlayer.Data.LoreCount);
         }
 
-        GameController.Instance.PlayerTurnBegin -= OnPlayerTurnEnd;
+        GameController.Instance.PlayerTurnBegin -= OnPlayerTurnBegin;
         RemoveAllLoreCardEffects();
     }
 

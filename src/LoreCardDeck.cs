@@ -37,7 +37,7 @@ public class LoreCardDeck : MonoBehaviour {
     public LoreCardBase DrawLoreCard()
     {
         // Every drawn card is reset, so state from an earlier play never carries into a new one.
-        LoreCardBase card = deck.DrawCard() as LoreCardBase;
+        LoreCardBase card = deck.DrawCard();
 
         if (card != null)
             card.ResetCard();

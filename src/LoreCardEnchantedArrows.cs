@@ -93,11 +93,11 @@ public class LoreCardEnchantedArrows : LoreCardBase,
 		}
 
 		// must have ranged units to target
-		PlayerController localPlayer = GameController.Instance.CurrentPlayer;
-		HashSet<UnitController> localUnits = localPlayer.GetActivatedUnits();
-		if (localUnits != null)
+		PlayerController currentPlayer = GameController.Instance.CurrentPlayer;
+		HashSet<UnitController> activatedUnits = currentPlayer.GetActivatedUnits();
+		if (activatedUnits != null)
 		{
-			foreach(var unit in localUnits)
+			foreach(var unit in activatedUnits)
 			{
 				if (unit.CanAttack() && CanBePlayedOnUnit(unit))
 				{
@@ -214,14 +214,13 @@ public class LoreCardEnchantedArrows : LoreCardBase,
 			yield return PersistentGameObject.Instance.StartCoroutine(CameraController.Instance.CoroutineFrameBattlefield(targetPositions, 3f));
 
 			// play effect and apply to each unit
-			EffectBillboardText newFx = null;
 			foreach (UnitController unitToCheck in allValidUnits)
 			{
 				// play sound
 				AudioController.Play(SoundHookID.LorePower_Daqan_EnchantedArrows);
 	
 				// overlay FX
-				newFx = EffectFactory.Create(EffectType.EnchantedArrow, unitToCheck.transform.position) as EffectBillboardText;
+				EffectFactory.Create(EffectType.EnchantedArrow, unitToCheck.transform.position);
 				
 				AddVisualsToTarget(unitToCheck);
 			}

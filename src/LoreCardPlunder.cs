@@ -122,13 +122,13 @@ public class LoreCardPlunder : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer, ILor
 		}
 		else
 		{
-			EffectBase arrowFx = EffectFactory.Create(EffectType.Plunder, GameUIManager.Instance.LoreArea.LblLoreQty.transform.position);
-			RenderQueueModifier effectModifier = arrowFx.gameObject.GetComponent<RenderQueueModifier>();
+			EffectBase plunderFx = EffectFactory.Create(EffectType.Plunder, GameUIManager.Instance.LoreArea.LblLoreQty.transform.position);
+			RenderQueueModifier effectModifier = plunderFx.gameObject.GetComponent<RenderQueueModifier>();
 			effectModifier.Target = GameUIManager.Instance.LoreArea.LblLoreQty;
 			
 			// Rotated so the effect faces the UI camera.
 			Vector3 eulerAngles = new Vector3(-90.0f, 0.0f, 0.0f);
-			arrowFx.transform.eulerAngles = eulerAngles;
+			plunderFx.transform.eulerAngles = eulerAngles;
 
 			GameUIManager.Instance.LoreArea.SetLoreQty(GameController.Instance.CurrentPlayer.Data.LoreCount);
 		}

@@ -80,12 +80,12 @@ public class LoreCardPortal : LoreCardSelectUnitBase, ILorePredetermine, IModifi
         if (!(GameController.Instance.CurrentPhase is PhaseMove) || (GameController.Instance.CurrentPhase is PhaseMobility))
             return false;
 
-        // Despite the name, these are the current player's activated units; one that can still
-        // move is enough to allow the card.
-        var unitsThatCanRetreat = GameController.Instance.CurrentPlayer.GetActivatedUnits();
-        if (unitsThatCanRetreat != null)
+        // One of the current player's activated units that can still move is enough to allow the
+        // card.
+        var activatedUnits = GameController.Instance.CurrentPlayer.GetActivatedUnits();
+        if (activatedUnits != null)
         {
-            foreach (var unit in unitsThatCanRetreat)
+            foreach (var unit in activatedUnits)
             {
                 if (CanBePlayedOnUnit(unit))
                     return true;
@@ -99,13 +99,12 @@ public class LoreCardPortal : LoreCardSelectUnitBase, ILorePredetermine, IModifi
     protected override IEnumerator CoroutinePerformLoreCardOnSelection(List<UnitController> units)
     {
         AudioController.Play(SoundHookID.LorePower_Daqan_PortalUnitSelect);
-        EffectBillboardText newFx = null;
 
         var movePhase = GameController.Instance.CurrentPhase as PhaseMove;
 
         foreach (var toModify in units)
         {
-            newFx = EffectFactory.Create(EffectType.LoreEffectBlue, toModify.transform.position) as EffectBillboardText;
+            EffectFactory.Create(EffectType.LoreEffectBlue, toModify.transform.position);
 
             AddVisualsToTarget(toModify);
             // Remove from the order

@@ -54,7 +54,7 @@ public class LoreCardRuneBlade : LoreCardSelectUnitBase, ILorePredetermine, IMod
 
         GameUIManager.Instance.CombatArea.AddContinuousPipEffectToDice(affectedDice, EffectType.PipLoreBG);
 
-        var newFx = EffectFactory.Create(EffectType.LoreEffectBlue, combat.Attacker.transform.position) as EffectBillboardText;
+        EffectFactory.Create(EffectType.LoreEffectBlue, combat.Attacker.transform.position);
 
         _displayedCombat = combat;
 

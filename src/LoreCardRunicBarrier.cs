@@ -136,7 +136,7 @@ public class LoreCardRunicBarrier : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer,
         if (GameController.Instance != null)
         {
             // Unsubscribing here covers every way the card can end, not only the turn-begin path.
-            GameController.Instance.PlayerTurnBegin -= OnPlayerTurnEnd;
+            GameController.Instance.PlayerTurnBegin -= OnPlayerTurnBegin;
         }
 
         if (_castingPlayer != null && _castingPlayer.IsEnemyToLocalPlayer)
@@ -159,11 +159,11 @@ public class LoreCardRunicBarrier : LoreCardBase, ILoreAdhoc, ILoreTargetPlayer,
         // The target is always the next player, and the caster is remembered before anything else
         // so the turn check can use it.
         ApplyToTarget(GameController.Instance.GetNextPlayer());
-        GameController.Instance.PlayerTurnBegin += OnPlayerTurnEnd;
+        GameController.Instance.PlayerTurnBegin += OnPlayerTurnBegin;
         CardComplete(null);
     }
 
-    private void OnPlayerTurnEnd(PlayerController startPlayer)
+    private void OnPlayerTurnBegin(PlayerController startPlayer)
     {
         // I don't want the card to be reved if I'm Pass 'n play ing. Both of these will get called.
         if (startPlayer != _castingPlayer)
