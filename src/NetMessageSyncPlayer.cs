@@ -131,7 +131,7 @@ public class NetMessageSyncPlayer : NetMessageBase
             LogDeSync(string.Format("Player Id: {0}, Unit counts do not match. Ours: {1}, Theirs: {2}", playerId, ourUnits.Count, theirUnits[0]));
         }
 
-        bool success = false;
+        bool mismatchFound = false;
         UnitController ourUnit = null;
 
         uint curUID = 0;
@@ -152,37 +152,37 @@ public class NetMessageSyncPlayer : NetMessageBase
             ourUnit = ourUnits.FirstOrDefault(unit => unit.UID == curUID);
             if (ourUnit == null)
             {
-                success = true;
+                mismatchFound = true;
                 LogDeSync(string.Format("Player Id: {0}, Unable to find unit UID: {1}", playerId, curUID));
                 continue;
             }
 
             if (ourUnit.UnitData.UnitID != curUnitType)
             {
-                success = true;
+                mismatchFound = true;
                 LogDeSync(string.Format("Player Id: {0}, Unit Type does not match. Ours: {1}, Theirs: {2}", playerId, ourUnit.UnitData.UnitID, curUnitType));
             }
             if (ourUnit.UnitData.CurrentHP != curHealth)
             {
-                success = true;
+                mismatchFound = true;
                 LogDeSync(string.Format("Player Id: {0}, Unit Health does not match. Ours: {1}, Theirs: {2}", playerId, ourUnit.UnitData.CurrentHP, curHealth));
             }
             // Compares the hex object looked up from the sender's net index with ours.
             if (ourUnit.CurrentHex != curHex)
             {
-                success = true;
+                mismatchFound = true;
                 LogDeSync(string.Format("Player Id: {0}, Unit Current Hex does not match. Ours: {1}, Theirs: {2}", playerId, ourUnit.CurrentHex, curHex));
             }
         }
 
-        return !success;
+        return !mismatchFound;
     }
 
-    private static bool AuditLoreCount(int playerId, int ourScore, int theirScore)
+    private static bool AuditLoreCount(int playerId, int ourLoreCount, int theirLoreCount)
     {
-        if (ourScore != theirScore)
+        if (ourLoreCount != theirLoreCount)
         {
-            LogDeSync(string.Format("Player Id: {0}, Our Lore Count: {1}, Their Lore Count: {2}", playerId, ourScore, theirScore));
+            LogDeSync(string.Format("Player Id: {0}, Our Lore Count: {1}, Their Lore Count: {2}", playerId, ourLoreCount, theirLoreCount));
             return false;
         }
         return true;
@@ -215,17 +215,17 @@ public class NetMessageSyncPlayer : NetMessageBase
             return false;
         }
 
-        bool success = false;
+        bool mismatchFound = false;
         for (int i = 0; i < ourHand.Length; i++)
         {
             if (ourHand[i] != theirHand[i])
             {
-                success = true;
+                mismatchFound = true;
                 LogDeSync(string.Format("Player Id: {0}, Lore card at index {1} mismatch.  Ours: {2}, Theirs: {3}",
                                         playerId, i, ourHand[i], theirHand[i]));
             }
         }
-        return !success;
+        return !mismatchFound;
     }
 
     private static bool AuditRNG(int playerId, int ourRNG, int theirRNG)

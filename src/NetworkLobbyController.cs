@@ -15,7 +15,7 @@ public class NetworkLobbyController : NetworkLobbyControllerBase
     {
         base.Initialize();
 
-        int goldValue = PlayerPrefs.GetInt(kKeyGoldValue, 50);
+        int goldValue = PlayerPrefs.GetInt(kKeyGoldValue, kDefaultGold);
         SetNewGoldValue(goldValue);
         // The faction is stored as an int. Daqan is the default when nothing has been saved.
         Faction faction = (Faction)PlayerPrefs.GetInt(kKeyPlayerFaction, (int)Faction.Daqan);

@@ -608,7 +608,7 @@ public abstract class NetworkLobbyControllerBase : TNBehaviour
 	private void OnSlotFactionChanged(MenuUILobbySlot changedPlayer)
 	{
 		DebugBehaviour.Log("NetworkLobbyControllerBase.OnSlotFactionChanged()");
-		Faction newFaction = (Faction)(changedPlayer.Model.Faction == Faction.Daqan ? 1 : 0);
+		Faction newFaction = changedPlayer.Model.Faction == Faction.Daqan ? Faction.Uthuk : Faction.Daqan;
 
 		ChangePlayerFaction(changedPlayer, newFaction);
 	}

@@ -211,7 +211,7 @@ public class NetworkOnlineLobbyBrowser : NetworkLobbyBrowserBase
         {
             // Any status other than exactly "open" counts as playing. Each call appends, so
             // callers must clear both lists first.
-            if (l.data.Status == "open")
+            if (l.data.Status == NetworkChannelData.STATUS_OPEN)
             {
                 _openLobbies.Add(l);
             }
@@ -295,7 +295,7 @@ public class NetworkOnlineLobbyBrowser : NetworkLobbyBrowserBase
             Debug.Log("Matchmaking in progress button disabled.");
             return;
         }
-        string playerName = PlayerPrefs.GetString("Skirmish_PlayerName", "PlayerName");
+        string playerName = PlayerPrefs.GetString(NetworkLobbyControllerBase.kKeyPlayerName, "PlayerName");
         NetworkController.PlayerName = playerName;
         UnregisterLobbyChange();
         _lobbyType = NetworkLobbyControllerBase.NetworkLobbyType.Host;
@@ -333,7 +333,7 @@ public class NetworkOnlineLobbyBrowser : NetworkLobbyBrowserBase
         }
         UnregisterLobbyChange();
         StartCoroutine(CoroutineShowConnectingDialog());
-        string defaultName = PlayerPrefs.GetString("Skirmish_PlayerName", "PlayerName");
+        string defaultName = PlayerPrefs.GetString(NetworkLobbyControllerBase.kKeyPlayerName, "PlayerName");
         // The matchmaking service name wins over the saved skirmish name when it is present.
         if (MatchmakingServiceFactory.Instance.PlayerName() != null)
         {

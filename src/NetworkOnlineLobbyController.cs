@@ -14,10 +14,10 @@ public class NetworkOnlineLobbyController : NetworkLobbyControllerBase
 		
 		_channelData = new NetworkChannelData(string.Empty);
 		
-		int playerGoldValue = PlayerPrefs.GetInt(kKeyGoldValue, 50);
+		int playerGoldValue = PlayerPrefs.GetInt(kKeyGoldValue, kDefaultGold);
 		SetNewGoldValue(playerGoldValue);
 		
-		Faction playerFaction = (Faction)PlayerPrefs.GetInt(kKeyPlayerFaction, 0);
+		Faction playerFaction = (Faction)PlayerPrefs.GetInt(kKeyPlayerFaction, (int)Faction.Daqan);
 		string playerName = PlayerPrefs.GetString(kKeyPlayerName, kDefaultName);
 		
 		if (MatchmakingServiceFactory.Instance.InProgress())
@@ -165,7 +165,7 @@ public class NetworkOnlineLobbyController : NetworkLobbyControllerBase
 	protected override void EndLobbyLink()
 	{
 		// Change the channel's status so we don't "match" in channel searches
-		_channelData.Status = "playing";
+		_channelData.Status = NetworkChannelData.STATUS_PLAYING;
 		TNManager.channelData = _channelData.Serialize();
 	}
 	
