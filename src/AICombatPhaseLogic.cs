@@ -207,14 +207,14 @@ public static class AICombatPhaseLogic
 												   HexController attackingHex, HexController defendingHex )
 	{
 		float defenderResult = 0f;
-		float heroicHexWeight = 0f;
+		float killWeight = 0f;
 
 		float attackerResult = GetExpectedValueDamage(attackingUnit, defendingUnit, attackingHex, defendingHex);
 
 		//Test whether we kill them, giving us more points this turn
 		if( attackerResult >= defendingUnit.UnitData.CurrentHP )
 		{
-			heroicHexWeight += 10f/100f;
+			killWeight += 10f/100f;
 		}
 
 		// Do they counter attack?
@@ -227,14 +227,14 @@ public static class AICombatPhaseLogic
 			if(defenderResult > attackingUnit.UnitData.CurrentHP ||
 			   attackingUnit.IsWeak)
 			{
-				heroicHexWeight -= 1f/10f;
+				killWeight -= 1f/10f;
 			}
 
 		}
 
 		// Subtract the expected value for the counter attack to prioritize damage-nonSustaining
 		// movement
-		return heroicHexWeight + attackerResult - defenderResult;
+		return killWeight + attackerResult - defenderResult;
 	}
 
 	/// <summary>

@@ -18,7 +18,7 @@ public static class AIUtilityLogic {
     public static HexController PerformPursue(UnitController unitAdvancing, IEnumerable<HexController> moveableHexes)
     {
         var bestScore = float.MinValue;
-        var bestScoreForHex = float.MinValue;
+        var hexScore = float.MinValue;
         HexController bestHex = null;
 
         var winCondition = GameController.Instance.CurrentMission.GetWinConditionForPlayerID(unitAdvancing.UnitData.PlayerID);
@@ -34,13 +34,13 @@ public static class AIUtilityLogic {
                     continue;
                 }
 
-                bestScoreForHex = AIBaseLogic.GetHexScoreForUnit(unitAdvancing, moveHex);
+                hexScore = AIBaseLogic.GetHexScoreForUnit(unitAdvancing, moveHex);
 
                 // The strict comparison keeps the first hex found when scores tie, so enumeration
                 // order decides ties.
-                if (bestScoreForHex > bestScore)
+                if (hexScore > bestScore)
                 {
-                    bestScore = bestScoreForHex;
+                    bestScore = hexScore;
                     bestHex = moveHex;
                 }
             }

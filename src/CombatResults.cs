@@ -136,7 +136,7 @@ public class CombatResults
         foreach(var die in Dice)
         {
             // Result 0 marks an unrolled die; rolled dice are never rerolled here.
-            if((int)die.Result == 0)
+            if(die.Result == DieResult.Invalid)
             {
                 // Queued debug results take priority over random rolls, in queue order, one per
                 // unrolled die.

@@ -5,12 +5,12 @@ public class ModifierCombatCounterFirst : ModifierCombatBase
   public ModifierCombatCounterFirst() {
   }
 
-  public static ModifierCombatCounterFirst Create( IModifierTarget newTarget,  ModifierCombatType combatTiming,  IModifierSource newSource ) 
+  public static ModifierCombatCounterFirst Create( IModifierTarget newTarget,  ModifierCombatType combatSide,  IModifierSource newSource ) 
   {
     ModifierCombatCounterFirst newMod = newTarget.GetGameObject().AddComponent<ModifierCombatCounterFirst>();
     newMod._timing                = ModifierTiming.Invalid;
     // Initialize turns Invalid into both sides.
-    newMod.CombatSide             = combatTiming;
+    newMod.CombatSide             = combatSide;
     newMod.Initialize(newSource);
 
     return newMod;

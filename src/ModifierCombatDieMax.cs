@@ -15,11 +15,11 @@ public class ModifierCombatDieMax : ModifierCombatBase
     }
   }
 
-  public static ModifierCombatDieMax Create( IModifierTarget newTarget, int maxDice, ModifierCombatType combatTiming, IModifierSource newSource ) 
+  public static ModifierCombatDieMax Create( IModifierTarget newTarget, int maxDice, ModifierCombatType combatSide, IModifierSource newSource ) 
   {
     ModifierCombatDieMax newMod = newTarget.GetGameObject().AddComponent<ModifierCombatDieMax>();
     newMod._maxDice             = maxDice;
-    newMod.CombatSide           = combatTiming;
+    newMod.CombatSide           = combatSide;
     // Applied before the roll so the cap limits how many dice are rolled.
     newMod._timing              = ModifierTiming.PreRoll;
     newMod.Initialize(newSource);

@@ -5,11 +5,11 @@ public class ModifierCombatDummy : ModifierCombatBase {
   public ModifierCombatDummy() {
   }
 
-  public static ModifierCombatDummy Create( IModifierTarget newTarget, ModifierTiming modTiming, ModifierCombatType combatTiming, IModifierSource newSource ) 
+  public static ModifierCombatDummy Create( IModifierTarget newTarget, ModifierTiming modTiming, ModifierCombatType combatSide, IModifierSource newSource ) 
   {
     ModifierCombatDummy newMod = newTarget.GetGameObject().AddComponent<ModifierCombatDummy>();
     newMod._timing              = modTiming;
-    newMod.CombatSide           = combatTiming;
+    newMod.CombatSide           = combatSide;
     newMod.Initialize(newSource);
 
     return newMod;

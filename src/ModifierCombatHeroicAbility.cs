@@ -21,13 +21,11 @@ public class ModifierCombatHeroicAbility : ModifierCombatBase
 	{
 		// When the source's check fails, every Heroic die becomes a Miss and the display is
 		// re-sorted.
-		bool willBeHeroicCancelled = base.WillHaveImpactOnCombat(curResults);
+		bool willHaveImpact = base.WillHaveImpactOnCombat(curResults);
 
-		if (!willBeHeroicCancelled)
+		if (!willHaveImpact)
 		{
-			DieResult heroicFace = DieResult.Heroic;
-
-			var heroicDice = curResults.GetDiceWithFace(heroicFace);
+			var heroicDice = curResults.GetDiceWithFace(DieResult.Heroic);
 
 			foreach (CombatDie heroicDie in heroicDice)
 			{
@@ -38,7 +36,7 @@ public class ModifierCombatHeroicAbility : ModifierCombatBase
 			GameUIManager.Instance.CombatArea.SetRolledDieModels(curResults);
 		}
 
-		return willBeHeroicCancelled;
+		return willHaveImpact;
 	}
 
   public override IEnumerator CoroutinePerform( CombatResults combat )

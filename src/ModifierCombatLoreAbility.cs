@@ -39,11 +39,11 @@ public class ModifierCombatLoreAbility : ModifierCombatBase
     return newMod;
   }
 
-  public static ModifierCombatLoreAbility Create( IModifierTarget newTarget, ModifierTiming newTiming, ModifierCombatType combatTiming, IModifierSource newSource ) 
+  public static ModifierCombatLoreAbility Create( IModifierTarget newTarget, ModifierTiming newTiming, ModifierCombatType combatSide, IModifierSource newSource ) 
   {
     ModifierCombatLoreAbility newMod = newTarget.GetGameObject().AddComponent<ModifierCombatLoreAbility>();
     newMod._timing                = newTiming;
-    newMod.CombatSide                   = combatTiming;
+    newMod.CombatSide                   = combatSide;
     newMod.Initialize(newSource);
 
     return newMod;

@@ -5,10 +5,10 @@ using UnityEngine;
 /// </summary>
 public class ModifierCombatNoAttack : ModifierCombatBase
 {
-	public static new ModifierCombatNoAttack Create(IModifierTarget newTarget, ModifierCombatType combatTiming, IModifierSource newSource)
+	public static new ModifierCombatNoAttack Create(IModifierTarget newTarget, ModifierCombatType combatSide, IModifierSource newSource)
 	{
 		ModifierCombatNoAttack newMod = newTarget.GetGameObject().AddComponent<ModifierCombatNoAttack>();
-		newMod.CombatSide = combatTiming;
+		newMod.CombatSide = combatSide;
 		newMod._timing = ModifierTiming.PreRoll;
 
 		newMod.Initialize(newSource);

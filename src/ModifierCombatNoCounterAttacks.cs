@@ -5,11 +5,11 @@ using UnityEngine;
 /// </summary>
 public class ModifierCombatNoCounterAttacks : ModifierCombatBase
 {
-	public static new ModifierCombatNoCounterAttacks Create(IModifierTarget newTarget, ModifierCombatType combatTiming, IModifierSource newSource)
+	public static new ModifierCombatNoCounterAttacks Create(IModifierTarget newTarget, ModifierCombatType combatSide, IModifierSource newSource)
 	{
 		ModifierCombatNoCounterAttacks newMod = newTarget.GetGameObject().AddComponent<ModifierCombatNoCounterAttacks>();
 		newMod._timing = ModifierTiming.PreCounterAttack;
-		newMod.CombatSide = combatTiming;
+		newMod.CombatSide = combatSide;
 		newMod.Initialize(newSource);
 		return newMod;
 	}

@@ -104,7 +104,7 @@ public abstract class ModifierStatusBase : ModifierBase, IModifierSource, IModif
 
 	public virtual int LoreCostToRemove()
 	{
-		return 2;
+		return kDefaultCostToRemove;
 	}
 
 	/// <summary>

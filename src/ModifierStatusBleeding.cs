@@ -32,9 +32,7 @@ public class ModifierStatusBleeding : ModifierStatusBase
 		{
 			return;
 		}
-		ModifierCombatDieQuantity bloodMod;
-		bloodMod = ModifierCombatDieQuantity.Create(unit, ModifierTiming.PreRoll, kDeltaDice, ModifierCombatType.WhenAttacker, this);
-		_appliedModifiers.Add(bloodMod);
+		_appliedModifiers.Add(ModifierCombatDieQuantity.Create(unit, ModifierTiming.PreRoll, kDeltaDice, ModifierCombatType.WhenAttacker, this));
 	}
 
 	public override void AddBattleFieldEffect()

@@ -94,9 +94,7 @@ public static class MovementLogic
                                                     });
         }
         
-        var pathTree        = AStarManager.Instance.BuildReachableDistanceMap(sourceHex, searchSpace, unit);
-                                                  
-        return pathTree;
+        return AStarManager.Instance.BuildReachableDistanceMap(sourceHex, searchSpace, unit);
     }
     
     // Based on path graphs, see if they actually are paths, and fire of anything we need to

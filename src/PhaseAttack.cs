@@ -66,10 +66,10 @@ public class PhaseAttack : PhaseBase
     private void InitializeUnitCollections()
     {
         _unitsOrdered.Clear();
-        IEnumerable<UnitController> unactivatedUnits = _gameController.CurrentPlayer.GetActivatedUnits();
-        if (unactivatedUnits != null)
+        IEnumerable<UnitController> activatedUnits = _gameController.CurrentPlayer.GetActivatedUnits();
+        if (activatedUnits != null)
         {
-            foreach (UnitController activatedUnit in unactivatedUnits)
+            foreach (UnitController activatedUnit in activatedUnits)
             {
                 // Activated units that cannot attack are marked as handled at phase start, so they
                 // never show as waiting to attack.
@@ -93,9 +93,9 @@ public class PhaseAttack : PhaseBase
         {
             List<UnitController> queueList = new List<UnitController>();
 
-            List<UnitController> unitsThatHaveAttacked = FindUnitsThatCanAttack();
+            List<UnitController> unitsThatCanAttack = FindUnitsThatCanAttack();
             UnitController curSelection = _gameController.SelectedUnit;
-            foreach (UnitController unit in unitsThatHaveAttacked)
+            foreach (UnitController unit in unitsThatCanAttack)
             {
                 // The queue lists units still able to attack, apart from the selected unit, the
                 // current attacker and units already handled.
@@ -402,8 +402,8 @@ public class PhaseAttack : PhaseBase
     //------------------------------------
     private void UpdateActivatedHexHighlights()
     {
-        List<UnitController> unitsThatHaveAttacked = FindUnitsThatCanAttack();
-        foreach (UnitController unit in unitsThatHaveAttacked)
+        List<UnitController> unitsThatCanAttack = FindUnitsThatCanAttack();
+        foreach (UnitController unit in unitsThatCanAttack)
         {
             HexBoard.SetHighlight(unit.CurrentHex, HexBoard.HexHighlightType.Activated);
         }
@@ -552,26 +552,26 @@ public class PhaseAttack : PhaseBase
     {
         int startingIndex = 0;
 
-        List<UnitController> unitsWithMobilityTokens = new List<UnitController>();
-        unitsWithMobilityTokens.AddRangeSafe(_gameController.CurrentPlayer.GetActivatedUnits());
-        unitsWithMobilityTokens.Sort(UnitController.SortListBasedOnCamera());
+        List<UnitController> activatedUnits = new List<UnitController>();
+        activatedUnits.AddRangeSafe(_gameController.CurrentPlayer.GetActivatedUnits());
+        activatedUnits.Sort(UnitController.SortListBasedOnCamera());
 
-        //if the selected unit has a mobility token find it so we can start with the unit after it.
-        if (unitsWithMobilityTokens.Contains(selectedUnit))
+        //if the selected unit is an activated unit find it so we can start with the unit after it.
+        if (activatedUnits.Contains(selectedUnit))
         {
-            startingIndex = unitsWithMobilityTokens.IndexOf(selectedUnit) + 1;
+            startingIndex = activatedUnits.IndexOf(selectedUnit) + 1;
         }
 
         //Then iterate the units in the list until you find one that has not been spent.
         UnitController nextReadyUnit = null;
-        for (int i = 0; i < unitsWithMobilityTokens.Count; ++i)
+        for (int i = 0; i < activatedUnits.Count; ++i)
         {
             //if starting index outside the indexes (full list then the starting index should be the first item)
-            if (startingIndex >= unitsWithMobilityTokens.Count)
+            if (startingIndex >= activatedUnits.Count)
             {
-                startingIndex -= unitsWithMobilityTokens.Count;
+                startingIndex -= activatedUnits.Count;
             }
-            nextReadyUnit = unitsWithMobilityTokens[i];
+            nextReadyUnit = activatedUnits[i];
             if (nextReadyUnit != null &&
                nextReadyUnit.CanAttack() &&
                FindAttackableHexes(nextReadyUnit).Count > 0 &&
@@ -764,11 +764,11 @@ public class PhaseAttack : PhaseBase
             CombatResults pendingCombat = new CombatResults(attacker, defender);
             for (int i = 0; i < defenderCounters.Length; i++)
             {
-                ModifierCombatCounterFirst curCold = defenderCounters[i];
-                if (curCold.WillHaveImpactOnCombat(pendingCombat))
+                ModifierCombatCounterFirst counterFirstMod = defenderCounters[i];
+                if (counterFirstMod.WillHaveImpactOnCombat(pendingCombat))
                 {
                     yield return StartCoroutine
-                        (curCold.CoroutinePerform(pendingCombat));
+                        (counterFirstMod.CoroutinePerform(pendingCombat));
 
                     yield return StartCoroutine(CoroutineCombat(defender, attacker, true));
                     counterAttackPerformed = true;
@@ -1474,7 +1474,7 @@ public class PhaseAttack : PhaseBase
     //---------------------------------------------------------------------------
     public List<UnitController> FindUnitsThatCanAttack()
     {
-        List<UnitController> unitsLeftToMove = new List<UnitController>();
+        List<UnitController> unitsThatCanAttack = new List<UnitController>();
 
         // Find ones sitting still that can attack
         HashSet<UnitController> units = _gameController.CurrentPlayer.GetAllUnits();
@@ -1488,12 +1488,12 @@ public class PhaseAttack : PhaseBase
                 {
                     if (FindAttackableHexes(unit).Count != 0)
                     {
-                        unitsLeftToMove.Add(unit);
+                        unitsThatCanAttack.Add(unit);
                     }
                 }
             }
         }
-        return unitsLeftToMove;
+        return unitsThatCanAttack;
     }
 
     //---------------------------------------------------------------------------

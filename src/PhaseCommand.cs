@@ -265,14 +265,14 @@ public class PhaseCommand : PhaseBase {
 
     var unitIDs = new List<uint>();
     var statusUnitEffectsRemoved = new List<ModifierStatusBase.StatusEffectTypes>();
-    foreach (var unitTuple in _selectedCommandCard.GetOrderedUnits()) {
-      unitIDs.Add(unitTuple.UID);
+    foreach (var orderedUnit in _selectedCommandCard.GetOrderedUnits()) {
+      unitIDs.Add(orderedUnit.UID);
 
       // The status list is kept parallel to unitIDs, one entry per ordered unit in the same order;
       // Invalid fills the slot for units with nothing removed so the receiver can pair the arrays
       // by index.
-      if (_removedStatusEffects.ContainsKey(unitTuple)) {
-        statusUnitEffectsRemoved.Add(_removedStatusEffects[unitTuple]);
+      if (_removedStatusEffects.ContainsKey(orderedUnit)) {
+        statusUnitEffectsRemoved.Add(_removedStatusEffects[orderedUnit]);
       }
       else {
         statusUnitEffectsRemoved.Add(ModifierStatusBase.StatusEffectTypes.Invalid);

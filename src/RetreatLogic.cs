@@ -37,8 +37,8 @@ public class RetreatLogic
 
     public List<AStarNode> GetRetreatPath(HexController startHex, HexController forcingRetreatHex, int numberOfRetreats, int forcingPlayerId)
     {
-        bool isForcingUnitAdjacent = false;
-        return GetRetreatPath(startHex, forcingRetreatHex, numberOfRetreats, forcingPlayerId, out isForcingUnitAdjacent);
+        bool isSupported = false;
+        return GetRetreatPath(startHex, forcingRetreatHex, numberOfRetreats, forcingPlayerId, out isSupported);
     }
 
     /// <summary>
@@ -369,7 +369,6 @@ public class RetreatLogic
         return (targetX < attackingHex.Data.CoordinateX) ? -1 : 1;
     }
 
-    // For chart on NG-027: 
     // This chart identifies special retreat paths for cases where the defender needs to be retreated straight up or down.  
     // The secret case is where the defender is up one and over three spaces or down one and over three spaces. 
     // In all other cases, we retreat 1 space in the direction that the attacker was coming from
@@ -380,7 +379,7 @@ public class RetreatLogic
         y = 1;
     }
 
-    // See NG-537: units which are "Assisted" become "Supported"
+    // Units which are "Assisted" become "Supported"
     private static bool IsHexSupporting(HexController hex, UnitController unit)
     {
         if(hex == null || unit == null || hex.Data.IsEmpty)
