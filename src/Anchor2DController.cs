@@ -129,9 +129,7 @@ public class Anchor2DController : MonoBehaviour
     //This effectively freezes where the 2d asset is currently on screen.  I.E. - star shows up - player toggles affiliation filter camera.  Star will draw on the top left or top right forever and never move
 	public GameObject CreateCameraMove2DAnchor(GameObject prefab2D, Transform worldAnchorTransform)
 	{
-		GameObject retval = CreateNew2DAnchorGameObject(prefab2D, worldAnchorTransform);
-
-        return retval;
+		return CreateNew2DAnchorGameObject(prefab2D, worldAnchorTransform);
 	}
     //This both freezes where the 2d asset is currently on screen and tracks the unit created
 	public GameObject CreateTransformChange2DAnchor(GameObject prefab2D, Transform worldAnchorTransform)

@@ -260,7 +260,7 @@ public class CameraController : MonoBehaviour
 	void Update()
 	{
 
-		float _fpsTimeStamp = Time.deltaTime;
+		float deltaTime = Time.deltaTime;
 		
 		// While a coroutine drives the camera, touch input and momentum both pause.
 		if (_blockInput || _isAnimatingCamera) {
@@ -323,7 +323,7 @@ public class CameraController : MonoBehaviour
 
 				// Rescales the touch delta to this frame's length. A finger delta measured over
 				// 0.033s, applied in a 0.016s frame, is scaled by about 0.5.
-				float fpsScale = _fpsTimeStamp / fingerOne.deltaTime;	// FPS scale allows us to have the same touch to camera pan relation no matter the FPS
+				float fpsScale = deltaTime / fingerOne.deltaTime;	// FPS scale allows us to have the same touch to camera pan relation no matter the FPS
 				Vector2 theDelta;
 				theDelta.x = -(fingerOne.deltaPosition.x) * fpsScale;
 				theDelta.y = -(fingerOne.deltaPosition.y) * fpsScale;
@@ -365,7 +365,7 @@ public class CameraController : MonoBehaviour
 			// magnitude drops under the threshold.
 			if( _panMomentum.magnitude > kZoomTacticalPercent )
 			{
-				Vector2 amount = NGUIMath.SpringDampen(ref _panMomentum, kDampenStrength, _fpsTimeStamp);
+				Vector2 amount = NGUIMath.SpringDampen(ref _panMomentum, kDampenStrength, deltaTime);
 
 				moveVector.x = amount.x;
 				moveVector.z = amount.y;
@@ -374,7 +374,7 @@ public class CameraController : MonoBehaviour
 
 			if( _rotateMomentum.magnitude > kZoomTacticalPercent )
 			{
-				Vector2 amount = NGUIMath.SpringDampen(ref _rotateMomentum, kDampenStrength, _fpsTimeStamp);
+				Vector2 amount = NGUIMath.SpringDampen(ref _rotateMomentum, kDampenStrength, deltaTime);
 				OrbitCamera(amount.x);
 			}
 
@@ -383,8 +383,8 @@ public class CameraController : MonoBehaviour
 
 		// Momentum decays every frame, even while touching, so a long drag does not build up an
 		// unbounded momentum.
-		NGUIMath.SpringDampen(ref _rotateMomentum, kDampenStrength, _fpsTimeStamp);
-		NGUIMath.SpringDampen(ref _panMomentum, kDampenStrength, _fpsTimeStamp);
+		NGUIMath.SpringDampen(ref _rotateMomentum, kDampenStrength, deltaTime);
+		NGUIMath.SpringDampen(ref _panMomentum, kDampenStrength, deltaTime);
 	}
 
 	// ############################
@@ -573,12 +573,9 @@ public class CameraController : MonoBehaviour
     Vector3 GetBattlefieldProjectionVector()
 	{
 		Vector3 localToPointVector = (FocusPointTransform.position - zoomGoal.position);
-		Vector3 projectionVector = Vector3.zero;
 		// Removes the vertical part of the focus-to-goal vector and negates it. What is left is a
 		// flat direction from the focus toward the camera.
-		projectionVector = -(localToPointVector - Vector3.Dot(localToPointVector, Vector3.up) * Vector3.up);
-	
-		return projectionVector;
+		return -(localToPointVector - Vector3.Dot(localToPointVector, Vector3.up) * Vector3.up);
 	}
 
 	public IEnumerator CoroutineFrameCombat(Vector3 worldPosAttacker, Vector3 worldPosDefender, float duration)
@@ -612,7 +609,7 @@ public class CameraController : MonoBehaviour
 		
 		Vector3 projCrossPerp = Vector3.Cross(projectionVector, perpCombatVector);
 		
-		bool addAmount = (projCrossPerp.y > 0) ? true : false;
+		bool addAmount = projCrossPerp.y > 0;
 		if( !addAmount ) amountToRotate = -amountToRotate;
 		
 		FocusPointTransform.rotation = GetOrbitQuat(amountToRotate);

@@ -223,9 +223,9 @@ public class CampaignController : MonoBehaviour
 					cameraZoomPos = mapLocation.transform.position;
 				}
 				
-				var mission = CreateNewPin(PrefabMissionPin, mapLocation.transform);
-				mission.LoadModel(toDisplayMissions[i]);
-				mission.ShowImmediate();
+				var newPin = CreateNewPin(PrefabMissionPin, mapLocation.transform);
+				newPin.LoadModel(toDisplayMissions[i]);
+				newPin.ShowImmediate();
 			}
 			
 			CampaignCamera.SetCameraToZoomInPos(cameraZoomPos);

@@ -132,7 +132,7 @@ public class CutsceneController : MonoBehaviour
         DebugBehaviour.Log("Playing Video: " + vidName);
 		// Keeps the screen awake during the video; restored to -2 after the player next touches
 		// the screen.
-		NetworkController.ScreenTimeout = -1;
+		NetworkController.ScreenTimeout = SleepTimeout.NeverSleep;
         // Handheld.PlayFullScreenMovie blocks until the movie ends or is cancelled by input, so
         // the one-second wait below starts after playback.
         Handheld.PlayFullScreenMovie(vidName, Color.black, FullScreenMovieControlMode.CancelOnInput);
@@ -190,7 +190,7 @@ public class CutsceneController : MonoBehaviour
         yield return new WaitForSeconds(0.1f);
 
         // Reset sleep
-		NetworkController.ScreenTimeout = -2;
+		NetworkController.ScreenTimeout = SleepTimeout.SystemSetting;
     }
 
     /// <summary>

@@ -282,11 +282,11 @@ public class GameUICombatResults : MonoBehaviour
         // Vector3.zero when no view holds this die; callers cannot tell that from a real position.
         return Vector3.zero;
     }
-    public IEnumerator CoroutineDarkenDice(List<CombatDie> typesToDarken)
+    public IEnumerator CoroutineDarkenDice(List<CombatDie> diceToDarken)
     {
         foreach (GameUICombatDie toCheck in _rolledDieViews)
         {
-            if (typesToDarken.Contains(toCheck.Model))
+            if (diceToDarken.Contains(toCheck.Model))
             {
                 toCheck.SetState(GameUICombatDie.DieViewState.Used, true);
             }
@@ -294,11 +294,11 @@ public class GameUICombatResults : MonoBehaviour
         }
         yield return null;
     }
-    public IEnumerator CoroutineHighlightFaces(List<CombatDie> typesToHighlight)
+    public IEnumerator CoroutineHighlightFaces(List<CombatDie> diceToHighlight)
     {
         foreach (GameUICombatDie toCheck in _rolledDieViews)
         {
-            if (typesToHighlight.Contains(toCheck.Model))
+            if (diceToHighlight.Contains(toCheck.Model))
             {
                 toCheck.SetState(GameUICombatDie.DieViewState.Glow, true);
             }

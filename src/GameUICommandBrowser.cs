@@ -37,7 +37,7 @@ public class GameUICommandBrowser : MonoBehaviour
     /// Index into _modelCommands; the last index is always the forfeit slot.
     /// </summary>
     private int _curIndex;
-    private GameUICommandDiscardView _curForfeitedCard;
+    private GameUICommandDiscardView _selectedDiscardView;
     private bool _isLocked, _discardConfirmed;
     /// <summary>
     /// Created once and reused across loads, parented under this object.
@@ -171,7 +171,7 @@ public class GameUICommandBrowser : MonoBehaviour
     }
 
     /// <summary>
-    /// _curForfeitedCard is only set once a discard view has been tapped.
+    /// _selectedDiscardView is only set once a discard view has been tapped.
     /// </summary>
     public void OnConfirmDiscard()
     {
@@ -181,7 +181,7 @@ public class GameUICommandBrowser : MonoBehaviour
         GameUIManager.Instance.DialogDarkening.IsLocked = false;
         HideDiscardOptions();
         
-        CardForfeited(_curForfeitedCard.Model);
+        CardForfeited(_selectedDiscardView.Model);
     }
     public void OnCommitCurrentCard()
     {
@@ -281,12 +281,12 @@ public class GameUICommandBrowser : MonoBehaviour
     /// </summary>
     private void OnDiscardSelected(GameUICommandDiscardView selectedView)
     {
-        if (_curForfeitedCard != null)
+        if (_selectedDiscardView != null)
         {
-            _curForfeitedCard.SetDiscardEnabled(false);
+            _selectedDiscardView.SetDiscardEnabled(false);
         }
-        _curForfeitedCard = selectedView;
-        _curForfeitedCard.SetDiscardEnabled(true);
+        _selectedDiscardView = selectedView;
+        _selectedDiscardView.SetDiscardEnabled(true);
         DiscardOverlay.gameObject.SetActive(true);
         DiscardOverlay.transform.position = selectedView.transform.position;
     }

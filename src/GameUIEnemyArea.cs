@@ -71,9 +71,9 @@ public class GameUIEnemyArea : GameUIPlayerArea
         base.LoadPlayer(enemyPlayer, loadFull, showPlayerName);
         // The pip colour must be set before UpdateLoreCardCount below, which paints held cards
         // with it.
-        _lorePowerPipColor = (Color) enemyPlayer.Data.TintColor;
+        _lorePowerPipColor = enemyPlayer.Data.TintColor;
         SetGlobeColor(enemyPlayer.Data.TintColor);
-        ColorParticles((Color) enemyPlayer.Data.TintColor);
+        ColorParticles(enemyPlayer.Data.TintColor);
 
         // Without loadFull the lore gem, pips and count label are hidden but still updated.
         if (LoreGemParent != null)

@@ -115,7 +115,7 @@ public class GameUIMenu : MonoBehaviour
 		{
 			// Mission ID 0 counts as the tutorial, so its quit entry offers ending the tutorial
 			// instead of quitting the mission.
-			if ((int)_gc.CurrentMission.MissionID == 0)
+			if (_gc.CurrentMission.MissionID == Mission.TypeID.Campaign1)
 			{
 				MenuButtons [arrayIDUsed++].LoadButton (Localization.Get ("UI_GameMenu_Button_EndTutorial"), ParentQuitTutorial, OnMenuButtonClicked);
 			}

@@ -1007,7 +1007,7 @@ public class HexBoard : MonoBehaviour
         List<HexController> bridgeHexes = new List<HexController>();
         List<HexController> fordHexes = new List<HexController>();
         List<HexController> tentHexes = new List<HexController>();
-        Dictionary<HexController, int> deployTeamZero = new Dictionary<HexController, int>();
+        Dictionary<HexController, int> deployHexes = new Dictionary<HexController, int>();
 
         // Includes inactive children so disabled terrain objects are still saved.
         TerrainBase[] terrainModifiers = GetComponentsInChildren<TerrainBase>(true);
@@ -1052,7 +1052,7 @@ public class HexBoard : MonoBehaviour
             if (mod != null)
             {
                 // A hex with two deployable components would throw on the duplicate key.
-                deployTeamZero.Add(mod, deploy.PlayerID);
+                deployHexes.Add(mod, deploy.PlayerID);
             }
         }
         
@@ -1063,7 +1063,7 @@ public class HexBoard : MonoBehaviour
         SerializeTerrainMods(terrainMods, fordHexes, "Ford");
         SerializeTerrainMods(terrainMods, tentHexes, "Tent");
 
-        SerializeDeploymentArea(terrainMods, deployTeamZero);
+        SerializeDeploymentArea(terrainMods, deployHexes);
         result.Add(terrainMods);
 
         return result;

@@ -170,7 +170,7 @@ public static class HexBoardFactory {
 				repeat = data.Width;
 				shift = 0;
 			} else {
-				rightJustify = 0.866f * data.HexSize;
+				rightJustify = HexHelper.kRoot3Div2 * data.HexSize;
 				repeat = data.Width - 1;
 				shift = 1;
 			}

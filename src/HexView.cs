@@ -23,13 +23,13 @@ public class HexView : MonoBehaviour
 	/// </summary>
 	public Vector3 SW {
 		get {
-			return new Vector3 (transform.localPosition.x - HexSize * 0.866f, transform.localPosition.y, transform.localPosition.z - HexSize * 0.5f); 
+			return new Vector3 (transform.localPosition.x - HexSize * HexHelper.kRoot3Div2, transform.localPosition.y, transform.localPosition.z - HexSize * 0.5f); 
 		}
 	}
 
 	public Vector3 SE {
 		get {
-			return new Vector3 (transform.localPosition.x + HexSize * 0.866f, transform.localPosition.y, transform.localPosition.z - HexSize * 0.5f); 
+			return new Vector3 (transform.localPosition.x + HexSize * HexHelper.kRoot3Div2, transform.localPosition.y, transform.localPosition.z - HexSize * 0.5f); 
 		}
 	}
 
@@ -41,13 +41,13 @@ public class HexView : MonoBehaviour
 
 	public Vector3 NW {
 		get {
-			return new Vector3 (transform.localPosition.x - HexSize * 0.866f, transform.localPosition.y, transform.localPosition.z + HexSize * 0.5f); 
+			return new Vector3 (transform.localPosition.x - HexSize * HexHelper.kRoot3Div2, transform.localPosition.y, transform.localPosition.z + HexSize * 0.5f); 
 		}
 	}
 
 	public Vector3 NE {
 		get {
-			return new Vector3 (transform.localPosition.x + HexSize * 0.866f, transform.localPosition.y, transform.localPosition.z + HexSize * 0.5f); 
+			return new Vector3 (transform.localPosition.x + HexSize * HexHelper.kRoot3Div2, transform.localPosition.y, transform.localPosition.z + HexSize * 0.5f); 
 		}
 	}
 

@@ -131,8 +131,8 @@ public class UICampaignStandingArmy : MonoBehaviour
         AudioController.Play(SoundHookID.UI_Button);
         
         // Fill the bottom dialog with this unit's info
-        GameObject unitData = Resources.Load<GameObject>(string.Format("Prefabs/Units/Unit_{0}", UnitData.GetResourceForUnitType(unitUI.Model.Type)));
-        ShowUnitInfoDialogForUnit(unitData.GetComponent<UnitController>());
+        GameObject unitPrefab = Resources.Load<GameObject>(string.Format("Prefabs/Units/Unit_{0}", UnitData.GetResourceForUnitType(unitUI.Model.Type)));
+        ShowUnitInfoDialogForUnit(unitPrefab.GetComponent<UnitController>());
         
         // Show this unit as selected
         for (int i = 0; i < _armyViews.Count; i++)

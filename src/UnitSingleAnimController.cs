@@ -76,29 +76,29 @@ public class UnitSingleAnimController : MonoBehaviour {
 		}
 
 		if (MovingGameObject != null) {
-			Renderer[] kRenderers = MovingGameObject.GetComponentsInChildren<Renderer>(true);
+			Renderer[] renderers = MovingGameObject.GetComponentsInChildren<Renderer>(true);
 
-			if (kRenderers == null || kRenderers.Length == 0) {
+			if (renderers == null || renderers.Length == 0) {
 				DebugBehaviour.LogError("Unable to find skinned mesh for " + this);
 			}
 			else {
-				for (int i = 0; i < kRenderers.Length; ++i) {
-					if (kRenderers[i] is MeshRenderer ||
-					    kRenderers[i] is SkinnedMeshRenderer) {
-						kRenderers[i].sharedMaterials = coloredMaterials;				
+				for (int i = 0; i < renderers.Length; ++i) {
+					if (renderers[i] is MeshRenderer ||
+					    renderers[i] is SkinnedMeshRenderer) {
+						renderers[i].sharedMaterials = coloredMaterials;				
 					}
 				}
 			}
 		}
 
 		if (IdleGameObject != null) {
-			MeshRenderer kIdleRenderer = IdleGameObject.GetComponent<MeshRenderer>();
+			MeshRenderer idleRenderer = IdleGameObject.GetComponent<MeshRenderer>();
 
-			if (kIdleRenderer == null) {
+			if (idleRenderer == null) {
 				DebugBehaviour.LogError("Unable to find idle mesh for " + this);
 			}
 			else {
-				kIdleRenderer.sharedMaterials = coloredMaterials;
+				idleRenderer.sharedMaterials = coloredMaterials;
 			}
 		}
     }

@@ -590,7 +590,7 @@ public abstract class UnitViewBase : MonoBehaviour
         float numFrames = 30.0f; // user selectable number of frames for the number of spins..
         for (int i = 0; i < numFrames; i++)
         {
-            LookAt(worldPos, (float)i / (float)numFrames);
+            LookAt(worldPos, (float)i / numFrames);
             yield return null;
         }
     }

@@ -70,7 +70,7 @@ public class NetworkTests : IDisposable
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				bool serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
-				if (!serialized || (UnityEngine.Object)(field.GetValue(component) as UnityEngine.Object) != null)
+				if (!serialized || (field.GetValue(component) as UnityEngine.Object) != null)
 				{
 					continue;
 				}

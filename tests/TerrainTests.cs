@@ -344,7 +344,7 @@ public class TerrainTests : IDisposable
 		// The attack phase, where the AI scores the card, orders it and plays it on its attacker.
 		PhaseAttack attackPhase = controller.gameObject.AddComponent<PhaseAttack>();
 		Wire(controller, "_currentPhase", attackPhase);
-		Assert.True(((ILoreAdhoc)raid).IsPlayNowPossible());
+		Assert.True(raid.IsPlayNowPossible());
 		Assert.Same(raider, raid.Target);
 		AIBaseLogic.CurrentOrders = new AIOrders(null);
 		AIBaseLogic.CurrentOrders.AssignLoreCardOrder(raid);
