@@ -220,11 +220,7 @@ public class HostTests : GameHostTest
 	public void CommittingTheLastCardForfeitsTheCardPickedFromTheHand()
 	{
 		StartSkirmishAgainstTheAI();
-		GameHost.Call("GameUIDeployUnit.OnClick #1");
-		RunUntil(() => false, 5);
-		GameHost.Call("Interactable.OnClick X:8, Z:0");
-		GameHost.Call("Interactable.OnClick X:9, Z:7");
-		RunUntil(() => false, 30);
+		DeployOneUnit();
 		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
 		GameController game = GameController.Instance;
 		PlayerController human = game.LocalPlayer;
@@ -259,11 +255,7 @@ public class HostTests : GameHostTest
 	public void OverTheLoreHandLimitATapOnAnotherCardWhileTheDiscardPlaysDiscardsNothingMore()
 	{
 		StartSkirmishAgainstTheAI();
-		GameHost.Call("GameUIDeployUnit.OnClick #1");
-		RunUntil(() => false, 5);
-		GameHost.Call("Interactable.OnClick X:8, Z:0");
-		GameHost.Call("Interactable.OnClick X:9, Z:7");
-		RunUntil(() => false, 30);
+		DeployOneUnit();
 		GameController game = GameController.Instance;
 		PlayerController human = game.LocalPlayer;
 		// A full hand before the player's lore phase, so the card drawn puts it over the limit.
@@ -325,6 +317,19 @@ public class HostTests : GameHostTest
 			}
 			return UnityEngine.Object.FindObjectOfType<GameUIDeployUnit>() != null;
 		}, 900));
+	}
+
+	/// <summary>
+	/// The first unit of the army placed on the middle of the player's deployment row (only the player's
+	/// own row takes it).
+	/// </summary>
+	private static void DeployOneUnit()
+	{
+		GameHost.Call("GameUIDeployUnit.OnClick #1");
+		RunUntil(() => false, 5);
+		GameHost.Call("Interactable.OnClick X:8, Z:0");
+		GameHost.Call("Interactable.OnClick X:9, Z:7");
+		RunUntil(() => false, 30);
 	}
 
 	/// <summary>
