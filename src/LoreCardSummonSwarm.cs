@@ -102,7 +102,7 @@ public class LoreCardSummonSwarm : LoreCardBase, ILoreAdhoc, ILoreTarget<IEnumer
             return false;
         }
 
-        if (!IsCorrectDefensivePhaseTimingWindow())
+        if (!(GameController.Instance.CurrentPhase is PhaseAttack || GameController.Instance.CurrentPhase is PhaseMobility))
         {
             return false;
         }

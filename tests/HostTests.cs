@@ -294,6 +294,42 @@ public class HostTests : GameHostTest
 		Assert.Equal(LoreHand.MAX_CARDS_IN_HAND, human.GetLoreHandQty());
 	}
 
+	[Fact]
+	public void AnOffensiveLoreCardIsPlayableInTheAttackPhaseBeforeTheAttacksAreMade()
+	{
+		StartSkirmishAgainstTheAI();
+		DeployOneUnit();
+		GameHost.Call("GameUIPhaseArea.OnAdvanceTapped");
+		GameController game = GameController.Instance;
+		PlayerController human = game.LocalPlayer;
+		UnitController unit = human.GetAllUnits().First();
+		// Once the unit is ordered, an enemy beside it, so it has an attack to make.
+		game.PhaseBegan += began =>
+		{
+			if (began is PhaseMove && game.CurrentPlayer == human)
+			{
+				PlayerController computer = game.GetEnemyToPlayer(human);
+				UnitController enemy = UnitController.CreateUnit(UnitData.UnitType.Uthuk_BloodHarvester, computer.Data.ID);
+				enemy.Initialize(HexBoard.GetNeighborHexes(unit.CurrentHex, 1).First(hex => hex.Data.IsEmpty), computer.Data.ID);
+			}
+		};
+		int frames = 0;
+		Assert.True(RunUntil(() =>
+		{
+			if (game.CurrentPlayer == human && ++frames % 150 == 90)
+			{
+				Play(game.CurrentPhase, human);
+			}
+			return game.CurrentPhase is PhaseAttack && game.CurrentPlayer == human;
+		}, 3600));
+
+		LoreCardBase swarm = LoreCardFactory.CreateCardFromTypeID(LoreCardID.Uthuk_SummonSwarm);
+		human.LoreHand.Add(swarm);
+		human.Data.LoreCount = swarm.Cost;
+		Assert.False(game.CurrentPhase.IsPhaseDone());
+		Assert.True(swarm.CanLoreCardBePlayed());
+	}
+
 	/// <summary>
 	/// From the title screen to a skirmish against the computer (with a fixed seed, so the computer
 	/// deploys the same army), tapped through the mission's title and goal until the army to deploy shows.
