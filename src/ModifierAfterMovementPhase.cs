@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Unlike the others this skips Initialize, so the target is never told it was added and Shutdown
-/// still reports its removal.
+/// Unlike the others this skips Initialize: it sets its target and source itself and tells the
+/// target it was added.
 /// </summary>
 public class ModifierAfterMovementPhase : ModifierBase {
 
@@ -12,6 +12,7 @@ public class ModifierAfterMovementPhase : ModifierBase {
 		ModifierAfterMovementPhase mod = target.GetGameObject().AddComponent< ModifierAfterMovementPhase >();
 		mod._target = target;
 		mod._source = source;
+		target.ModifierAdded(mod);
 		return mod;
 	}
 }

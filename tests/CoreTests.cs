@@ -291,6 +291,18 @@ public class LoreHandTests : IDisposable
 	}
 
 	[Fact]
+	public void ACardsModifierOnAPlayerIsReportedToThePlayer()
+	{
+		PlayerController player = CreatePlayer();
+		int modifierChanges = 0;
+		player.ModifiersChanged += target => modifierChanges++;
+
+		((LoreCardChaosOfBattle)LoreCardFactory.CreateCardFromTypeID(LoreCardID.Uthuk_ChaosOfBattle)).ApplyToTarget(player);
+
+		Assert.Equal(1, modifierChanges);
+	}
+
+	[Fact]
 	public void RestrictedLoreIsLeftOutOfTheDeck()
 	{
 		PlayerController player = new GameObject("Player").AddComponent<PlayerController>();
