@@ -430,9 +430,7 @@ public class NetworkOnlineLobbyBrowser : NetworkLobbyBrowserBase
     {
         UnregisterLobbyChange();
         _lobbyType = NetworkLobbyControllerBase.NetworkLobbyType.Host;
-        // The transition starts before CreateChannel. The override runs ConnectionSuccess only
-        // after the base transition has finished.
-        StartCoroutine(CoroutineTransitionToBlackAndLoadLobby());
+        // The transition starts when the channel is joined (OnNetworkJoinChannel), as for HostGame.
         TNManager.CreateChannel(null, false, 2, password);
     }
 
