@@ -268,12 +268,8 @@ public static class AICommandPhaseLogic {
 						)
 					);
 
-					if (moveResultWithCard == null) {
-						// The loop repeats without issuing an order; card.RemainingOrders does not
-						// change, so the same greedy search runs again.
-						continue;
-					}
-					else if (moveResultWithCard.Score > moveBest.Score) {
+					// With no move found with the card, the move found without it is issued.
+					if (moveResultWithCard != null && moveResultWithCard.Score > moveBest.Score) {
 						moveBest = moveResultWithCard;
 						result.AssignLoreCardOrder(modifyingLoreCard);
 					}
